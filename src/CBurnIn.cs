@@ -1,3 +1,5 @@
+using PRIRIRO;
+using MyCommLib;
 using System;
 using System.Collections.Generic;
 
@@ -82,7 +84,7 @@ public class CBurnIn {
         
         public bool add(byte[] data) {
             int beg = m_size;
-            int end = dt.Copy(data, m_data, m_size) + beg;
+            int end = ByteBuffer.Copy(data, m_data, m_size) + beg;
 
             int i0 = beg>>1;
             int i1 = end>>1;
@@ -184,7 +186,7 @@ public class CBurnIn {
                 sec1 = data[10];
                 uint n = (uint)size;
                 if(n > 0x1000) n = 0x1000;
-                data1 = dt.Sub(data, DmduProgHeader.HEADER_SIZE, (int)n - DmduProgHeader.HEADER_SIZE);
+                data1 = ByteBuffer.Sub(data, DmduProgHeader.HEADER_SIZE, (int)n - DmduProgHeader.HEADER_SIZE);
             }
             if(size >DmduProgHeader.HEADER_SIZE + 0x1000)
             {
@@ -192,7 +194,7 @@ public class CBurnIn {
                 && data[0xFFB+DmduProgHeader.HEADER_SIZE] < 128)
                 {
                     sec2 = data[0xFFB+DmduProgHeader.HEADER_SIZE];
-                    data2 = dt.Sub(data, 0x1000+DmduProgHeader.HEADER_SIZE, data.Length-0x1000-DmduProgHeader.HEADER_SIZE);
+                    data2 = ByteBuffer.Sub(data, 0x1000+DmduProgHeader.HEADER_SIZE, data.Length-0x1000-DmduProgHeader.HEADER_SIZE);
                 }
             }
             if(sec1 != 0xFF)

@@ -47,7 +47,7 @@ public class CDeviceReader
 
                     // A zero result from the copy ends the loop, so readed stays below size and
                     // the method returns null.
-                    if(0 == dt.Copy(pFrameRead.Data, buffer, readed))
+                    if(0 == ByteBuffer.Copy(pFrameRead.Data, buffer, readed))
                         break;
 
                     // Advances by what the device actually returned, which may be fewer bytes than
@@ -143,7 +143,7 @@ public class CDeviceReader
     public static void LongTermLogLZ(CPic pic, INT offset, INT size, Params p)
     {
         CNvramRead pFrameRead = null;
-        dt pfile = new dt(0);
+        ByteBuffer pfile = new ByteBuffer(0);
         CProgress.CAtom pAtom;
         CNvramEnterProgRoLZ pNvramAddr = new CNvramEnterProgRoLZ(offset);
         int i, t, n, sizeOfHeader = 4;
@@ -273,7 +273,7 @@ public class CDeviceReader
             INT readed = 0;
             INT size = p.Spectrum.Size;
 
-            dt pfile = new dt(0);
+            ByteBuffer pfile = new ByteBuffer(0);
 
             pFrameRead = new CNvramRead();
             pFrameRead.Count = 4;
@@ -344,7 +344,7 @@ public class CDeviceReader
             INT size = p.Spectrum.Size;
             CProgress.CAtom pAtom;
 
-            dt pfile = new dt(0);
+            ByteBuffer pfile = new ByteBuffer(0);
 
             pFrameRead = new CNvramRead();
             pFrameRead.Sleep = 1;
@@ -422,7 +422,7 @@ public class CDeviceReader
     public static byte[] ReadDeviceMemoryLZ(CPic pic, int offset, int size, Params p)
     {
         CNvramRead pFrameRead = null;
-        dt pfile = new dt(0);
+        ByteBuffer pfile = new ByteBuffer(0);
         CProgress.CAtom pAtom;
 
         if(0 != size && null != (pAtom = p.Progress))
@@ -495,7 +495,7 @@ public class CDeviceReader
         {
             CNvramRead pNvramRead;
             INT readed;
-            dt pfile = new dt(0);
+            ByteBuffer pfile = new ByteBuffer(0);
 
             pNvramRead = new CNvramRead();
             // Any count set here is replaced inside the loop before each request.
@@ -589,7 +589,7 @@ public class CDeviceReader
                         break;
 
                     // Drops the first record, so the next 20 bytes always start at index 0.
-                    block = dt.Sub(block, 20, block.Length - 20);
+                    block = ByteBuffer.Sub(block, 20, block.Length - 20);
                     ++i;
                 }
 

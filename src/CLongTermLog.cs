@@ -1,3 +1,4 @@
+using MyCommLib;
 using System;
 
 /// <summary>
@@ -51,7 +52,7 @@ public class CLongTermLog {
         
         public bool add(byte[] data) {
             int beg = m_size;
-            int end = dt.Copy(data, m_data, m_size) + beg;
+            int end = ByteBuffer.Copy(data, m_data, m_size) + beg;
 
             int i0 = beg>>1;
             int i1 = end>>1;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using UC6.Properties;
-using PRIRIRO.Properties;
 
 public partial class CMenu
 {

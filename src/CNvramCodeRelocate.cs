@@ -1,7 +1,6 @@
 using System;
 
 using NXPCollection;
-using CDataLib;
 using System.ComponentModel;
 
 class CNvramCodeRelocate : CCrcFrame

@@ -129,7 +129,7 @@ class CNvramRead : CNvramFilter
             return -1; // fail answer
 
         // PumpControl answer => data received
-        m_data = dt.Sub(answer, 1, length - 1);
+        m_data = ByteBuffer.Sub(answer, 1, length - 1);
         return 0;
     }
 

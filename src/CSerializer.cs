@@ -3,13 +3,13 @@
 /// </summary>
 public class CSerializer
 {
-	private dt mData;
+	private ByteBuffer mData;
 	private static byte FIELD_UNSIGNED_INT = 0;
 	private static byte FIELD_STRING = 1;
 
 	public CSerializer()
 	{
-		mData = new dt(0);
+		mData = new ByteBuffer(0);
 	}
 
 	public static implicit operator byte[](CSerializer data)

@@ -194,7 +194,7 @@ public class CSpectrum
 
 			// The returned count from the copy is treated as the number of bytes appended at
 			// offset m_size; only those new bytes update Min and Max.
-			b = init + dt.Copy( data, m_data, m_size );
+			b = init + ByteBuffer.Copy( data, m_data, m_size );
 
 			for ( i = init ; i < b ; ++i )
 			{

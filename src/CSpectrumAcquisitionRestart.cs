@@ -67,7 +67,7 @@ public class CSpectrumAcquisitionRestart : CNvramFilter
             return 0;
 
         // PumpControl answer => data received
-        m_data = dt.Sub(answer, 0, length);
+        m_data = ByteBuffer.Sub(answer, 0, length);
         m_frame.timeout = 0; // Activate spectrum acquisition
         return 0;
     }

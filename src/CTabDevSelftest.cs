@@ -3,9 +3,8 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Collections.Generic;
+using MyCommLib;
 
-using PRIRIRO.Message;
-using PRIRIRO.Filter;
 
 /*
 Summary      : Manage display and user interaction with Self-Test tab
@@ -985,17 +984,17 @@ public partial class CTabDevSelftest : CPlot
             this.m_buttons.readAgain.Enabled = false;
 
             if(this.m_data.spectrumRun.sat_A.Checked)
-                this.m_capture.Position = PRIRIRO.Filter.POSITION.A;
+                this.m_capture.Position = POSITION.A;
             else if(this.m_data.spectrumRun.sat_B.Checked)
-                this.m_capture.Position = PRIRIRO.Filter.POSITION.B;
+                this.m_capture.Position = POSITION.B;
             else if(this.m_data.spectrumRun.sat_C.Checked)
-                this.m_capture.Position = PRIRIRO.Filter.POSITION.C;
+                this.m_capture.Position = POSITION.C;
             else if(this.m_data.spectrumRun.sat_D.Checked)
-                this.m_capture.Position = PRIRIRO.Filter.POSITION.D;
+                this.m_capture.Position = POSITION.D;
 
             this.m_capture.Wideband = this.m_data.spectrumRun.wideband.Checked;
-            this.m_capture.Polarization = ! this.m_data.spectrumRun.horizontal.Checked ? PRIRIRO.Filter.POLARIZATION.VERTICAL : PRIRIRO.Filter.POLARIZATION.HORIZONTAL;
-            this.m_capture.Band = ! this.m_data.spectrumRun.high.Checked ? PRIRIRO.Filter.BAND.LOW : PRIRIRO.Filter.BAND.HIGH;
+            this.m_capture.Polarization = ! this.m_data.spectrumRun.horizontal.Checked ? POLARIZATION.VERTICAL : POLARIZATION.HORIZONTAL;
+            this.m_capture.Band = ! this.m_data.spectrumRun.high.Checked ? BAND.LOW : BAND.HIGH;
             {
                 decimal start = this.m_data.spectrumRun.freq_start.Value;
                 this.m_capture.Start = Decimal.ToInt32(start);

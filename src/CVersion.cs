@@ -1,3 +1,4 @@
+using PRIRIRO;
 using System;
 using System.IO;
 using System.Resources;
@@ -294,7 +295,7 @@ public partial class CVersion {
                 {
 
                     Update update = new Update();
-                    dt indexer = new dt(0);
+                    ByteBuffer indexer = new ByteBuffer(0);
                     // The update folder name comes from the OEM resources, and without it nothing
                     // is generated.
                     path = path + "\\" + UPDATE_FOLDER;

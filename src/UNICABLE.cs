@@ -18,6 +18,28 @@ public enum OS : byte
 	MXLLORNEREX = 2,
 	ENTROPIC = 4,
 	BROADCOM = 8,
+	// Other names the code uses for the same chip families. The frame support tables list them
+	// in the order MaxLinear, Entropic, MxL-Lornerex, Broadcom (WINDOWS, MAC, LINUX,
+	// WINDOWS_ALDANOR_MINI); the memory layouts and sector CRCs name them IOS, UCODE, POWERLINUX.
+	UNSET = UNKNOWN,
+	WINDOWS = MAXLINEAR,
+	CHIP_ONE = MAXLINEAR,
+	PRODUCTION = MAXLINEAR,
+	MAC = ENTROPIC,
+	CHIP_MCDI = ENTROPIC,
+	SERVICE = ENTROPIC,
+	MAIN = ENTROPIC,
+	IOS = ENTROPIC,
+	LINUX = MXLLORNEREX,
+	CHIP_TRITON = MXLLORNEREX,
+	FACTORY_DIAG = MXLLORNEREX,
+	EXT = MXLLORNEREX,
+	UCODE = MXLLORNEREX,
+	WINDOWS_ALDANOR_MINI = BROADCOM,
+	CHIP_TWO = BROADCOM,
+	NVRAM_WRITE = BROADCOM,
+	BOOT = BROADCOM,
+	POWERLINUX = BROADCOM,
 }
 
 public enum BAND : byte
@@ -48,4 +70,32 @@ public enum SWITCH : int
 {
 	OFF = 0,
 	ON = 1
+}
+
+public enum COMPRESSION
+{
+	COMPRESSION_NONE,
+	COMPRESSION_RLE,
+	GZIP
+}
+
+public enum USB_EVENT
+{
+	CONNECTED,
+	REMOVED
+}
+
+public enum ChannelCmd
+{
+	SELECTION_CHANGE,
+	AddRemove
+}
+
+/// <summary>
+/// First byte of a DiSEqC NVRAM frame: UC addresses the unicable device, ALL any device.
+/// </summary>
+public static class ADDRESS
+{
+	public const byte UC = 0x7F;
+	public const byte ALL = 0x00;
 }

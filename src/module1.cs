@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Drawing.Design;
 using System.Drawing.Imaging;
-using Pririro;
 
 internal class CUbFilterI : CUnicableI
 {

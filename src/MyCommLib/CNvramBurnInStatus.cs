@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel;
-using MyCommLib.ExtensionMethods;
+using PRIRIRO;
 
 namespace MyCommLib
 {

@@ -2,9 +2,22 @@ using System;
 using Sys = System.ComponentModel;
 
 using Srl = System.Runtime.InteropServices;
+using static PRIRIRO.UCI;
 
 namespace PRIRIRO
 {
+    /// <summary>
+    /// Flag words of the frames below (each carries a group bit the frame generator lists: INI
+    /// the MAIN group, EXE the ADVANCED group) and the result of a passed answer check.
+    /// </summary>
+    internal static class UCI
+    {
+        public const uint ENABLED_INI = 0x10000;
+        public const uint ENABLED_EXE = 0x20000;
+        public const uint ENABLED_INI2 = 0x200000;
+        public const int RESULT_OK = 0;
+    }
+
 #pragma warning disable 660
 #pragma warning disable 661
     internal class CSectorCrcChecker : CNvramCrc
@@ -14,7 +27,7 @@ namespace PRIRIRO
         public CSectorCrcChecker(uint properCRC, int sectorIdx)
         {
             m_properCRC = properCRC;
-            Name = "SectorCrcChecker";
+            m_name = "SectorCrcChecker";
             Sector = sectorIdx;
         }
         public override System.String ToString()
