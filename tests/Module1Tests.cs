@@ -1,0 +1,199 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Xunit;
+
+/// <summary>
+/// Rules carried by Module1's members: the LZ codec of the sector reads and writes, CRC-32, version
+/// parsing, the licence mask, the UB switch frames and the lines of the .txt export.
+/// </summary>
+public class Module1Tests
+{
+    private static byte[] withHeader(byte[] stream, int unpacked)
+    {
+        byte[] hdr = { (byte)(stream.Length >> 8), (byte)stream.Length, (byte)(unpacked >> 8), (byte)unpacked };
+        return hdr.Concat(stream).ToArray();
+    }
+
+    [Fact]
+    public void ClearedSectorPacksToFrameGenClearStreamAndBack()
+    {
+        byte[] cleared = Enumerable.Repeat((byte)0xFF, 4096).ToArray();
+        byte[] clearStream = { 0x00, 0xff, 0x00, 0x9F, 0x7F, 0x01 }; // FrameGenPanel, Clear Memory Sectors
+        Assert.Equal(clearStream, Module1.CompressLZ(cleared));
+
+        byte[] sector = new byte[4096];
+        Assert.True(Module1.akv(withHeader(clearStream, 4096), sector));
+        Assert.Equal(cleared, sector);
+    }
+
+    [Fact]
+    public void SectorRoundTripAndDamagedStreams()
+    {
+        byte[] data = new byte[4096];
+        var rnd = new Random(7);
+        for (int i = 0; i < data.Length; i++)
+            data[i] = (i % 512 < 200) ? (byte)rnd.Next(256) : (byte)(i / 64);
+        byte[] packed = Module1.CompressLZ(data);
+        Assert.True(packed.Length < data.Length);
+
+        byte[] back = new byte[4096];
+        Assert.True(Module1.akv(withHeader(packed, 4096), back));
+        Assert.Equal(data, back);
+
+        // a reply cut short, a destination of the wrong size, a distance before the start
+        Assert.False(Module1.akv(withHeader(packed, 4096).Take(packed.Length).ToArray(), new byte[4096]));
+        Assert.False(Module1.akv(withHeader(packed, 4096), new byte[4095]));
+        Assert.False(Module1.akv(withHeader(new byte[] { 0x05, 0x02 }, 5), new byte[5]));
+        // more than a sector, or data that does not pack into a sector write
+        Assert.Null(Module1.CompressLZ(new byte[4097]));
+        byte[] noise = new byte[4096];
+        rnd.NextBytes(noise);
+        Assert.Null(Module1.CompressLZ(noise));
+    }
+
+    [Fact]
+    public void Crc32IsTheStandardOne()
+    {
+        Assert.Equal(0xCBF43926u, Module1.crc32(Encoding.ASCII.GetBytes("123456789")));
+    }
+
+    [Fact]
+    public void DsqVersionLineAndBadVersions()
+    {
+        string path = Path.GetTempFileName();
+        try
+        {
+            File.WriteAllText(path, "; FW 2,1,1,12 - DB 1.x.3\n7F 01 00 00 00\n");
+            var file = new CDiseqcFile(path);
+            var info = new CDiseqcFile.VersionInfo();
+            Assert.True(file.getVersionInfo(info));
+            Assert.Equal(0x0201010Cu, info.firmware);
+            Assert.Equal(0u, info.database);          // malformed version reads 0
+            Assert.Equal("", info.databaseVersion);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+
+        Assert.Equal(0, Module1.versionStrToInt("1.2.3.4.5"));
+        Assert.Equal(0, Module1.versionStrToInt("256.1"));
+        Assert.True(Module1.ani("21", "0.0.0.21"));
+        Assert.False(Module1.ani("2.x", "2.x"));
+        Assert.Equal(0u, Module1.parse("12a"));
+        Assert.Equal(1234u, Module1.parse("01234"));
+    }
+
+    [Fact]
+    public void ProductMaskBitDecides()
+    {
+        Assert.True(Module1.isActiveProduct(0x5u, 2));
+        Assert.False(Module1.isActiveProduct(0x5u, 1));
+        Assert.False(Module1.isActiveProduct(0xFFFFFFFFu, 32));
+    }
+
+    private static DB_UB_Config ub(STANDARD standard, int index, int pin)
+    {
+        var cfg = new DB_UB_Config();
+        cfg.standard = standard;
+        cfg.ub = index;
+        cfg.frequency = 1210;
+        cfg.transponder = 11778;
+        cfg.position = POSITION.B;
+        cfg.polarization = POLARIZATION.HORIZONTAL;
+        cfg.pin = pin;
+        return cfg;
+    }
+
+    private static object prop(CFilter f, string name)
+    {
+        return f.GetType().GetProperty(name).GetValue(f, null);
+    }
+
+    [Fact]
+    public void UbSwitchFrameFollowsStandardPinAndLo()
+    {
+        LO lo = new LO(9750, 10600);
+
+        CFilter on494 = Module1.anh(ub(STANDARD.EN50494, 2, 256), lo);
+        Assert.Equal("CFrameChannelChangeI", on494.GetType().Name);
+        Assert.Equal(11778, prop(on494, "Transponder"));
+        Assert.Equal(POSITION.B, prop(on494, "Position"));
+
+        CFilter on607 = Module1.anh(ub(STANDARD.EN50607, 20, 33), lo);
+        Assert.Equal("CFrameChannelChangeIIPin", on607.GetType().Name);
+        Assert.Equal(33u, prop(on607, "PIN"));
+        Assert.Equal(POLARIZATION.HORIZONTAL, prop(on607, "Polarization"));
+
+        Assert.Equal("CFramePowerOffIPin", Module1.anh(ub(STANDARD.EN50494, 1, 0), null).GetType().Name);
+        Assert.Equal("CFramePowerOffII", Module1.anh(ub(STANDARD.EN50607, 5, 256), null).GetType().Name);
+    }
+
+    [Fact]
+    public void TxtExportLines()
+    {
+        var db = new CDbLornerexInternal();
+        Assert.Equal(0, db.load(new byte[CDbLornerexInternal.SIZE]));
+        db.set_odu_inlo(POSITION.B, new LO(9750, 10600));
+        db.set_odu_ubx_freq(0, 1210.125m);
+        db.set_odu_ubx_group(0, 2);
+        db.set_odu_ubx_bandwidth(0, 36);
+        db.set_odu_ubx_pin(0, 7);
+        db.set_odu_align_freq(3, 1420);
+        db.set_odu_align_agc_gain(3, 1030);
+        db.set_odu_align_bandwidth(3, 40);
+        db.set_odu_freqx(3, POSITION.B, POLARIZATION.HORIZONTAL, BAND.HIGH, 11778);
+
+        Assert.Equal("1-2,4,13-16", Module1.ake(0x0000F00Bu));
+        Assert.Equal("0", Module1.ake(0));
+        Assert.Equal("1210.125,2,36,7", Module1.akf(db, 0));
+        Assert.Equal("1420,1030,40", Module1.akg(db, 3));
+        Assert.Equal("B,11778,HH", Module1.akh(db, 3));
+    }
+
+    [Fact]
+    public void TxtExportReadsBackToTheSameImage()
+    {
+        CVersion version = CVersion.Instance();
+        // the licence mask, set by the test: bit 0 offers item 5151
+        FieldInfo mask = typeof(CVersion).GetField("m_productMask", BindingFlags.NonPublic | BindingFlags.Instance);
+        object savedMask = mask.GetValue(version);
+        mask.SetValue(version, 1u);
+        CDevice dev = version.Devices.First(d => d.Item == 5151);
+        mask.SetValue(version, savedMask);
+
+        var image = new CDbLornerexInternal();
+        image.load(new byte[CDbLornerexInternal.SIZE]);
+        image.odu_ver = 0x14010501;
+        image.odu_stblo = new LO(9750, 10600);
+        image.set_odu_inlo(POSITION.A, new LO(9750, 10600));
+        image.set_odu_inlo(POSITION.B, new LO(9750, 10600));
+        image.odu_ports = new[] { 0, 1, 2, 3, 0, 1, 2, 3 };
+        for (int i = 0; i < 4; i++)
+        {
+            image.set_odu_ubx_freq(i, 1210 + 200 * i);
+            image.set_odu_ubx_group(i, 2);
+            image.set_odu_ubx_bandwidth(i, 36);
+            image.set_odu_css_50494(i, true);
+            image.set_odu_css_50607(i, true);
+        }
+        var db = new CDBLornerex(image.serialize());
+        dev.RuntimeDB = db;
+
+        string path = Path.GetTempFileName();
+        try
+        {
+            db.ToTxtFile(dev, path);
+            var data = new CfgFileData();
+            Assert.True(ParseLib.parseFile(path, data));
+            Assert.Equal(db.CRC32, new CDBLornerex(data.data).CRC32);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+}
