@@ -34,12 +34,12 @@ public class CCrcFrame : CFilter
 	}
 	/// <summary>
 	/// Sums data[0..count-2] modulo 256 and leaves the checksum slot out. Example: {1,4,2,?} gives
-	/// 3. count must not exceed data.Length, since the condition passes for any positive count.
+	/// 7. A count above data.Length or below 1 gives 0.
 	/// </summary>
 	public static byte checksum(byte[] data, int count)
 	{
 		byte b = 0;
-		if (count <= data.Length || count > 0)
+		if (count <= data.Length && count > 0)
 		{
 			int num = 0;
 			int num2 = count - 1;

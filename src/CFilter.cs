@@ -662,7 +662,7 @@ public class CFilter
 			if (frame.receive != 0u)
 			{
 				m_flag = (num & 4294966783u);
-				frame.receive = 0u;
+				frame.receive = 0;
 				m_frame.sleep = 1u;
 				m_frame.timeout = 1u;
 			}

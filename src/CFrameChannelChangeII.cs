@@ -81,7 +81,10 @@ internal class CFrameChannelChangeII : CUbFilterII {
             return m_lo;
         }
         set {
+            // The tuning word depends on the LO, so it is re-encoded for the same transponder.
+            int transponder = Transponder;
             m_lo = value;
+            Transponder = transponder;
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Reflection;
 
 /// <summary>
 /// Reads channel power. Byte 2 holds a 2-bit type in bits 6-7 and a 6-bit index in bits 0-5.
@@ -155,6 +156,17 @@ public class CFrameGetChannelPower : CCrcFrame
          }
          GC.KeepAlive(this); // to avoid GC collect
       }
+   }
+
+   /// <summary>
+   /// Shows or hides a property in the grid by rewriting the flag of its Browsable attribute (its
+   /// only bool field; the field name differs between runtimes).
+   /// </summary>
+   private static void Edit_property(BrowsableAttribute attribute, bool browsable)
+   {
+      foreach (FieldInfo field in typeof(BrowsableAttribute).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+         if (field.FieldType == typeof(bool))
+            field.SetValue(attribute, browsable);
    }
 
    [Description("Value in dBm")]

@@ -29,7 +29,7 @@ public class CLornerexResetDBExt : CLornerexResetDB
 		{
 			if (data[0] != 0xA3) return null;
 			if (data[1] != 0x06) return null;
-			if (!NXPCollection.CCrcFrame.check(data)) return null;
+			if (!CCrcFrame.check(data)) return null;
 
 			CLornerexResetDBExt frame = new CLornerexResetDBExt();
 			// Copies bytes 2 to 4 from the input, then recomputes the CRC for the frame built

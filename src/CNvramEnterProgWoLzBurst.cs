@@ -33,6 +33,6 @@ internal class CNvramEnterProgWoLzBurst : CNvramEnterProgWoLz {
     }
 
     public override string ToString() {
-        return this.aup + " Burst";
+        return this.m_name + " Burst";
     }
 }

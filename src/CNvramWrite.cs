@@ -5,6 +5,18 @@ using System.Collections.Generic;
 partial class CNvramWrite : CNvramFilter
 {
 
+    /// <summary>
+    /// [7F, 10, chunk]: the chunk is at most max bytes of data from offset; Length reports how
+    /// many were taken.
+    /// </summary>
+    public CNvramWrite(byte[] data, int offset, int max)
+        : base("Write", ADDRESS.UC, 0x10, 2 + System.Math.Min(max, data.Length - offset), 0)
+    {
+        m_flag |= 0x04;
+        for (int i = 2; i < m_frame.send.Length; ++i)
+            m_frame.send[i] = data[offset + i - 2];
+    }
+
     public static new CNvramWrite fromArray(byte[] data)
     {
         // There is no null check here: a null array throws before probe runs.

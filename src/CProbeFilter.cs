@@ -1,5 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
+using MyCommLib;
+using NXPCollection;
+using PRIRIRO;
 
 using INT = System.Int32;
 using BOOL = System.Boolean;
@@ -162,23 +165,24 @@ public class CProbeFilter
                 if(null != pPic)
                     return pPic;
 
-                pPic = CPowerQueryFrame.fromArray(data);
+                // The PIN variants (first byte 0x71) of the frames above, in the same order.
+                pPic = CFramePowerOffIIPin.fromArray(data);
                 if(null != pPic)
                     return pPic;
 
-                pPic = CGainQueryFrame.fromArray(data);
+                pPic = CFrameSwitchOnCwCenterIIPin.fromArray(data);
                 if(null != pPic)
                     return pPic;
 
-                pPic = CBerQueryFrame.fromArray(data);
+                pPic = CFrameSwitchOnCwCenter20MHZIIPin.fromArray(data);
                 if(null != pPic)
                     return pPic;
 
-                pPic = CSnrQueryFrame.fromArray(data);
+                pPic = CFrameSwitchAllOnIIPin.fromArray(data);
                 if(null != pPic)
                     return pPic;
 
-                pPic = CQualityQueryFrame.fromArray(data);
+                pPic = CFrameChannelChangeIIPin.fromArray(data);
                 if(null != pPic)
                     return pPic;
             }
@@ -186,23 +190,24 @@ public class CProbeFilter
 
             if(0x80 == id)
             {
-                pPic = COutputPortQueryFrame.fromArray(data);
+                // The Sky variants (first byte 0x80) of the Unicable II frames.
+                pPic = CFramePowerOffIISky.fromArray(data);
                 if(null != pPic)
                     return pPic;
 
-                pPic = CCustomerIDQueryFrame.fromArray(data);
+                pPic = CFrameSwitchOnCwCenterIISky.fromArray(data);
                 if (null != pPic)
                     return pPic;
 
-                pPic = CSetCustomerIDFrame.fromArray(data);
+                pPic = CFrameSwitchOnCwCenter20MHZIISky.fromArray(data);
                 if (null != pPic)
                     return pPic;
 
-                pPic = CVerificationOTAFrame.fromArray(data);
+                pPic = CFrameSwitchAllOnIISky.fromArray(data);
                 if (null != pPic)
                     return pPic;
 
-                pPic = CEOTAFrame.fromArray(data);
+                pPic = CFrameChannelChangeIISky.fromArray(data);
                 if (null != pPic)
                     return pPic;
 
@@ -409,11 +414,12 @@ public class CProbeFilter
                 if(null != pPic)
                     return pPic;
 
-                pPic = CmdFrameGetPower.fromArray(data);
+                // The PIN variants of the two frames above.
+                pPic = CFramePowerOffIPin.fromArray(data);
                 if(null != pPic)
                     return pPic;
 
-                pPic = CmdFrameGetQuality.fromArray(data);
+                pPic = CFrameChannelChangeIPin.fromArray(data);
                 if(null != pPic)
                     return pPic;
 

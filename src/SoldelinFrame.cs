@@ -82,9 +82,6 @@ public class SoldelinFrame : CFilter, IDisposable {
     protected virtual void Dispose(bool disposing) {
         if (disposing) {
             aut();
-        } else {
-            // unmanaged resources...
-            base.Finalize();
         }
     }
 

@@ -26,7 +26,7 @@ class CFramePowerOffIIPin : CFramePowerOffII {
       // offset 4 and may resize again.
       Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
       ++m_frame.send[0];
-      aup += " (PIN)";
+      m_name += " (PIN)";
       PIN = pin;
    }
 
@@ -51,7 +51,7 @@ class CFrameSwitchOnCwCenterIIPin : CFrameSwitchOnCwCenterII {
    public CFrameSwitchOnCwCenterIIPin (int ub, uint pin) : base(ub) {
       Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
       ++m_frame.send[0];
-      aup += " (PIN)";
+      m_name += " (PIN)";
       PIN = pin;
    }
 
@@ -76,7 +76,7 @@ class CFrameSwitchOnCwCenter20MHZIIPin : CFrameSwitchOnCwCenter20MHZII {
    public CFrameSwitchOnCwCenter20MHZIIPin (int ub, uint pin) : base(ub) {
       Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
       ++m_frame.send[0];
-      aup += " (PIN)";
+      m_name += " (PIN)";
       PIN = pin;
    }
 
@@ -101,7 +101,7 @@ class CFrameSwitchAllOnIIPin : CFrameSwitchAllOnII {
    public CFrameSwitchAllOnIIPin (int ub, uint pin) : base(ub) {
       Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
       ++m_frame.send[0];
-      aup += " (PIN)";
+      m_name += " (PIN)";
       PIN = pin;
    }
 
@@ -126,7 +126,7 @@ class CFrameChannelChangeIIPin : CFrameChannelChangeII {
    public CFrameChannelChangeIIPin (int ub, uint pin) : base(ub) {
       Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
       ++m_frame.send[0];
-      aup += " (PIN)";
+      m_name += " (PIN)";
       PIN = pin;
    }
 
@@ -149,9 +149,8 @@ class CFramePowerOffIISky : CFramePowerOffII {
    public static CFramePowerOffIISky fromArray (byte[] data) {
       byte[] ut;
       // The trailing byte is dropped and byte 0 is replaced before the base parser is called. An
-      // input of one byte or fewer returns null, but an empty input makes Sub return null, and
-      // reading .Length on it throws.
-      if ( (ut=ByteBuffer.Sub(data, 0, data.Length-1)).Length==0 ) return null;
+      // input of one byte or fewer returns null.
+      if ( (ut=ByteBuffer.Sub(data, 0, data.Length-1))==null || ut.Length==0 ) return null;
       ut[0] = 0x70; // fake mask
       if ( (CFramePowerOffII.fromArray(ut))==null ) return null;
       CFramePowerOffIISky ret = new CFramePowerOffIISky(0);
@@ -159,7 +158,7 @@ class CFramePowerOffIISky : CFramePowerOffII {
    }
    [Category("Properties")]
    public int Bandwidth { get { return m_frame.send[4]; } set { m_frame.send[4] = (byte)value; } }
-   public override string ToString() { return "[SKY] "+aup; }
+   public override string ToString() { return "[SKY] "+m_name; }
 }
 
 
@@ -172,7 +171,7 @@ class CFrameSwitchOnCwCenterIISky : CFrameSwitchOnCwCenterII {
       m_flag = 0x800; }
    public static CFrameSwitchOnCwCenterIISky fromArray (byte[] data) {
       byte[] ut;
-      if ( (ut=ByteBuffer.Sub(data, 0, data.Length-1)).Length==0 ) return null;
+      if ( (ut=ByteBuffer.Sub(data, 0, data.Length-1))==null || ut.Length==0 ) return null;
       ut[0] = 0x70; // fake mask
       if ( (CFrameSwitchOnCwCenterII.fromArray(ut))==null ) return null;
       CFrameSwitchOnCwCenterIISky ret = new CFrameSwitchOnCwCenterIISky(0);
@@ -180,7 +179,7 @@ class CFrameSwitchOnCwCenterIISky : CFrameSwitchOnCwCenterII {
    }
    [Category("Properties")]
    public int Bandwidth { get { return m_frame.send[4]; } set { m_frame.send[4] = (byte)value; } }
-   public override string ToString() { return "[SKY] "+aup; }
+   public override string ToString() { return "[SKY] "+m_name; }
 }
 
 
@@ -193,7 +192,7 @@ class CFrameSwitchOnCwCenter20MHZIISky : CFrameSwitchOnCwCenter20MHZII {
       m_flag = 0x800; }
    public static CFrameSwitchOnCwCenter20MHZIISky fromArray (byte[] data) {
       byte[] ut;
-      if ( (ut=ByteBuffer.Sub(data, 0, data.Length-1)).Length==0 ) return null;
+      if ( (ut=ByteBuffer.Sub(data, 0, data.Length-1))==null || ut.Length==0 ) return null;
       ut[0] = 0x70; // fake mask
       if ( (CFrameSwitchOnCwCenter20MHZII.fromArray(ut))==null ) return null;
       CFrameSwitchOnCwCenter20MHZIISky ret = new CFrameSwitchOnCwCenter20MHZIISky(0);
@@ -201,7 +200,7 @@ class CFrameSwitchOnCwCenter20MHZIISky : CFrameSwitchOnCwCenter20MHZII {
    }
    [Category("Properties")]
    public int Bandwidth { get { return m_frame.send[4]; } set { m_frame.send[4] = (byte)value; } }
-   public override string ToString() { return "[SKY] "+aup; }
+   public override string ToString() { return "[SKY] "+m_name; }
 }
 
 
@@ -214,7 +213,7 @@ class CFrameSwitchAllOnIISky : CFrameSwitchAllOnII {
       m_flag = 0x800; }
    public static CFrameSwitchAllOnIISky fromArray (byte[] data) {
       byte[] ut;
-      if ( (ut=ByteBuffer.Sub(data, 0, data.Length-1)).Length==0 ) return null;
+      if ( (ut=ByteBuffer.Sub(data, 0, data.Length-1))==null || ut.Length==0 ) return null;
       ut[0] = 0x70; // fake mask
       if ( (CFrameSwitchAllOnII.fromArray(ut))==null ) return null;
       CFrameSwitchAllOnIISky ret = new CFrameSwitchAllOnIISky(0);
@@ -222,7 +221,7 @@ class CFrameSwitchAllOnIISky : CFrameSwitchAllOnII {
    }
    [Category("Properties")]
    public int Bandwidth { get { return m_frame.send[4]; } set { m_frame.send[4] = (byte)value; } }
-   public override string ToString() { return "[SKY] "+aup; }
+   public override string ToString() { return "[SKY] "+m_name; }
 }
 
 
@@ -235,7 +234,7 @@ class CFrameChannelChangeIISky : CFrameChannelChangeII {
       m_flag = 0x800; }
    public static CFrameChannelChangeIISky fromArray (byte[] data) {
       byte[] ut;
-      if ( (ut=ByteBuffer.Sub(data, 0, data.Length-1)).Length==0 ) return null;
+      if ( (ut=ByteBuffer.Sub(data, 0, data.Length-1))==null || ut.Length==0 ) return null;
       ut[0] = 0x70; // fake mask
       if ( (CFrameChannelChangeII.fromArray(ut))==null ) return null;
       CFrameChannelChangeIISky ret = new CFrameChannelChangeIISky(0);
@@ -243,7 +242,7 @@ class CFrameChannelChangeIISky : CFrameChannelChangeII {
    }
    [Category("Properties")]
    public int Bandwidth { get { return m_frame.send[4]; } set { m_frame.send[4] = (byte)value; } }
-   public override string ToString() { return "[SKY] "+aup; }
+   public override string ToString() { return "[SKY] "+m_name; }
 }
 
 
@@ -266,7 +265,7 @@ class CFramePowerOffIPin : CFramePowerOffI {
    public CFramePowerOffIPin (int ub, uint pin) : base(ub) {
       Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
       m_frame.send[2] += 2;
-      aup += " (PIN)";
+      m_name += " (PIN)";
       PIN = pin;
    }
 
@@ -290,7 +289,7 @@ class CFrameChannelChangeIPin : CFrameChannelChangeI {
    public CFrameChannelChangeIPin (int ub, uint pin) : base(ub) {
       Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
       m_frame.send[2] += 2;
-      aup += " (PIN)";
+      m_name += " (PIN)";
       PIN = pin;
    }
 

@@ -57,7 +57,7 @@ internal class CUbFilterI : CUnicableI
 
 	public override string ToString()
 	{
-		return ("[EN50494] " + this.aup);
+		return ("[EN50494] " + this.m_name);
 	}
 
 	// Properties
@@ -303,6 +303,15 @@ internal class CSatCRFrame : CFilter
 	{
 		T_OFFSET = 350;
 		MAX_USER_BANDS = 0x20;
+	}
+
+	/// <summary>
+	/// Three bytes: the command, then UB (top five bits), polarisation and frequency.
+	/// </summary>
+	protected CSatCRFrame(string name, byte cmd) : base(name, 3, 0)
+	{
+		base.m_flag = 0x8000;
+		base.m_frame.send[0] = cmd;
 	}
 
 	// Properties
@@ -612,7 +621,7 @@ internal class CUnicableQuery : CUnicableII
 
 	public override string ToString()
 	{
-		return ("[EN50607] " + this.aup);
+		return ("[EN50607] " + this.m_name);
 	}
 
 	// Properties
@@ -725,6 +734,12 @@ internal class CUbFilterII : CUnicableII
 		{
 			return num;
 		}
+		// A reply names its user band like the request, in the top five bits of byte 1; a reply
+		// from another band is WRONG_UB_ERROR, which the worker retries.
+		if ((answer.Length > 1) && ((answer[1] >> 3) != (base.m_frame.send[1] >> 3)))
+		{
+			return WRONG_UB_ERROR;
+		}
 		return 0;
 	}
 
@@ -742,7 +757,7 @@ internal class CUbFilterII : CUnicableII
 
 	public override string ToString()
 	{
-		return ("[EN50607] " + this.aup);
+		return ("[EN50607] " + this.m_name);
 	}
 
 	// Properties
@@ -838,6 +853,27 @@ internal class CFrameUbFreq : CUbFilterII
 	{
 	}
 
+	/// <summary>
+	/// Reply [0x74, UB &lt;&lt; 3 | high three bits, low byte]: the 11-bit word is the user band
+	/// frequency less T_OFFSET MHz (SOLDELIN_OFFSET on SOLDELIN devices).
+	/// </summary>
+	protected override int check_answer(byte[] answer)
+	{
+		int num = base.check_answer(answer);
+		if (num == 0)
+		{
+			int offset = ((base.m_flag & 0x2000) != 0) ? SOLDELIN_OFFSET : T_OFFSET;
+			this.m_rcvUB = (byte)(answer[1] >> 3);
+			this.m_frequency = (((answer[1] & 7) << 8) | answer[2]) + offset;
+			FrequencyEventHandler ev = this.m_evFreq;
+			if (ev != null)
+			{
+				ev(this.m_rcvUB, this.m_frequency);
+			}
+		}
+		return num;
+	}
+
 	public override string ResponseString()
 	{
 		return string.Format("{0}, Freq={1}MHz", RuntimeHelpers.GetObjectValue((UserBand) this.m_rcvUB), this.m_frequency);
@@ -903,6 +939,25 @@ internal class CFrameUbSwitches : CUbFilterII
 	{
 	}
 
+	/// <summary>
+	/// Reply [0x74, UB &lt;&lt; 3 | high three bits, low byte], the 11-bit word as CFrameUbFreq.
+	/// </summary>
+	protected override int check_answer(byte[] answer)
+	{
+		int num = base.check_answer(answer);
+		if (num == 0)
+		{
+			this.m_rcvUB = (byte)(answer[1] >> 3);
+			this.m_switch = ((answer[1] & 7) << 8) | answer[2];
+			SwitchesEventHandler ev = this.m_evSwitches;
+			if (ev != null)
+			{
+				ev(this.m_rcvUB, this.m_switch);
+			}
+		}
+		return num;
+	}
+
 	public override string ResponseString()
 	{
 		return string.Format("{0}, Switch={1}", RuntimeHelpers.GetObjectValue((UserBand) this.m_rcvUB), this.m_switch);
@@ -963,6 +1018,25 @@ internal class CFrameUbBandwidth : CUbFilterII
 		GC.KeepAlive(this);
 	}
 
+	/// <summary>
+	/// Reply [0x74, UB &lt;&lt; 3 | high three bits, low byte]: the bandwidth in MHz.
+	/// </summary>
+	protected override int check_answer(byte[] answer)
+	{
+		int num = base.check_answer(answer);
+		if (num == 0)
+		{
+			this.m_rcvUB = (byte)(answer[1] >> 3);
+			this.m_bw = (uint)(((answer[1] & 7) << 8) | answer[2]);
+			BandwidthEventHandler ev = this.m_evBw;
+			if (ev != null)
+			{
+				ev(this.m_rcvUB, (int)this.m_bw);
+			}
+		}
+		return num;
+	}
+
 	public static CFrameUbBandwidth fromArray(byte[] data)
 	{
 		CFrameUbBandwidth bandwidth = new CFrameUbBandwidth(0);
@@ -975,7 +1049,7 @@ internal class CFrameUbBandwidth : CUbFilterII
 
 	public override string ToString()
 	{
-		return ("[SKY] " + this.aup);
+		return ("[SKY] " + this.m_name);
 	}
 
 	public override string ResponseString()
@@ -1104,6 +1178,6 @@ internal class CFrameSwitchAllOnII : CUbFilterII
 
 	public override string ToString()
 	{
-		return ("[EN50607] " + this.aup);
+		return ("[EN50607] " + this.m_name);
 	}
 }

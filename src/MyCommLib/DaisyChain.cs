@@ -43,6 +43,7 @@ namespace MyCommLib
             m_flag = def.CMD_FLAG_TIMEOUT100 + def.CMD_FLAG_INFO;
             m_frame.send[2] = 0x5A;
             m_frame.send[3] = 0x81;
+            updateCrc();
         }
         public static CFrameDaisyChainConfig fromArray(byte[] data)
         {
@@ -55,12 +56,10 @@ namespace MyCommLib
         [Category("Properties"), Description("Bitmask of devices")]
         public byte DeviceMask
         {
-            // The getter reads six bits but the setter writes only five, so bit 5 cannot be set
-            // through this property.
             get { return (byte)(m_frame.send[3] & 0x3F); }
             set 
             {
-                m_frame.send[3] = (byte)((m_frame.send[3] & 0xC0) | ((int)value & 0x1F));
+                m_frame.send[3] = (byte)((m_frame.send[3] & 0xC0) | ((int)value & 0x3F));
                 byte cs = CCrcFrame.checksum(m_frame.send, m_frame.send.Length);
                 m_frame.send[4] = cs;
             }
@@ -68,8 +67,7 @@ namespace MyCommLib
         [Category("Properties"), Description("Port")]
         public byte Port 
         {
-            // Port returns the raw masked bit, so a set port reads back as 64, not 1.
-            get { return (byte)(m_frame.send[3] & 0x40); }
+            get { return (byte)((m_frame.send[3] & 0x40) >> 6); }
             set 
             {
                 // Only bit 0 of the value is used, placed at bit 6.
@@ -102,6 +100,15 @@ namespace MyCommLib
         /// <summary>
         /// Values are the low three bits of the configuration; 1 and 7 are not named.
         /// </summary>
+        /// <summary>
+        /// Configurations the program sends: STANDBY routes nothing; TERMINAL routes the UART
+        /// (written as 1, like Route) with compression (bit 3).
+        /// </summary>
+        public static class CTRL
+        {
+            public const byte STANDBY = 0x00;
+            public const byte TERMINAL = 0x09;
+        }
         public enum ROUTE : byte
         {
             UART = 0,

@@ -4,6 +4,8 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
+using MyCommLib;
+using NXPCollection;
 
 namespace PRIRIRO
 {
@@ -63,19 +65,19 @@ namespace PRIRIRO
             {
                 new CFramePowerOffI( 0 ),
                 new CFrameChannelChangeI( 0 ),
-                new CFrameUbStandby( 0, 0 ),
-                new CFrameUbSleep( 0, 0 ),
+                new CFramePowerOffIPin( 0, 0 ),
+                new CFrameChannelChangeIPin( 0, 0 ),
 
                 new CFramePowerOffII( 0 ),
                 new CFrameSwitchOnCwCenterII( 0 ),
                 new CFrameSwitchOnCwCenter20MHZII( 0 ),
                 new CFrameSwitchAllOnII( 0 ),
                 new CFrameChannelChangeII( 0 ),
-                new CFrameUbSleepUB1UB2UB3( 0, 0 ),
-                new CFrameUbStandbyUB1UB2UB3( 0, 0 ),
-                new CFrameUbCommand1( 0, 0 ),
-                new CFrameUbCommand2( 0, 0 ),
-                new CFrameUbCommand3( 0, 0 ),
+                new CFramePowerOffIIPin( 0, 0 ),
+                new CFrameSwitchOnCwCenterIIPin( 0, 0 ),
+                new CFrameSwitchOnCwCenter20MHZIIPin( 0, 0 ),
+                new CFrameSwitchAllOnIIPin( 0, 0 ),
+                new CFrameChannelChangeIIPin( 0, 0 ),
 
                 new CFrameUbAvail(),
                 new CFrameUbPin(),
@@ -244,9 +246,17 @@ namespace PRIRIRO
             horizSplitContainer.SplitterDistance = FrameGenSettings.Default.HorizSplitterDistance;
             Invalidate();
 
-            // With no group checked, selecting index 0 would throw, because the list is empty.
-            if ( m_groupMask != 0 )
+            // With no frame listed, selecting index 0 would throw, because the list is empty.
+            if ( frames.Items.Count != 0 )
                 frames.SelectedIndex = 0;
+        }
+
+        public void onClose()
+        {
+            FrameGenSettings.Default.GroupMask = m_groupMask;
+            FrameGenSettings.Default.VertSplitterDistance = splitContainer.SplitterDistance;
+            FrameGenSettings.Default.HorizSplitterDistance = horizSplitContainer.SplitterDistance;
+            FrameGenSettings.Default.Save();
         }
 
         protected void createFilter( int initMask )
@@ -294,7 +304,7 @@ namespace PRIRIRO
 
             // After two hex digits, focus jumps to the next box, but only if that box is part of
             // the frame, meaning it is visible.
-            for ( int i = 0; i < m_textBox.Length - 2; i++ )
+            for ( int i = 0; i < m_textBox.Length - 1; i++ )
             {
                 if ( textBox == m_textBox[ i ] && m_textBox[ i + 1 ].Visible )
                 {
@@ -315,13 +325,13 @@ namespace PRIRIRO
                     return;
 
                 int i;
-                for ( i = 0; i < m_textBox.Length - 1; i++ )
+                for ( i = 0; i < m_textBox.Length; i++ )
                 {
                     if ( textBox == m_textBox[ i ] )
                         break;
                 }
 
-                if ( i >= m_textBox.Length - 1 )
+                if ( i >= m_textBox.Length )
                     return;
 
                 // Arrow keys move between boxes only when the caret is already at the edge of the
@@ -335,7 +345,7 @@ namespace PRIRIRO
 
                 if ( e.KeyData == Keys.Right )
                 {
-                    if ( i < m_textBox.Length - 2 )
+                    if ( i < m_textBox.Length - 1 )
                     {
                         int id = i + 1;
                         if ( m_textBox[ id ].Visible && textBox.SelectionStart == 2 )

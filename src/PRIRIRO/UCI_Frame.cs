@@ -3,6 +3,7 @@ using Sys = System.ComponentModel;
 
 using Srl = System.Runtime.InteropServices;
 using static PRIRIRO.UCI;
+using MyCommLib;
 
 namespace PRIRIRO
 {
@@ -160,11 +161,11 @@ namespace PRIRIRO
                     case 2: frm = new CFrameAgcFreezeOverall(); break;
                     case 3: frm = new CFrameAgcAutomatic(); break;
                     case 4:
+                        if (data.Length < 5) return null;
                         frm = new CFrameAgcFreezeInternal();
                         // Freeze Internal is the only AGC variant with a parameter, so the gain
                         // byte is copied from the probed data into send[4] before the buffer is
-                        // refreshed; this reads data[4] and assumes the incoming array has at
-                        // least 5 bytes.
+                        // refreshed.
                         frm.m_frame.send[4] = data[4];
                         frm.setDataBuffer(null);
                         break;
@@ -852,6 +853,7 @@ namespace PRIRIRO
             // Byte 2 holds a fixed value, and all flags below share byte 3: bit0 Run, bit1 Delay,
             // bit2 Halt, bits 3-4 Pattern, bits 5-7 Error.
             m_frame.send[2] = 0x5a;
+            updateCrc();
 
             // garbage collection safe-guard
             GC.KeepAlive(this);
