@@ -423,10 +423,10 @@ public class CDBLornerex : CDevice.IDatabase {
 				}
 				if(dev.PowerThreshold!=null)
 				{
-					int tmp= (int)m_db.power_threshold;
+					int threshold= (int)m_db.power_threshold;
 					
-					dev.PowerThreshold.set(tmp);
-					dev.PowerThreshold.Enabled=((tmp)==0)?false:true;
+					dev.PowerThreshold.set(threshold);
+					dev.PowerThreshold.Enabled=((threshold)==0)?false:true;
 				}
 				CDevChannel ch= dev.Channel;
 			    CRange range=dev.Range;
@@ -572,7 +572,7 @@ public class CDBLornerex : CDevice.IDatabase {
 
             writer.WriteLine("[ODU_VER]");
 
-            String desc = CVersion.get_Description(m_db.odu_ver);
+            String desc = CVersion.getDescription(m_db.odu_ver);
             String ver = CStringConverter.firmware(m_db.odu_ver,',');
             writer.WriteLine("version={0,-20}; {1}", ver, desc);
             writer.WriteLine();
@@ -1309,13 +1309,8 @@ private  void prepare(CDevice dev)
 
 
 
-		// The fixed-CSS boot flag is only ever set here, never cleared. A database loaded with it
-		// on keeps it in other modes.
-		if(dev.Config.Mode == CDevChannel.MODE.FIXED)
-
-		{
-			m_db.odu_boot_fixed_css= true;
-		}
+		// The fixed-CSS boot flag follows the mode, the way configure() reads it back.
+		m_db.odu_boot_fixed_css= (dev.Config.Mode == CDevChannel.MODE.FIXED);
 		GC.KeepAlive(this);	
 
 

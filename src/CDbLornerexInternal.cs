@@ -58,6 +58,13 @@ public class CDbLornerexInternal
     public static int ODU_NAME_SIZE = 12;
     public SByte[] odu_name
     {
+        get
+        {
+            SByte[] ret = new SByte[ODU_NAME_SIZE];
+            for (int i = 0; i < ODU_NAME_SIZE; i++)
+                ret[i] = (SByte)(m_db[1 + (i >> 2)] >> ((i & 3) << 3));
+            return ret;
+        }
         set
         {
             int i = 0;
@@ -267,6 +274,7 @@ public class CDbLornerexInternal
 
     public int odu_boot_dac_atten
     {
+        get { return m_db[7] >> 16 & 0x1F; }
         set
         {
             m_db[7] &= ~(0x1F << 16);
@@ -473,8 +481,7 @@ public class CDbLornerexInternal
         set
         {
             m_db[14] &= ~(0x7FFFF << 13);
-            // The value is not masked, so bits above 18 are shifted out past bit 31.
-            m_db[14] |= value << 13;
+            m_db[14] |= (value & 0x7FFFF) << 13;
         }
     }
 
@@ -611,6 +618,18 @@ public class CDbLornerexInternal
         }
     }
 
+    // AGC used with frozen AGC: the 16 high bits of word 12 hold its 16 most significant bits
+    // (same scaling as power_threshold in the low half).
+    public int odu_agc
+    {
+        get { return (int)((UInt32)m_db[12] >> 16) << 4; }
+        set
+        {
+            m_db[12] &= 0x0000FFFF;
+            m_db[12] |= ((value >> 4) & 0x0000FFFF) << 16;
+        }
+    }
+
     // uint32 ubx[UB_MAX], offset = 16, ..., 15 + UB_MAX
     // raw set/get
     public int get_odu_ubx(int index)
@@ -627,6 +646,10 @@ public class CDbLornerexInternal
     public int odu_ubx_pin_mask { get { return unchecked((int)0xff000000); } }
     public int odu_ubx_group_mask { get { return 0x00F00000; } }
     // pin set/get
+    public int get_odu_ubx_pin(int index)
+    {
+        return m_db[index + 15 + 1] >> 24 & 0xFF;
+    }
     public void set_odu_ubx_pin(int index, int pin)
     {
         m_db[index + 15 + 1] &= 0x00ffffff;
@@ -918,9 +941,8 @@ public class CDbLornerexInternal
         if (freq >= minf)
         {
             Decimal r = (freq - min) * divider;
-            // Decimal.ToUInt16 throws when the scaled value exceeds 65535, and values above 0x3FFF
-            // are OR-ed in unmasked, spilling into the bandwidth bits above bit 14.
-            value |= (int)Decimal.ToUInt16(r);
+            // Decimal.ToUInt16 throws when the scaled value exceeds 65535; the field keeps 14 bits.
+            value |= (int)Decimal.ToUInt16(r) & 0x00003FFF;
         }
         return value;
     }

@@ -42,6 +42,20 @@ public class CSerialize
 		return array;
     }
 
+    /// <summary>
+    /// Inverse of serialize(byte[]): each int becomes four little-endian bytes.
+    /// </summary>
+    public static byte[] serialize(int[] @in)
+    {
+		byte[] result = new byte[@in.Length << 2];
+		for (int j = 0; j < @in.Length; j++)
+		{
+			byte[] word = serialize((uint)@in[j]);
+			word.CopyTo(result, j << 2);
+		}
+		return result;
+    }
+
     public static int[] serialize(byte[] @in)
     {
 		int i, j;

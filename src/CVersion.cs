@@ -25,6 +25,101 @@ public partial class CVersion {
 
     readonly Dictionary<uint, LOFs> m_LOFsMap;
     readonly Dictionary<ushort, ushort> m_baseItemsMap;
+    // outputs of each catalogue entry, for its factory database
+    int[] m_outputs;
+
+    /// <summary>
+    /// The device catalogue. The index of an entry is its product bit in the licence mask
+    /// (Module1.isActiveProduct); 8 to 15 stay empty (the OEM byte of the mask). The configuration
+    /// version is [chip family][OEM][model][database version]; identification uses its top 24
+    /// bits.
+    /// </summary>
+    private CVersion()
+    {
+        m_loader = new CLoader();
+        m_oem = new ResourceManager("PRIRIRO.lornerex", typeof(CVersion).Assembly);
+        m_crcMap = new CDbMapFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "dbcrc.txt"));
+        m_LOFsMap = new Dictionary<uint, LOFs>();
+        m_baseItemsMap = new Dictionary<ushort, ushort>();
+        m_productMask = getProductMask();
+        m_devices = new CDevice[152];
+        m_outputs = new int[152];
+
+        const uint BCM_FW = 0x26000000;
+        add(0,  new CDevEntropic(CDevice.TYPE.SWITCH, 5151, 24, 0x14010501), 2);
+        add(1,  new CDevMxlLornerex(CDevice.TYPE.SWITCH, 5227, 10, 0x02010701), 1);
+        add(2,  new CDevEntropic(CDevice.TYPE.SWITCH, 5412, 24, 0x14010A01), 2);
+        add(3,  new CDevEntropic(CDevice.TYPE.SWITCH, 5413, 24, 0x14010B01), 2);
+        add(4,  new CDevEntropic(CDevice.TYPE.SWITCH, 5620, 24, 0x14010C01), 2);
+        add(5,  new CDevBroadcom(CDevice.TYPE.SWITCH, 5457, BCM_FW, 0x18011001), 2);
+        add(6,  new CDevBroadcom(CDevice.TYPE.SWITCH, 5458, BCM_FW, 0x18011101), 2);
+        add(7,  new CDevBroadcom(CDevice.TYPE.SWITCH, 6113, BCM_FW, 0x18011401), 2);
+        add(16, new CDevBroadcom(CDevice.TYPE.SWITCH, 6114, BCM_FW, 0x18011501), 2);
+        add(17, new CDevBroadcom(CDevice.TYPE.LNB, 5772, BCM_FW, 0x18011201), 1);
+        add(18, new CDevBroadcom(CDevice.TYPE.LNB, 5997, BCM_FW, 0x18011301), 1);
+        add(19, new CDevEntropic(CDevice.TYPE.SWITCH, 6092, 24, 0x14262601), 1);
+        add(20, new CDevBroadcom(CDevice.TYPE.LNB, 6093, 0x27000000, 0x18262601), 1);
+
+        // items drawn with the picture layout of another item
+        m_baseItemsMap[5772] = 6217;
+        m_baseItemsMap[5997] = 6217;
+        m_baseItemsMap[6093] = 6217;
+    }
+
+    private void add(int index, CDevice device, int outputs)
+    {
+        m_devices[index] = device;
+        m_outputs[index] = outputs;
+        ++m_count;
+
+        // default oscillators of the family: universal Ku for quattro, 10400 for wideband
+        LOFs lofs = default(LOFs);
+        lofs.loA.low = lofs.loB.low = 9750;
+        lofs.loA.hi = lofs.loB.hi = 10600;
+        uint key = device.RuntimeCfg & 0xFFFFFF00;
+        m_LOFsMap[key] = lofs;
+        lofs.loA.low = lofs.loB.low = lofs.loA.hi = lofs.loB.hi = 10400;
+        m_LOFsMap[key + 1] = lofs;
+
+        CDBLornerex db = new CDBLornerex(factory(device.RuntimeCfg, outputs));
+        device.RuntimeDB = db;
+        device.LOFs = db.Input;
+    }
+
+    /// <summary>
+    /// Factory database of a device: universal LNB on all inputs (quattro), 32 user bands shared
+    /// by the outputs, the first 8 EN50494 and all EN50607, 32 MHz wide every 36 MHz from 966 MHz.
+    /// </summary>
+    private byte[] factory(uint cfg, int outputs)
+    {
+        CDbLornerexInternal db = new CDbLornerexInternal();
+        db.load(new byte[CDbLornerexInternal.SIZE]);
+        db.odu_ver = cfg;
+        db.load(db.serialize());
+
+        DevInput lo = getDefLOFs(cfg, false);
+        db.odu_stblo = LO.LO_9750_10600();
+        db.set_odu_inlo(POSITION.A, lo.LoA);
+        db.set_odu_inlo(POSITION.B, lo.LoB);
+        int mask = (outputs > 1) ? 3 : 1;
+        db.odu_boot_diseqc_mask = mask;
+        db.odu_boot_output_mask = mask;
+        db.odu_boot_dac_atten = 15;
+        InputConfig ic = new InputConfig(cfg, false);
+        int[] ports = new int[8];
+        for (int i = 0; i < 8; i++)
+            ports[i] = ic.getInputNum(i);
+        db.odu_ports = ports;
+        db.odu_css_50494 = 0xFF;
+        db.odu_css_50607 = unchecked((int)0xFFFFFFFF);
+        for (int i = 0; i < CDbLornerexInternal.UB_MAX; i++)
+        {
+            db.set_odu_ubx_freq(i, 966 + 36 * i);
+            db.set_odu_ubx_group(i, mask);
+            db.set_odu_ubx_bandwidth(i, 32);
+        }
+        return db.serialize();
+    }
 
     public DevInput getDefLOFs(uint configVer, bool wideband)
     {
@@ -124,6 +219,9 @@ public partial class CVersion {
 
     public Probe load(CfgFileData cfgFileData)
     {
+        // a text file the parser refused
+        if (cfgFileData == null)
+            return null;
         DLNB dlnb = cfgFileData.dlnb;
         uint[] marker = new uint[152];
         byte[] data = cfgFileData.data;
@@ -198,6 +296,195 @@ public partial class CVersion {
         return null;
     }
     
+
+    /// <summary>
+    /// Reads the identity of the connected device (OEM query, software and configuration version;
+    /// with full also serial number, friendly name and HWID) and finds it in the catalogue. The
+    /// catalogue device found takes the probed firmware, configuration version and identity.
+    /// </summary>
+    public Probe probe(CPic pic, CProgress.CAtom progress, bool full) {
+        Probe probe = new Probe();
+
+        CFrameQueryOEM oem = new CFrameQueryOEM();
+        if (ask(pic, oem, progress)) {
+            probe.Answer = true;
+            probe.OemQuery = oem;
+            // bits 4 to 7 of the PIO byte: the outputs the programmer is connected to
+            probe.Group = oem.PIO >> 4;
+        }
+        CFrameGetSwVersion sw = new CFrameGetSwVersion();
+        if (ask(pic, sw, progress)) {
+            probe.Answer = true;
+            probe.Firmware = sw.Version;
+        }
+        NXPCollection.CFrameGetCfgVersion cfg = new NXPCollection.CFrameGetCfgVersion();
+        if (ask(pic, cfg, progress)) {
+            probe.Answer = true;
+            probe.Configuration = cfg.Version;
+        }
+        if (full && probe.Answer) {
+            CFrameGetCustSerial1 sn = new CFrameGetCustSerial1();
+            if (ask(pic, sn, progress)) {
+                probe.SNFrame = sn;
+                probe.SN = sn.Formated;
+            }
+            MyCommLib.CFrameFriendlyName name = new MyCommLib.CFrameFriendlyName();
+            if (ask(pic, name, progress))
+                probe.FriendlyName = name.Ascii;
+            CFrameGetCustFactory1 hwid = new CFrameGetCustFactory1();
+            if (ask(pic, hwid, progress))
+                probe.HWID = hwid.Ascii;
+        }
+
+        probe.Os = Module1.getOsFromVersions(probe.Firmware, probe.Configuration);
+        probe.Devices = findBestDevice(mark(init_marker(), probe.Configuration), probe.Configuration);
+        if (probe.Devices.Length == 1) {
+            CDevice device = probe.Devices[0];
+            device.RuntimeFw = probe.Firmware;
+            device.ProdCfg = probe.Configuration;
+            device.OemQuery = probe.OemQuery;
+            if (full) {
+                device.SNFrame = probe.SNFrame;
+                device.SN = probe.SN;
+                device.HWID = probe.HWID;
+                // the LNB family operated by the DMDU keeps its CW tone setup in program memory
+                if ((byte)(probe.Configuration >> 8) == 38)
+                    device.cwSetup = CDeviceReader.ReadDmduProgCWToneSetup(pic, probe.Configuration);
+            }
+            probe.DMDU = device.DMDU;
+        }
+        GC.KeepAlive(this);
+        return probe;
+    }
+
+    private static bool ask(CPic pic, CFilter frame, CProgress.CAtom progress) {
+        byte[] answer = pic.send_frame(frame, progress);
+        return answer != null && frame.onAnswer(answer) == 0;
+    }
+
+    /// <summary>
+    /// Marks the catalogue entries of the family of the configuration version cfg.
+    /// </summary>
+    private uint[] mark(uint[] marker, uint cfg) {
+        for (int i = 0; i < m_devices.Length && i < marker.Length; i++) {
+            CDevice device = m_devices[i];
+            if (device != null && cfg != 0 && ((device.ProdCfg ^ cfg) >> 8) == 0)
+                marker[i] = 1;
+        }
+        return marker;
+    }
+
+    /// <summary>
+    /// A configuration image (448 bytes, from a file or the programmer) with the catalogue device
+    /// it belongs to; that device is configured from it. Null when data is not an image.
+    /// </summary>
+    public Probe load(byte[] data, uint[] marker, DLNB dlnb) {
+        if (data == null || data.Length != CDBLornerex.Size)
+            return null;
+        CDBLornerex db = (dlnb != null) ? new CDBLornerex(data, dlnb) : new CDBLornerex(data);
+        Probe probe = new Probe();
+        probe.Configuration = db.Version;
+        probe.Os = Module1.getOsFromVersions(0, db.Version);
+        probe.currentDb = new byte[CDBLornerex.Size];
+        Array.Copy(data, probe.currentDb, CDBLornerex.Size);
+        probe.Devices = findBestDevice(mark(marker, db.Version), db.Version);
+        if (probe.Devices.Length == 1) {
+            CDevice device = probe.Devices[0];
+            device.currentDb = new byte[CDBLornerex.Size];
+            Array.Copy(data, device.currentDb, CDBLornerex.Size);
+            device.RuntimeDB = db;
+            device.LOFs = db.Input;
+        }
+        GC.KeepAlive(this);
+        return probe;
+    }
+
+    /// <summary>
+    /// The licensed catalogue entries with the highest mark.
+    /// </summary>
+    public CDevice[] findBestDevices(uint[] marker) {
+        uint best = 0;
+        for (int i = 0; i < m_devices.Length && i < marker.Length; i++)
+            if (m_devices[i] != null && Module1.isActiveProduct(m_productMask, i) && marker[i] > best)
+                best = marker[i];
+        List<CDevice> list = new List<CDevice>();
+        if (best != 0)
+            for (int i = 0; i < m_devices.Length && i < marker.Length; i++)
+                if (m_devices[i] != null && Module1.isActiveProduct(m_productMask, i) && marker[i] == best)
+                    list.Add(m_devices[i]);
+        return list.ToArray();
+    }
+
+    /// <summary>
+    /// The item whose picture layout an item uses; the item itself when it has its own.
+    /// </summary>
+    public ushort findBaseItem(ushort item) {
+        ushort baseItem;
+        return m_baseItemsMap.TryGetValue(item, out baseItem) ? baseItem : item;
+    }
+
+    /// <summary>
+    /// A database of one configuration version can be converted for a device of the other when
+    /// both are of the same chip family (same database layout).
+    /// </summary>
+    public static bool isCompatibleDevice(uint cfg, uint prodCfg) {
+        OS os = Module1.getOsFromVersions(0, cfg);
+        return os != OS.UNKNOWN && os == Module1.getOsFromVersions(0, prodCfg);
+    }
+
+    /// <summary>
+    /// A value of the program's registry key (HKEY_CURRENT_USER\Software\Lornerex\PRIRIRO), 0 when
+    /// absent. Read only.
+    /// </summary>
+    public static uint getRegKeyValue(string name) {
+        try {
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\Lornerex\\PRIRIRO")) {
+                object value = (key != null) ? key.GetValue(name) : null;
+                if (value is int)
+                    return (uint)(int)value;
+                if (value is long)
+                    return (uint)(long)value;
+            }
+        } catch (Exception) {
+        }
+        return 0;
+    }
+
+    /// <summary>
+    /// The probed device with its factory database, for a file-based factory reset.
+    /// </summary>
+    public CDevice loadFactory(Probe probe) {
+        if (probe == null || probe.Devices == null || probe.Devices.Length != 1)
+            return null;
+        CDevice device = probe.Devices[0];
+        int index = Array.IndexOf(m_devices, device);
+        if (index < 0)
+            return null;
+        CDBLornerex db = new CDBLornerex(factory(device.ProdCfg, m_outputs[index]));
+        device.RuntimeDB = db;
+        device.LOFs = db.Input;
+        GC.KeepAlive(this);
+        return device;
+    }
+
+    /// <summary>
+    /// Text for a configuration version (the comment of [ODU_VER] in a .txt file).
+    /// </summary>
+    public static string getDescription(uint version) {
+        CDevice device = Instance().findDevice(version);
+        if (device == null)
+            return "unknown device";
+        return "item " + device.Item + ", " + device.Os;
+    }
+
+    /// <summary>
+    /// Activation of further products. No key can be verified by this program, so every key is
+    /// refused and nothing is stored.
+    /// </summary>
+    public bool setActivationKey(string key) {
+        Module1.amr("The activation key could not be verified");
+        return false;
+    }
 
     public CDevice findDevice(uint cfgVersion) {
         int i = 0;

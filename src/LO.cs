@@ -129,3 +129,23 @@ public class LO : object
 
 	private int m_high;
 }
+
+/// <summary>
+/// LO pair as the Lornerex database stores it in one word: low band in bits 0-15, high band in bits
+/// 16-31 (the layout of the LOF struct).
+/// </summary>
+public class LO_LORNEREX : LO
+{
+	public LO_LORNEREX(uint value) : base((int)(value & 0xFFFF), (int)(value >> 16))
+	{
+	}
+
+	public LO_LORNEREX(LO lo) : base(lo)
+	{
+	}
+
+	public uint ToValue()
+	{
+		return ((uint)this.getHigh() & 0xFFFF) << 16 | ((uint)this.getLow() & 0xFFFF);
+	}
+}
