@@ -136,6 +136,60 @@ public class CDeviceReader
     }
 
     /// <summary>
+    /// Reads a burn-in record the way LongTermLog reads a log: the 8-byte header into p.BurnIn,
+    /// then, once the header is accepted, the samples until size bytes (minus the header, or more
+    /// when the header's duration asks for more) have been added.
+    /// </summary>
+    public static unsafe void BurnIn(CPic pic, INT offset, INT size, Params p)
+    {
+        INT readed;
+        CProgress.CAtom pAtom;
+        CBurnIn pBurnIn = p.BurnIn;
+
+        CNvramRead pFrameRead = null;
+        CNvramEnterProgRo pNvramAddr = new CNvramEnterProgRo(offset);
+
+        if(0 != size && null != (pAtom = p.Progress))
+            pAtom.Percent = (uint)(0/size);
+
+        if(null != pic.send_frame(pNvramAddr))
+        {
+            pFrameRead = new CNvramRead();
+            Module1.Sleep(100);
+
+            pFrameRead.Count = CBurnIn.HEADER_SIZE;
+            if(0 == pFrameRead.onAnswer(pic.send_frame(pFrameRead)))
+            {
+                size -= pFrameRead.Data.Length;
+                if(pBurnIn.setHeader(true, pFrameRead.Data, &size))
+                {
+                    readed = 0;
+                    while(readed < size)
+                    {
+                        pFrameRead.Count = size - readed;
+
+                        if(0 != pFrameRead.onAnswer(pic.send_frame(pFrameRead)))
+                            break;
+
+                        if(false == pBurnIn.add(pFrameRead.Data))
+                            break;
+
+                        readed += pFrameRead.Data.Length;
+
+                        if(0 != size && null != (pAtom = p.Progress))
+                            pAtom.Percent = (uint)(readed * 100 / size);
+                    }
+                }
+            }
+        }
+
+        pic.burst_term();
+
+        if(0 != size && null != (pAtom = p.Progress))
+            pAtom.Percent = (uint)(size * 100 / size);
+    }
+
+    /// <summary>
     /// Compressed variant of the long-term log read. The reply begins with a 4-byte header whose
     /// first two bytes give the compressed length n, big-endian. The unpacked result must fill size
     /// bytes, and the callback fires only if both unpacking and setFullDB succeed.

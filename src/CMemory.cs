@@ -12,6 +12,13 @@ partial class CMemory
         public static int SHIFT = 12; /* 4k sector */
         public static int SIZE = 1 << SHIFT;
         private int id;
+        /// <summary>
+        /// One 4 KB sector from begin to begin + 0xFFF, belonging to block id.
+        /// </summary>
+        public Sector(int id, uint begin, Block.TYPE type) : base(begin, begin + 0xFFF, type)
+        {
+            this.id = id;
+        }
         public int ID
         {
             get { return id; }
@@ -152,8 +159,8 @@ partial class CMemory
     }
 
     /// <summary>
-    /// Walks the request chain and stages every confirmed program-sector write, checking each
-    /// staged group against this layout.
+    /// Walks every filter of every request in the chain and stages each confirmed program-sector
+    /// write, checking each staged group against this layout.
     /// </summary>
     public bool accept(CRequest req)
     {
@@ -163,12 +170,12 @@ partial class CMemory
         Block UPblock = null;
 
         for (iter = req; iter != null; iter = iter.Next) {
-            if (iter.Filter == null) continue;
-            switch (iter.Filter.GetType().ToString()) {
+          for (CFilter filter = iter.Filter; filter != null; filter = filter.Next) {
+            switch (filter.GetType().Name) {
                 case "CNvramEnterProgWoLz":
                 case "CNvramEnterProgWoLzBurst":
                     {
-                        CNvramEnterProgWoLz wr = (CNvramEnterProgWoLz)iter.Filter;
+                        CNvramEnterProgWoLz wr = (CNvramEnterProgWoLz)filter;
                         // The write covers exactly one sector from Offset: Offset + 4096 - 1 is
                         // its last byte, so Offset must be sector-aligned for the later add to
                         // pass.
@@ -181,7 +188,7 @@ partial class CMemory
                 case "CNvramEnterProgWo":
                     {
                         CNvramEnterProgWo wr;
-                        wr = (CNvramEnterProgWo)iter.Filter;
+                        wr = (CNvramEnterProgWo)filter;
                         uint off = (uint)(wr.Offset - 1);
                         UPblock = new Block((uint)wr.Offset, (uint)Sector.SIZE + off,
                             Block.TYPE.UPDATABLE);
@@ -213,6 +220,7 @@ partial class CMemory
                 default:
                     break;
             }
+          }
         }
         // Writes still staged at the end of the chain get the same check; a write never confirmed
         // is not staged and is not checked.

@@ -121,6 +121,15 @@ public partial class CMicroChip : IDisposable
             return res;
         }
     }
+    /// <summary>
+    /// Writes one command to the USB programmer; 0 means success.
+    /// </summary>
+    public unsafe int write(void* pData, uint len)
+    {
+        int res = CMicroChipWrite(pData, len);
+        GC.KeepAlive(this);
+        return res;
+    }
     public unsafe void purge()
     {
         // The USB purge below still runs in Bluetooth mode, with a fixed 150 ms timeout.

@@ -12,7 +12,7 @@ public class CRequest
 {
 	public enum MQTT_CMD
 	{
-	    MQTT_AVAILABLE,
+	    MQTT_DETECTION,
 		MQTT_CONNECT_BROKER,
         MQTT_CONNECT,
 	    MQTT_DISCONNECT

@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
+using MyCommLib;
+using PRIRIRO;
 
 public partial class CWorker  
 {
@@ -380,12 +382,12 @@ public partial class CWorker
 				Progress?.Invoke(null);
 			}
 		}
-		// Teardown order: detach the console, close the USB driver with persist set, shut down
+		// Teardown order: detach the console, close and release the USB driver, shut down
 		// MQTT, end BLE, and only then set m_stopped and raise Exit, so a caller that polls
 		// Stopped() sees true only once the drivers have been released.
 		console_add(null);
 		Console.WriteLine("[CWorker] Bye ...");
-		m_pic.closeDriver(persist: true);
+		m_pic.closeDriver(del: true);
 		Module1.MqttShutdown(Module1.GetMqttClient());
 		BLEDriver.term();
 		m_stopped = true;
@@ -591,10 +593,10 @@ public partial class CWorker
 
 		if (i != IFACE.BLUETOOTH)
 		{
-			return m_pic.getInfo(bLE: false);
+			return m_pic.getInfo(bt: false);
 		}
 
-		return m_pic.getInfo(bLE: true);
+		return m_pic.getInfo(bt: true);
 	}
 
 	private void onBleDevicesFound(uint num)
@@ -619,7 +621,7 @@ public partial class CWorker
 	/// </summary>
 	private void updateUSBStatus()
 	{
-		ProgrammerInfo info = m_pic.getInfo(bLE: false);
+		ProgrammerInfo info = m_pic.getInfo(bt: false);
 		if (info.detected && m_activeIface == IFACE.OFF)
 		{
 			m_activeIface = IFACE.USB;
@@ -641,11 +643,11 @@ public partial class CWorker
 		{
 			if (cProgDetectRequest.usbEvent == USB_EVENT.CONNECTED)
 			{
-				m_pic.closeDriver(persist: false);
+				m_pic.closeDriver(del: false);
 				if (!m_pic.initDriver())
 				{
 					this.Detection?.Invoke(null);
-					ProgrammerInfo info = m_pic.getInfo(bLE: true);
+					ProgrammerInfo info = m_pic.getInfo(bt: true);
 					this.Detection?.Invoke(info);
 					GC.KeepAlive(this);
 					return;
@@ -655,12 +657,12 @@ public partial class CWorker
 			flag = cProgDetectRequest.usbEvent != USB_EVENT.REMOVED;
 		}
 
-		m_pic.closeDriver(persist: false);
+		m_pic.closeDriver(del: false);
 		m_firmware = 0;
 		ProgrammerInfo info2;
 		if (m_pic.initDriver())
 		{
-			info2 = m_pic.getInfo(bLE: false);
+			info2 = m_pic.getInfo(bt: false);
 			m_firmware = info2.firmware;
 			m_buildDate = info2.buildDate;
 			// sendBreak is only sent to firmware 585 and above.
@@ -676,7 +678,7 @@ public partial class CWorker
 			m_buildDate = m_pic.read_build();
 		}
 
-		ProgrammerInfo info3 = m_pic.getInfo(bLE: true);
+		ProgrammerInfo info3 = m_pic.getInfo(bt: true);
 		this.Detection?.Invoke(info2);
 		if (info3 != null && info3.detected)
 		{
@@ -750,14 +752,14 @@ public partial class CWorker
 		{
 			m_activeIface = IFACE.BLUETOOTH;
 			m_btDetected = true;
-			ProgrammerInfo info = m_pic.getInfo(bLE: true);
+			ProgrammerInfo info = m_pic.getInfo(bt: true);
 			m_firmware = info.firmware;
 			m_buildDate = info.buildDate;
 			this.Detection?.Invoke(info);
 		}
-		else if (BLEDriver.init(detect: true))
+		else if (BLEDriver.init(startScan: true))
 		{
-			ProgrammerInfo info2 = m_pic.getInfo(bLE: true);
+			ProgrammerInfo info2 = m_pic.getInfo(bt: true);
 			this.Detection?.Invoke(info2);
 		}
 	}
@@ -854,7 +856,7 @@ public partial class CWorker
 				}
 
 				m_activeIface = IFACE.BLUETOOTH;
-				ProgrammerInfo info = m_pic.getInfo(bLE: true);
+				ProgrammerInfo info = m_pic.getInfo(bt: true);
 				m_firmware = info.firmware;
 				m_buildDate = info.buildDate;
 				this.Detection?.Invoke(info);
@@ -864,7 +866,7 @@ public partial class CWorker
 			case CRequest.BT_CMD.BT_DISCONNECT:
 				if (m_pic.closeBluetooth())
 				{
-					ProgrammerInfo info2 = m_pic.getInfo(bLE: true);
+					ProgrammerInfo info2 = m_pic.getInfo(bt: true);
 					this.Detection?.Invoke(info2);
 				}
 
@@ -887,8 +889,8 @@ public partial class CWorker
 		if (status != null)
 		{
 			m_pic.send_cmd(status.sta_voltage, true);
-			m_pic.send_cmd(req.Status.sta_22kHz ? CPic.CFG.LNB_22KHZ_STA : CPic.CFG.LNB_22KHZ_OFF, true);
-			m_pic.send_cmd(req.Status.sta_loop ? CPic.CFG.LOOP_ON : CPic.CFG.LOOP_OFF, true);
+			m_pic.send_cmd(req.Status.sta_22kHz ? CPic.CFG.CFG_SET_22kHz_ON : CPic.CFG.CFG_SET_22kHz_OFF, true);
+			m_pic.send_cmd(req.Status.sta_loop ? CPic.CFG.CFG_SET_LNB_LOOP_ON : CPic.CFG.CFG_SET_LNB_LOOP_OFF, true);
 			// Button function and automatic standby are only sent to firmware above 512. The 500
 			// ms sleep comes before the status read-back below, which runs whether or not settings
 			// were written.
@@ -995,8 +997,9 @@ public partial class CWorker
 
 	private void PROGRAMMER_LOAD(CRequest req)
 	{
-		m_pic.Eeprom.Progress = m_progress.Atom;
-		req.Probe = m_version.load(CRequestParser.Config(CProbeFilter.load(m_pic.Eeprom)));
+		CPic.CEeprom eeprom = m_pic.Eeprom;
+		eeprom.Progress = m_progress.Atom;
+		req.Probe = m_version.load(CRequestParser.Config(CProbeFilter.load(eeprom)));
 	}
 
 	/// <summary>
@@ -1031,9 +1034,10 @@ public partial class CWorker
 
 	private void PROGRAMMER_DSQ_UPDATE(CRequest req)
 	{
-		m_pic.Eeprom.Progress = m_progress.Atom;
+		CPic.CEeprom eeprom = m_pic.Eeprom;
+		eeprom.Progress = m_progress.Atom;
 		m_pic.setButtonFunction(CPic.BtnFunction.ON_THE_GO);
-		m_pic.Eeprom.writePartition(req.sectorData, (ushort)req.numOfSectors);
+		eeprom.writePartition(req.sectorData, 0);
 	}
 
 	/// <summary>
@@ -1181,6 +1185,36 @@ public partial class CWorker
 	}
 
 	/// <summary>
+	/// Reads numOfSectors sectors from the read frame's offset on (LZ reads) into the file. A
+	/// failed read ends it with ResultCode -1; the sectors read until then are in the file.
+	/// </summary>
+	private void DEVICE_READ_SECTOR(CRequest req)
+	{
+		CNvramEnter cNvramEnter = req.Filter as CNvramEnter;
+		if (cNvramEnter == null || req.Filename == null)
+		{
+			return;
+		}
+
+		CDeviceReader.Params cDeviceReader_Params = new CDeviceReader.Params();
+		using (BinaryWriter binaryWriter = new BinaryWriter(File.Open(req.Filename, FileMode.Create)))
+		{
+			for (uint num = 0u; num < req.numOfSectors; num++)
+			{
+				cDeviceReader_Params.Progress = Module1.SubProgress(m_progress.Atom, (int)num, (int)req.numOfSectors);
+				byte[] array = CDeviceReader.ReadDeviceMemoryLZ(m_pic, cNvramEnter.Offset + (int)(num * 4096), 4096, cDeviceReader_Params);
+				if (array == null)
+				{
+					req.ResultCode = -1;
+					break;
+				}
+
+				binaryWriter.Write(array);
+			}
+		}
+	}
+
+	/// <summary>
 	/// With sectorData present, the same filter chain is sent once per sector, moving the
 	/// CNvramEnter offset forward by 4096 each time; this requires the first filter to be a
 	/// CNvramEnter. With only a file, it reads at most 4096 bytes, compresses them, and builds
@@ -1265,7 +1299,7 @@ public partial class CWorker
 			return;
 		}
 
-		Block[] array3 = CMemory.get_Layout(os)[Block.TYPE.BURNIN];
+		Block[] array3 = CMemory.Layout(os)[Block.TYPE.BURNIN];
 		for (int i = 0; i < array3.Length; i++)
 		{
 			// The read length is End - Begin + 1, capped at 4096. Example: Begin 0x1000, End
@@ -1285,9 +1319,9 @@ public partial class CWorker
 	{
 		CVersion.Probe probe = m_version.probe(m_pic, m_progress.Atom, full: false);
 		OS os = probe.Os;
-		if (os != 0)
+		if (os != 0 && probe.Devices.Length != 0)
 		{
-			Block[] array = CMemory.get_Layout(os)[Block.TYPE.LTL];
+			Block[] array = CMemory.Layout(os)[Block.TYPE.LTL];
 			CDeviceReader.Params cDeviceReader_Params = new CDeviceReader.Params();
 			cDeviceReader_Params.LongTermLog = req.LongTermLog;
 			cDeviceReader_Params.LTL = new CLongTermLog[array.Length];
