@@ -48,6 +48,86 @@ public partial class BLEDriver
         return false;
     }
 
+    public static bool bleSupported()
+    {
+        unsafe
+        {
+            return Module1.bleSupported((Module1.bleInstance()));
+        }
+    }
+
+    public static bool connect(ulong adr)
+    {
+        unsafe
+        {
+            return Module1.bleConnect((Module1.bleInstance()), (adr));
+        }
+    }
+
+    public static void disconnect()
+    {
+        unsafe
+        {
+            Module1.bleDisconnect((Module1.bleInstance()));
+        }
+    }
+
+    public static string getConnectedName()
+    {
+        unsafe
+        {
+            return Module1.bleGetConnectedName((Module1.bleInstance()));
+        }
+    }
+
+    /// <summary>
+    /// Bytes received from the connected programmer, at most len; 0 when nothing came within
+    /// timeout milliseconds, negative when there is no connection.
+    /// </summary>
+    public static unsafe int readData(byte* data, uint len, int timeout)
+    {
+        return Module1.bleReadData((Module1.bleInstance()), data, len, timeout);
+    }
+
+    /// <summary>
+    /// Sends the bytes to the connected programmer; true when they were sent.
+    /// </summary>
+    public static unsafe bool writeData(byte* data, uint len)
+    {
+        return Module1.bleWriteData((Module1.bleInstance()), data, len);
+    }
+
+    public static void purge()
+    {
+        unsafe
+        {
+            Module1.blePurge((Module1.bleInstance()));
+        }
+    }
+
+    /// <summary>
+    /// The returned token releases the delegate through unregisterConLostDelegate.
+    /// </summary>
+    public static int registerConLostDelegate(ConLostDelegate d)
+    {
+        unsafe
+        {
+            return Module1.bleRegisterConLostDelegate((Module1.bleInstance()), (d));
+        }
+    }
+
+    /// <summary>
+    /// Called with the number of devices found so far while a scan runs; the token releases it
+    /// through unregisterDelegate.
+    /// </summary>
+    public static int registerDelegate(FoundDevsDelegate d)
+    {
+        unsafe
+        {
+            return Module1.bleRegisterDelegate((Module1.bleInstance()), (d));
+        }
+    }
+
     public static void term()
     {
         if (Module1.bleDllLoaded)

@@ -93,7 +93,7 @@ class CSectorInfo
                 // The output buffer is one 4096-byte sector, so uncomprDataSize records the buffer
                 // length, not the decompressed byte count.
                 byte[] udata = new byte[4096];
-                if (CModule.UCMD_LZ_decompress(this.secData.ToArray(), udata))
+                if (Module1.akv(this.secData.ToArray(), udata))
                 {
                     this.uncomprDataSize = (uint)udata.Length;
                 }
@@ -114,14 +114,41 @@ class CSectorInfo
         {           
             case OS.UCODE:
             case OS.POWERLINUX:           
-                crc = CModule.bcm_crc16(-1, data);
+                crc = bcm_crc16(-1, data);
                 break;
             case OS.IOS:
-                crc = CModule.ent_crc32(data);
+                crc = Module1.crc32(data);
                 break;
         }
         Console.WriteLine("[CSectorInfo] 0x{0:X2} crc: 0x{1:X4}", index, crc);
         GC.KeepAlive(this);
+    }
+
+    /// <summary>
+    /// CRC-16/CCITT (polynomial 0x1021, most significant bit first) started from the low 16 bits
+    /// of seed, as the Broadcom flash CRC query answers it.
+    /// </summary>
+    internal static uint bcm_crc16(int seed, byte[] data)
+    {
+        uint crc = (uint)seed & 0xFFFF;
+        foreach (byte b in data)
+        {
+            crc ^= (uint)b << 8;
+            for (int bit = 0; bit < 8; bit++)
+                crc = ((crc & 0x8000) != 0) ? ((crc << 1) ^ 0x1021) & 0xFFFF : (crc << 1) & 0xFFFF;
+        }
+        return crc;
+    }
+
+    /// <summary>
+    /// Answer of the flash CRC query sent before this sector's write: when the flash already holds
+    /// the sector's CRC, the chain ends at the query and the sector is not written again.
+    /// </summary>
+    public void onFlashCrc(object sender, byte[] answer)
+    {
+        CNvramCrc query = (CNvramCrc)sender;
+        if (CCrcFrame.check(answer) && query.CRC == crc)
+            query.Next = null;
     }
 }
 #endregion
@@ -138,6 +165,62 @@ class CSectorInfoList
     {
         m_sys = sys;
         sectors = new List<CSectorInfo>();       
+    }
+
+    /// <summary>
+    /// Computes the CRC of every program sector the chain writes, as the sector will read after
+    /// the write (bytes the file leaves out stay erased, 0xFF), and puts a flash CRC query in front
+    /// of each sector's write so that a sector already holding that content is skipped. Only the
+    /// OS families with a flash CRC (IOS, UCODE, POWERLINUX) get the queries.
+    /// </summary>
+    public unsafe void getSectorsCRC(CRequest req)
+    {
+        if (m_sys != OS.IOS && m_sys != OS.UCODE && m_sys != OS.POWERLINUX)
+            return;
+
+        for (CRequest iter = req; iter != null; iter = iter.Next)
+        {
+            CNvramEnter wr = iter.Filter as CNvramEnter;
+            int offset;
+            if (wr == null || !wr.getOffset(&offset))
+                continue;
+
+            CSectorInfo info = new CSectorInfo();
+            if (!info.checkWrFramesData(wr))
+                continue;
+
+            byte[] data = new byte[SECTOR_SIZE];
+            for (int i = 0; i < data.Length; i++)
+                data[i] = 0xFF;
+            if (wr.compression())
+            {
+                // The write carries the bare LZ stream: the unpacker wants the read header
+                // (stream length, unpacked length) in front. A stream that stops short of the
+                // sector leaves the rest erased, as on the device.
+                int len = info.secData.Count;
+                byte[] packed = new byte[len + 4];
+                packed[0] = (byte)(len >> 8);
+                packed[1] = (byte)len;
+                packed[2] = (byte)(SECTOR_SIZE >> 8);
+                packed[3] = (byte)SECTOR_SIZE;
+                info.secData.CopyTo(packed, 4);
+                Module1.akv(packed, data);
+            }
+            else
+            {
+                info.secData.CopyTo(0, data, 0, Math.Min(info.secData.Count, SECTOR_SIZE));
+            }
+
+            info.offset = offset;
+            info.index = (uint)offset >> 12;
+            info.calcCRC(data, m_sys);
+            sectors.Add(info);
+
+            CNvramCrc query = new CNvramCrc();
+            query.Sector = (int)info.index;
+            query.Answer += info.onFlashCrc;
+            iter.pushFront(query);
+        }
     }
 
 }
