@@ -159,8 +159,8 @@ public class CBurnIn {
         /// <summary>
         /// Two alternating sectors of 0x1000 bytes each follow the 12-byte header.
         /// </summary>
-        public static uint SECTOR_2  = 0x1F7F00; // 2080768
-        public static uint SECTOR_1  = 0x1F6F00;  // 2076672
+        public static uint SECTOR_2  = 0x1FC000; // 2080768
+        public static uint SECTOR_1  = 0x1FB000;  // 2076672
         public byte[] rawData;
         public List<SignalSample> signalSamples;
 
@@ -394,6 +394,20 @@ public class CBurnIn {
         HeaderChangedEventHandler headerChanged = this.m_headerChanged;
         if (headerChanged != null) headerChanged(this);
         return valid;
+    }
+
+    /// <summary>
+    /// A burn in file holds what the device holds: the 8-byte header, then the samples.
+    /// </summary>
+    public unsafe bool readFile(string file) {
+        CBinaryFile binaryFile = new CBinaryFile(file);
+        int samples = binaryFile.Length - HEADER_SIZE;
+        byte[] header = binaryFile.read(HEADER_SIZE);
+        clear();
+        bool ret = (header != null) && setHeader(false, header, &samples);
+        if (ret) ret = add(binaryFile.read());
+        binaryFile.close();
+        return ret;
     }
 
     public bool setDmduProgData(byte[] data)

@@ -27,6 +27,20 @@ class CConfigFile:CLocalFile
 				base.Dispose(true);
 		}
 	}
+	/// <summary>
+	/// The whole file as little-endian words, or null when it can't be read.
+	/// </summary>
+	private static int[] read(string fileName)
+	{
+		try
+		{
+			return CSerialize.serialize(System.IO.File.ReadAllBytes(fileName));
+		}
+		catch(System.Exception)
+		{
+			return null;
+		}
+	}
 	public override int Length
 	{
 		get

@@ -42,6 +42,10 @@ public class CLongTermLog {
         public Samples(int count) {
             m_data = new byte[count];
             m_size = 0;
+            // Starts at the opposite extremes so the first sample sets both the minimum and the
+            // maximum.
+            m_Tmin = 127;
+            m_Tmax = -128;
         }
         
         public int Count {

@@ -103,13 +103,13 @@ public class CNodeDB : CNode {
                                 // group are taken.
                                 if ((_global.Probe.Group & c.Group) != 0)
                                 {
-                                    if ((c._Standard & CDevCfg.STANDARD.EN50494) > 0)
+                                    if ((c._Standard & STANDARD.EN50494) > 0)
                                     {
                                         _global.EN50494[cnt] = c;
                                         cnt++;
                                     }
                                     c = cfg.cfg[i];
-                                    if (((c._Standard & CDevCfg.STANDARD.EN50607) > 0) && (map != 0))
+                                    if (((c._Standard & STANDARD.EN50607) > 0) && (map != 0))
                                     {
                                         int num;
                                         // Each EN50607 channel takes the lowest free slot in the

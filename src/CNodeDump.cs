@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Dump node: parse accepts any parameters and returns this shared instance rather than a copy.
+/// Dump node: parse accepts any parameters and returns a new node, so every "dump" line links its own.
 /// </summary>
 public class CNodeDump : CNode
 {
@@ -11,7 +11,7 @@ public class CNodeDump : CNode
 
 	public override CNode parse(String[] param)
 	{
-		return this;
+		return new CNodeDump(this.m_global);
 	}
 
 	public override void run()

@@ -9,7 +9,7 @@ public class CNodeExit : CNode {
 
     public override CNode parse(string[] param)
     {
-        return this;
+        return new CNodeExit(m_global);
     }
 
     public override void run()

@@ -1,5 +1,14 @@
 public partial class CNodeIf : CNodeSequence {
 
+    public CNodeIf(Global global)
+        : base(global)
+    {
+    }
+    private CNodeIf(Global global, string[] param)
+        : base(global, param)
+    {
+    }
+
     public override bool Condition
     {
         get

@@ -1,5 +1,14 @@
 public partial class CNodeRepeat : CNodeSequence {
 
+    public CNodeRepeat(Global global)
+        : base(global)
+    {
+    }
+    private CNodeRepeat(Global global, string[] param)
+        : base(global, param)
+    {
+    }
+
     /// <summary>
     /// The counter advances on every check, so a count of 3 yields true three times and then false.
     /// </summary>

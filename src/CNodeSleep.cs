@@ -42,7 +42,7 @@ public class CNodeSleep : CNode {
 
         // For example, "sleep 2" with scale 1000 waits 2000 ms; a negative operand wraps when cast
         // to uint.
-        EN50607.CControl.Sleep((uint)(m_scale * out_));
+        Module1.Sleep((uint)(m_scale * out_));
 
         GC.KeepAlive(this);
     }

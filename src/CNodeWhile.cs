@@ -2,6 +2,15 @@ using System;
 
 public partial class CNodeWhile : CNodeSequence {
 
+    public CNodeWhile(Global global)
+        : base(global)
+    {
+    }
+    private CNodeWhile(Global global, String[] param)
+        : base(global, param)
+    {
+    }
+
     /// <summary>
     /// The expression is evaluated again on every check, so the body repeats while it stays
     /// non-zero.

@@ -55,7 +55,8 @@ public class CRle {
                if ( j==255 ) break;
             }
             dst[dst_pos++] = (byte)j;
-            if ( t ) { dst[dst_pos++] = (byte)i; }
+            if ( dst_pos>=n ) { return null; }
+            if ( t ) { dst[dst_pos++] = (byte)i; if ( dst_pos>=n ) { return null; } }
             // After a run, the byte that broke it becomes the new comparison byte, matching the
             // decoder, which sets c only in the else branch. Here the written byte is stored
             // without a second pair check, so decode sees it as a plain byte.

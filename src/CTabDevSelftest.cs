@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Collections.Generic;
 using MyCommLib;
+using PRIRIRO;
 
 
 /*
@@ -145,8 +146,8 @@ public partial class CTabDevSelftest : CPlot
 			{
 				const int MIN_SAMPLES = 0;
 				const int MIN_SAMPLES_NEW = 0x0800;
-				const int MAX_FREQ_NEW = 0x012C;
-				const int MIN_FREQ_NEW = 0x092C;
+				const int MIN_FREQ_NEW = 0x012C;
+				const int MAX_FREQ_NEW = 0x092C;
 
 				if(showWideband)
 				{
@@ -165,8 +166,8 @@ public partial class CTabDevSelftest : CPlot
                         // assigned as they stand, so a stored value outside the control's
                         // Minimum/Maximum makes the NumericUpDown throw.
                         widebandParams.samples = MIN_SAMPLES_NEW;
-                        widebandParams.startFreq = MAX_FREQ_NEW;
-                        widebandParams.stopFreq = MIN_FREQ_NEW;
+                        widebandParams.startFreq = MIN_FREQ_NEW;
+                        widebandParams.stopFreq = MAX_FREQ_NEW;
 					}
 
 					// display parameters
@@ -292,6 +293,78 @@ public partial class CTabDevSelftest : CPlot
 
     /** Event to the Application to proceed with an CRequest */
     public event RequestEventHandler Request;
+
+    public CTabDevSelftest(CResource resource, Data data)
+        : base(resource, data.plot, new ScaleInfo(), new ScaleInfo())
+    {
+        this.m_data = data;
+
+        // The buttons go below the display controls.
+        this.m_buttons = new PRIRIRO.SelfTestButtons();
+        this.m_buttons.Location = new Point(this.m_data.display.panel.Left, this.m_data.display.panel.Bottom + 5);
+        this.m_data.panel.Controls.Add(this.m_buttons);
+        this.m_burnInStatusCntrl = new PRIRIRO.BurnInStatusControl();
+        this.m_burnInStatusCntrl.Dock = DockStyle.Fill;
+        this.m_data.burnInStatus.panel.Controls.Add(this.m_burnInStatusCntrl);
+
+        this.m_burnIn = new CBurnIn();
+        this.m_spectrum = new CSpectrum();
+        this.m_capture = new CSpectrumAcquisitionRun();
+        this.m_burnInStatus = new CNvramBurnInStatus();
+        this.m_ltlStatus = new CNvramLtlStatus();
+
+        this.m_data.modeBurnIn.CheckedChanged += this.onModeChanged;
+        this.m_data.modeLTL.CheckedChanged += this.onModeChanged;
+        this.m_data.modeSpectrum.CheckedChanged += this.onModeChanged;
+
+        this.m_data.burnInRun.start.Click += this.onClick;
+        this.m_data.burnInRun.stop.Click += this.onClick;
+        this.m_burnInStatusCntrl.updateBtn.Click += this.onClick;
+        this.m_data.ltlStatus.update.Click += this.onClick;
+        this.m_data.spectrumRun.start.Click += this.onClick;
+        this.m_buttons.read.Click += this.onClick;
+        this.m_buttons.readAgain.Click += this.onClick;
+        this.m_buttons.save.Click += this.onExportClicked;
+
+        this.m_data.spectrumRun.wideband.CheckedChanged += this.onCheckedChanged;
+        this.m_data.spectrumRun.samples.ValueChanged += this.onSamplesValueChanged;
+        this.m_data.spectrumRun.FFT.ValueChanged += this.onSamplesValueChanged;
+
+        Data.Display.Scale x = this.m_data.display.Xscale;
+        x.axis.CheckedChanged += this.onCheckedChanged;
+        x.autoscale.CheckedChanged += this.onCheckedChanged;
+        x.origin.ValueChanged += this.onXValueChanged;
+        x.graduation.ValueChanged += this.onXValueChanged;
+        x.step.ValueChanged += this.onXValueChanged;
+        Data.Display.Scale y = this.m_data.display.Yscale;
+        y.axis.CheckedChanged += this.onCheckedChanged;
+        y.autoscale.CheckedChanged += this.onCheckedChanged;
+        y.origin.ValueChanged += this.onYValueChanged;
+        y.graduation.ValueChanged += this.onYValueChanged;
+        y.step.ValueChanged += this.onYValueChanged;
+
+        this.m_data.plot.AllowDrop = true;
+        this.m_data.plot.DragEnter += this.onDragEnter;
+        this.m_data.plot.DragDrop += this.onDragDrop;
+        this.m_data.plot.DragLeave += this.onDragLeave;
+        this.m_data.plot.SizeChanged += this.OnSizeChanged;
+
+        CContextMenu.Item[] items = new CContextMenu.Item[]
+        {
+            new CContextMenu.Item(resource.get(CResource.ICON.DB_IMPORT), "Load", new EventHandler(this.onContextMenuLoad)),
+            new CContextMenu.Item(resource.get(CResource.ICON.BUTTON_COPY), "Copy", new EventHandler(this.onContextMenuCopy))
+        };
+        this.m_data.plot.ContextMenuStrip = new CContextMenu(items);
+
+        this.m_burnIn.HeaderChanged += this.onBurnInHeaderChanged;
+        this.m_burnIn.SamplesRetrieved += this.onNewSamples;
+        this.m_spectrum.SamplesRetrieved += this.onNewSamples;
+        this.m_burnInStatus.Answer += this.onAnswer;
+        this.m_ltlStatus.Answer += this.onAnswer;
+
+        this.init_display();
+        this.onModeChanged(this, EventArgs.Empty);
+    }
 
     /**
     // Event method to notify a tab visibility changed
@@ -1107,6 +1180,60 @@ public partial class CTabDevSelftest : CPlot
 
     }
 
+    /** Burn in samples (temperature, reboots) or DMDU signal samples, one line per time unit */
+    private void exportBurnIn(string file)
+    {
+        CBurnIn.Samples samples = (CBurnIn.Samples)this.m_burnIn;
+        List<CBurnIn.SignalSample> signals = (List<CBurnIn.SignalSample>)this.m_burnIn;
+
+        using(System.IO.StreamWriter sw = new System.IO.StreamWriter(file))
+        {
+            if(samples != null)
+            {
+                sw.WriteLine("Time,Temperature,Reboots");
+                for(int i = 0; i < samples.Count; ++i)
+                    sw.WriteLine(i + "," + samples.get_Temperature(i) + "," + samples[i]);
+            }
+            if(signals != null)
+            {
+                sw.WriteLine("Time,Power,SNR,Reboots,Lock");
+                for(int i = 0; i < signals.Count; ++i)
+                    sw.WriteLine(i + "," + signals[i].power + "," + ((float)signals[i].snr / 10.0f).ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + signals[i].reboots + "," + (signals[i].@lock ? 1 : 0));
+            }
+        }
+    }
+
+    /** Every log, one line per hour */
+    private void exportLongTermLog(string file)
+    {
+        using(System.IO.StreamWriter sw = new System.IO.StreamWriter(file))
+        {
+            sw.WriteLine("Hour,Temperature,Channelizers,Reboots");
+            for(int i = 0; this.m_ltl != null && i < this.m_ltl.Length; ++i)
+            {
+                CLongTermLog.Header header = this.m_ltl[i].GetHeader();
+                CLongTermLog.Samples samples = this.m_ltl[i].GetSamples();
+                if(header == null || samples == null)
+                    continue;
+                for(int j = 0; j < samples.Count; ++j)
+                    sw.WriteLine((header.Hours + j) + "," + samples.get_Temperature(j) + "," + samples.get_Channelizers(j) + "," + samples[j]);
+            }
+        }
+    }
+
+    /** Frequency and level of every sample, placed as paint_spectrum places them */
+    private void exportSpectrum(string file)
+    {
+        CSpectrum.Samples samples = (CSpectrum.Samples)this.m_spectrum;
+
+        using(System.IO.StreamWriter sw = new System.IO.StreamWriter(file))
+        {
+            sw.WriteLine("Frequency,Level");
+            for(int i = 0; samples != null && i < samples.Count; ++i)
+                sw.WriteLine(((i * (samples.Stop - samples.Start)) / (this.m_spectrum.Size - 1) + samples.Start) + "," + samples[i]);
+        }
+    }
+
     /**
     // Called when a drag is draw over a valid area
     **/
@@ -1114,7 +1241,7 @@ public partial class CTabDevSelftest : CPlot
     {
         // Copy is offered only when the drag holds a usable file name. Otherwise the effect stays
         // None and the drop is refused.
-        if(this.getFileNameFromDirectDrag(e) != (string)null)
+        if(Module1.getDroppedFile(e) != (string)null)
             e.Effect = DragDropEffects.Copy;
         
         GC.KeepAlive(this);
@@ -1125,7 +1252,7 @@ public partial class CTabDevSelftest : CPlot
      */
     private void onDragDrop(Object sender, System.Windows.Forms.DragEventArgs e)
     {
-		this.loadFile(this.getFileNameFromDirectDrag(e));
+		this.loadFile(Module1.getDroppedFile(e));
 
         GC.KeepAlive(this);
     }
@@ -1477,10 +1604,13 @@ public partial class CTabDevSelftest : CPlot
                     // samples, which the header is checked against.
                     int minLength = binaryFile.Length - 8;
                     byte[] data = binaryFile.read(8);
-                    if(candidate.setHeader(data, minLength))
+                    // An empty file or a rejected header loads nothing.
+                    if(data == null || !candidate.setHeader(data, minLength))
                     {
-                        candidate.add(binaryFile.read());
+                        binaryFile.close();
+                        return;
                     }
+                    candidate.add(binaryFile.read());
 
                     binaryFile.close();
 

@@ -1,4 +1,6 @@
 using System;
+using NXPCollection;
+using PRIRIRO;
 
 public class CNodeDiseqc : CNode {
 

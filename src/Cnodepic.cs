@@ -179,13 +179,13 @@ public class CNodePic : CNode {
             case GET.VOLTAGES:
                 {
                     double[] voltages = m_global.Pic.read_voltages();
-                    out_ = (voltages == null) ? ("") : CStringConverter.asa(voltages, voltages.Length);
+                    out_ = (voltages == null) ? ("") : CStringConverter.FormatDoubles(voltages, voltages.Length);
                 }
                 break;
             case GET.TIMINGS:
                 {
                     UInt32[] timings = m_global.Pic.read_timings();
-                    out_ = (timings == null) ? ("") : CStringConverter.asb(timings, timings.Length);
+                    out_ = (timings == null) ? ("") : CStringConverter.FormatUInts(timings, timings.Length);
                 }
                 break;
             case GET.POWER:
@@ -227,7 +227,7 @@ public class CNodePic : CNode {
                 while (i < m_params.Length);
             }
 
-            String timings_ = (timings == null) ? ("") : CStringConverter.asb(timings, timings.Length);
+            String timings_ = (timings == null) ? ("") : CStringConverter.FormatUInts(timings, timings.Length);
             String inter_ = "NODE PROG Set Timings   ";
             output(inter_ + timings_);
 

@@ -883,6 +883,24 @@ public partial class LoggerList : List<Item>
         this.m_openItem = null;
     }
 
+    /// <summary>
+    /// A tuning frame is shown with the frequency its user band has in the database, taken from
+    /// the table of its standard (EN50494, EN50607, SkyQ) for the port the frame went to.
+    /// </summary>
+    public void checkUBFreq(CFilter f, Item itm)
+    {
+        if (f is CUbFilterI)
+            itm.ubFreq = getUB(0, (byte)((CUbFilterI)f).UB, itm.port);
+        else if (f is CUbFilterII)
+            itm.ubFreq = getUB(1, (byte)((CUbFilterII)f).UB, itm.port);
+        else if (f is CSatCRFrame && ((CSatCRFrame)f).UB != CSatCRFrame.USER_BAND.UB_ALL)
+            itm.ubFreq = getUB(3, (byte)(((CSatCRFrame)f).UB - 1), itm.port);
+
+        // Frames without tuning properties (queries, memory transfers) keep their plain
+        // properties and memory summary.
+        itm.tuneParams = (f.getTuneProps(itm.ubFreq) != null);
+    }
+
     public decimal getUB(uint type, byte ub, byte port)
     {
         if (port == 1)

@@ -107,6 +107,20 @@ namespace PRIRIRO
 
     volatile private bool m_closing = false;
 
+    private void writeInternal(string str)
+    {
+        // Writers run on the worker thread; the text is appended on the window's own thread, and
+        // nothing is written once the window is closing.
+        if (m_closing)
+            return;
+        if (this.richTextBox1.InvokeRequired)
+        {
+            this.richTextBox1.Invoke(new Action<string>(writeInternal), new object[] { str });
+            return;
+        }
+        this.richTextBox1.AppendText(str);
+    }
+
     private void onFormClosing(object sender, FormClosingEventArgs e)
     {
         m_closing = true;

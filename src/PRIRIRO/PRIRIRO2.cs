@@ -150,12 +150,16 @@ public class CScript
 		// script with no commands runs nothing.
 		CNode me = new CNodeEmpty(this.m_global);
 		// The reader is closed whether parsing succeeded or not; the script runs only when every
-		// line parsed.
+		// line parsed, otherwise it ends as aborted.
 		bool flag = this.parse(array, me);
 		this.m_sr.Close();
 		if (flag)
 		{
 			this.run(me.Next);
+		}
+		else
+		{
+			this.m_global.Exit = true;
 		}
 	}
 
@@ -199,7 +203,7 @@ public class CScript
 		{
 			string[] array = CStringConverter.splitSpace(text);
 			// Moves to the most recently appended node so each new line links after the previous
-			// one; a line that adds no node, such as "file", leaves the position unchanged.
+			// one; a line that adds no node, such as "end", leaves the position unchanged.
 			if (node.Next != null)
 			{
 				node = node.Next;
@@ -244,25 +248,14 @@ public class CScript
 
 					if (array[0] == "file")
 					{
-						// A new "file" line closes the previous log before opening the next; if
-						// the open fails, logging is still switched on but StreamWriter is left
-						// holding the closed writer.
-						StreamWriter streamWriter = this.m_global.StreamWriter;
-						if (streamWriter != null) {
-							streamWriter.Close();
-						}
-						try
+						// The log file is switched when the script reaches the line, not while
+						// it is parsed.
+						node.Next = new CNodeFile(this.m_global).parse(array);
+						if (node.Next == null)
 						{
-							// array[1] is read with no length check, so a bare "file" line throws
-							// here, outside the try's catch of the open error.
-							StreamWriter streamWriter2 = new StreamWriter(array[1]);
-							this.m_global.StreamWriter = streamWriter2;
+							TestDlg.showError("Invalid request at line " + this.m_line);
+							return false;
 						}
-						catch (Exception e)
-						{
-							Console.WriteLine("Exception: ({0})", e);
-						}
-						this.m_global.Print = true;
 					}
 					else
 					{
@@ -581,6 +574,26 @@ public class Global
 		this.EN50607 = new DB_DEV_Config[32];
 		this.Exit = false;
 	}
+
+	// Global
+	public static uint getgroup(DB_DEV_Config[] cfg, int nr)
+	{
+		// nr 0 gives the mask of the filled slots (bit i for slot i), nr > 0 gives 1 when slot
+		// nr - 1 is filled, else 0.
+		if (nr > 0)
+		{
+			return (cfg[nr - 1] != null) ? 1u : 0u;
+		}
+		uint mask = 0;
+		for (int i = 0; i < cfg.Length; i++)
+		{
+			if (cfg[i] != null)
+			{
+				mask |= 1u << i;
+			}
+		}
+		return mask;
+	}
 }
 
 public abstract class CNode
@@ -684,6 +697,15 @@ public abstract class CNode
 			{
 				streamWriter.WriteLine(str);
 			}
+		}
+	}
+
+	protected void dump()
+	{
+		// Every variable, built-ins included, as "name = value".
+		foreach (KeyValuePair<string, int> pair in this.m_global.Dict)
+		{
+			this.output(pair.Key + " = " + pair.Value);
 		}
 	}
 
@@ -949,5 +971,45 @@ public class CNodeEmpty : CNode
 
 	public override void run()
 	{
+	}
+}
+
+public class CNodeFile : CNode
+{
+	private CNodeFile(Global global, string[] param) : base(global, param)
+	{
+	}
+
+	public CNodeFile(Global global) : base(global, null)
+	{
+	}
+
+	public override CNode parse(string[] param)
+	{
+		if (param.Length < 2)
+		{
+			return null;
+		}
+		return new CNodeFile(this.m_global, param);
+	}
+
+	public override void run()
+	{
+		// A new "file" line closes the previous log before opening the next; if the open fails,
+		// logging stays switched on but nothing is written until another file opens.
+		StreamWriter streamWriter = this.m_global.StreamWriter;
+		if (streamWriter != null) {
+			streamWriter.Close();
+		}
+		this.m_global.StreamWriter = null;
+		try
+		{
+			this.m_global.StreamWriter = new StreamWriter(this[1].var);
+		}
+		catch (Exception e)
+		{
+			Console.WriteLine("Exception: ({0})", e);
+		}
+		this.m_global.Print = true;
 	}
 }
