@@ -219,7 +219,7 @@ public class CDbManager
 
 					m_entry.Description = name;
 
-					var array = new fe(m_entries);
+					var array = new DbRefEntryVector(m_entries);
 					int pos = array.PushBack(m_entry);
 
 					m_entries = (DB_Ref_Entry[])array;
@@ -315,7 +315,7 @@ public class CDbManager
 			// DEL
 			if (PRIRIRO.CMessageBox.show(m_data.panel, "You are about to remove the entry: \"" + m_entry.Description + "\"\nDo you want to continue ?"))
 			{
-				var	entries = new fe(m_entries);
+				var	entries = new DbRefEntryVector(m_entries);
 				var entry = m_entry;
 				// RemoveElementAt returns the removed index, or a negative value when the entry is
 				// not found. Removing the first item selects index -1, which clears the selection.
@@ -339,9 +339,15 @@ public class CDbManager
 		else if (sender == data.cancel)
 		{
 			// CANCEL
+			int pos = m_data.selector.SelectedIndex;
+
 			m_entries = m_db.load();
+			// The selector is rebuilt from the reloaded array, so the two stay matched by index.
+			m_data.selector.Items.Clear();
+			m_data.selector.Items.AddRange(m_entries);
+			m_data.selector.SelectedIndex = (pos >= 0 && pos < m_entries.Length) ? pos : 0;
 			// Forced to UNKNOWN so setMode runs even from READ_ONLY, and so the ADD and EDIT
-			// commits are skipped. The selector items are not rebuilt from the reloaded array.
+			// commits are skipped.
 			m_mode = MODE.UNKNOWN;
 			setMode(MODE.READ_ONLY);
 		}
@@ -463,7 +469,7 @@ public class CDbManager
 	/// </summary>
 	private void onRowInserted(object sender, EventArgs e)
 	{
-		var entries = new ff(m_entry.Transponders);
+		var entries = new DbRefTransponderVector(m_entry.Transponders);
 		var row = m_data.grid.CurrentRow;
 
 		if (row != null)
@@ -488,7 +494,7 @@ public class CDbManager
 
 	private void onRowDeleted(object sender, EventArgs e)
 	{
-		var entries = new ff(m_entry.Transponders);
+		var entries = new DbRefTransponderVector(m_entry.Transponders);
 		var list = m_data.grid.SelectedCells;
 
 		if (list != null && list.Count > 0)
@@ -772,7 +778,7 @@ public class CDbManager
 					// partial rows are dropped.
 					if (tp.Frequency != 0 && tp.SymbolRate != 0)
 					{
-						var tmp = new ff(m_entry.Transponders);
+						var tmp = new DbRefTransponderVector(m_entry.Transponders);
 
 						tmp.PushBack(m_tp);
 						m_entry.Transponders = (DB_Ref_Transponder[])tmp;

@@ -610,13 +610,20 @@ public class CPlot : IDisposable
 		m_scale = zoom(m_scale, 1);
 	}
 	
+	/// <summary>
+	/// A band of one width: top and base are equal.
+	/// </summary>
+	protected PointF[] Trapezoid(float center, int width, bool up)
+	{
+		return Trapezoid(center, width, width, up);
+	}
+
 	protected PointF[] Trapezoid(float center, int top, int bottom, bool up)
 	{
 		PointF origin = GridOrigin;
 		
-		// When up is true, the y value is half the distance from the top to the origin, not a
-		// position added to Top.
-		float y = (up == true ? (float)((origin.Y - m_rect.Top) * .5) : (float)(m_rect.Top + (origin.Y + m_rect.Bottom) * .5));
+		// The top edge lies halfway between the origin and the top (up) or the bottom of the area.
+		float y = (up == true ? (float)(m_rect.Top + (origin.Y - m_rect.Top) * .5) : (float)((origin.Y + m_rect.Bottom) * .5));
 		
 		PointF[] points = new PointF[4];
 		

@@ -372,12 +372,12 @@ public class CTabDevConfig : PRIRIRO.ConfigView {
                     legacyIcon.Visible = var && !dev.DMDU;
 
                 if(var) {
-                    uint dmask = dev.Port[i].Mask;
+                    uint dmask = (uint)dev.Port[i].Mask;
 
                     m_data.output[i].panel.Visible = (dmask != 0);
                     m_data.output[i].button.Enabled = (dmask != 0);
 
-                    if((int)dev.Config.Output == (int)CDevConfig.OUTPUT.SEPARATED)
+                    if((int)dev.Config.Output == (int)CDevConfig.OUTPUT.INDEPENDENT)
                         if(i == 0)
                             this.ShowOutput1Label((dev.getItemsCount(dmask) == 0));
                         else if(i == 1)
@@ -747,7 +747,7 @@ public class CTabDevConfig : PRIRIRO.ConfigView {
     // editing ---------------------------------
 
     public void onGridCmd(ChannelCmd cmd, int outputIdx) {
-        if(cmd == ChannelCmd.SELECTION_CHANGE) {
+        if(cmd == ChannelCmd.SELECTION_CHANGE || cmd == ChannelCmd.AddRemove) {
             bool on_align = IsAlignmentTab(outputIdx);
             int grpMask = (int)m_out[outputIdx].grpMask();
             CDevice currentDevice = this.m_dev;
@@ -859,10 +859,9 @@ public class CTabDevConfig : PRIRIRO.ConfigView {
 
             for(int i = 0; i < m_out.Length; ++i) {
                 if(m_data.output[i].panel.Visible) {
-                    if(m_out[i].hold(sender)) {
+                    if(m_out[i].hold(sender))
                         m_out[i].remap(sender, index);
-                        script = m_out[i].map();
-                    }
+                    script |= m_out[i].map();
                 }
             }
 
@@ -1041,7 +1040,7 @@ public class CTabDevConfig : PRIRIRO.ConfigView {
                         list.Probe = req.Probe;
 
                         // update the product configuration raw only for the same kind of device models
-                        uint lc = m_writeConfigVersion;
+                        uint lc = req.Probe.Devices[0].ProdCfg;
                         if((m_dev.RuntimeCfg >> 8) == (lc >> 8))
                             m_dev.RuntimeCfg = lc;
 

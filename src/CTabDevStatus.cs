@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
+using PRIRIRO;
 
 /// <summary>
 /// Status tab: probes the device, then requests temperature and the three user band masks, then

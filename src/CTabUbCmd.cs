@@ -493,15 +493,15 @@ public class CTabUbCmd {
 	}
 
 	void OnFrequencyChanged(DB_UB_Config sender, decimal freq) {
-		// The value from the range replaces what was typed in the edited row. Other selected rows
-		// get the typed value unconverted.
+		// The value from the range replaces what was typed in the edited row and in the other
+		// selected rows.
 		decimal transponder = m_range.getFrequency(freq);
 		sender.frequency = transponder;
 		// Edits spread to all selected rows only when the edited row is selected itself.
 		if (sender.Selected) {
 			for (int i=0; i<m_cfg.Length; ++i)
 				if (m_cfg[i].Selected)
-					m_cfg[i].frequency = freq;
+					m_cfg[i].frequency = transponder;
 		}
 		m_data.grid.InvalidateColumn(m_data.frequency.Index);
 	}
@@ -512,7 +512,7 @@ public class CTabUbCmd {
 		if (sender.Selected) {
 			for (int i=0; i<m_cfg.Length; ++i)
 				if (m_cfg[i].Selected)
-					m_cfg[i].transponder = freq;
+					m_cfg[i].transponder = transponder;
 		}
 		m_data.grid.InvalidateColumn(m_data.transponder.Index);
 	}

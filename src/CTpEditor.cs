@@ -11,6 +11,16 @@ class CTpEditor : CPlot
   private POSITION m_position;
   private ValueType m_pt;
 
+  public CTpEditor(CResource resource, Panel panel)
+    : base(resource, panel, new CPlot.ScaleInfo(10700, 50, 100, 12900), new CPlot.ScaleInfo())
+  {
+    this.iSelectedTp = -1;
+    this.m_position = POSITION.A;
+    // Vertical transponders are drawn above the axis and horizontal ones below it.
+    this.Layout = CPlot.GRID.CENTER;
+    this.Mouse = new CPlot.MouseHandler(new MouseEventHandler(this.editor_MouseMove), new MouseEventHandler(this.editor_MouseDown), new MouseEventHandler(this.editor_MouseUp), new EventHandler(this.editor_MouseLeave));
+  }
+
   public int Channelizer
   {
     get
@@ -146,6 +156,39 @@ class CTpEditor : CPlot
     // The pen is shared, so the dash style is restored before other drawing uses it.
     this.m_pen.DashStyle = DashStyle.Solid;
     g.DrawString(cfg.Channelizer, (Font) this.m_bold, (Brush) new SolidBrush(color), (float) (((double) x2 + (double) x1) * 0.5), num, this.m_format);
+  }
+
+  protected override void paint(Graphics g, RectangleF area)
+  {
+    g.Clear(Color.White);
+    this.paint_grid(true, false);
+    if (this.m_tp != null)
+    {
+      for (int i = 0; i < this.m_tp.Length; ++i)
+      {
+        DB_Ref_Transponder tp = this.m_tp[i];
+        bool vertical = tp.Polarization == POLARIZATION.VERTICAL;
+        Brush brush = (Brush) new SolidBrush(vertical ? Color.FromArgb(224, 247, 172, 0) : Color.FromArgb(224, 60, 218, 236));
+        this.paint_tp(g, ref area, this.Trapezoid((float) tp.Frequency, tp.Top, tp.Bottom, vertical), brush);
+      }
+    }
+    // The user bands on the selected satellite, the selected one filled.
+    if (this.m_cfg != null)
+    {
+      for (int i = 0; i < this.m_cfg.Length; ++i)
+      {
+        if (this.m_cfg[i].Position == this.m_position)
+          this.paint_ub(g, ref area, i == this.iSelectedTp ? Color.Red : Color.Black, this.m_cfg[i], i == this.iSelectedTp);
+      }
+    }
+    if (this.m_pt != null)
+      this.paint_coordinates(base[((PointF) this.m_pt).X] + " MHz");
+  }
+
+  private void editor_MouseMove(object sender, MouseEventArgs e)
+  {
+    this.m_pt = (ValueType) new PointF((float) e.X, (float) e.Y);
+    this.Invalidate(false);
   }
 
   private void editor_MouseDown(object sender, MouseEventArgs e)

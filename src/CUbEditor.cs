@@ -44,6 +44,18 @@ public class CUbEditor : CPlot
   private string m_en50607;
   private string m_en50XXX;
 
+  public CUbEditor(CResource resource, Panel panel)
+    : base(resource, panel, new CPlot.ScaleInfo(900, 50, 100, 2200), new CPlot.ScaleInfo())
+  {
+    this.m_panel = panel;
+    this.iSelectedUb = -1;
+    this.m_pointer = CUbEditor.POINTER.OUTSIDE;
+    this.m_en50494 = resource.get(CResource.STRING.STANDARD_50494);
+    this.m_en50607 = resource.get(CResource.STRING.STANDARD_50607);
+    this.m_en50XXX = resource.get(CResource.STRING.STANDARD_50XXX);
+    this.Mouse = new CPlot.MouseHandler(new MouseEventHandler(this.editor_MouseMove), new MouseEventHandler(this.editor_MouseDown), new MouseEventHandler(this.editor_MouseUp), new EventHandler(this.editor_MouseLeave));
+  }
+
   public void setConfig(CDevChannel.MODE mode, DB_DEV_Config[] config, int gap)
   {
     if (config.Length > 0)
@@ -131,7 +143,7 @@ public class CUbEditor : CPlot
         case POLARIZATION.VERTICAL:
           brush = (Brush) new SolidBrush(Color.FromArgb(224, 247, 172, 0));
           break;
-        case POLARIZATION.CIRCULAR_RHCP:
+        case POLARIZATION.HORIZONTAL:
           brush = (Brush) new SolidBrush(Color.FromArgb(224, 60, 218, 236));
           break;
       }
@@ -159,6 +171,95 @@ public class CUbEditor : CPlot
       }
       return brush;
     }
+  }
+
+  protected override void paint(Graphics g, RectangleF area)
+  {
+    g.Clear(Color.White);
+    this.paint_grid(true, false);
+    if (this.m_config != null)
+    {
+      for (int i = 0; i < this.m_config.Length; ++i)
+      {
+        DB_DEV_Config cfg = this.m_config[i];
+        this.paint_ub(g, ref area, this[cfg], cfg, i == this.iSelectedUb ? Color.Red : Color.Black);
+      }
+    }
+    if (this.m_mode == CDevChannel.MODE.DYNAMIC)
+    {
+      this.paint_legend(new CPlot.Legend[] {
+        new CPlot.Legend(CPlot.Legend.Shape.Rectangle, Color.FromArgb(224, 247, 172, 0), this.m_en50494),
+        new CPlot.Legend(CPlot.Legend.Shape.Rectangle, Color.FromArgb(224, 60, 218, 236), this.m_en50607),
+        new CPlot.Legend(CPlot.Legend.Shape.Rectangle, Color.FromArgb(224, 85, 226, 69), this.m_en50XXX) });
+    }
+    if (this.m_pt != null)
+      this.paint_coordinates(base[((PointF) this.m_pt).X] + " MHz");
+  }
+
+  /// <summary>
+  /// Same footprint as paint_ub draws, so a press hits what is shown.
+  /// </summary>
+  private CUbEditor.POINTER hit(DB_DEV_Config cfg, float X, float Y)
+  {
+    PointF[] trapezoid = this.m_gap != 0 ?
+      this.Trapezoid((float) cfg.Frequency, cfg.Bandwidth, cfg.Bandwidth + this.m_gap, true) :
+      this.Trapezoid((float) cfg.Frequency, cfg.Bandwidth, true);
+    return this.Intersection(trapezoid, X, Y);
+  }
+
+  private void editor_MouseDown(object sender, MouseEventArgs e)
+  {
+    if (this.m_config == null)
+      return;
+    // A press on a band selects it; dragging then moves its frequency (top) or its bandwidth
+    // (flanks) from the values it had at the press.
+    for (int i = 0; i < this.m_config.Length; ++i)
+    {
+      CUbEditor.POINTER pointer = this.hit(this.m_config[i], (float) e.X, (float) e.Y);
+      if (pointer != CUbEditor.POINTER.OUTSIDE)
+      {
+        this.iSelectedUb = i;
+        this.m_selected = this.m_config[i];
+        this.m_pointer = pointer;
+        this.m_down = (ValueType) new PointF((float) e.X, (float) e.Y);
+        this.m_freq = (int) this.m_selected.Frequency;
+        this.m_bw = this.m_selected.Bandwidth;
+        this.raise_UserBandSelected(this.m_selected);
+        this.Invalidate(false);
+        return;
+      }
+    }
+  }
+
+  private void editor_MouseMove(object sender, MouseEventArgs e)
+  {
+    this.m_pt = (ValueType) new PointF((float) e.X, (float) e.Y);
+    if (this.m_down != null && this.m_selected != null)
+    {
+      int delta = base[(float) e.X] - base[((PointF) this.m_down).X];
+      switch (this.m_pointer)
+      {
+        case CUbEditor.POINTER.CENTER:
+          this.m_selected.Frequency = (decimal) (this.m_freq + delta);
+          break;
+        case CUbEditor.POINTER.LEFT:
+          this.m_selected.Bandwidth = this.m_bw - 2 * delta;
+          break;
+        case CUbEditor.POINTER.RIGHT:
+          this.m_selected.Bandwidth = this.m_bw + 2 * delta;
+          break;
+      }
+      this.raise_UserBandModified(this.m_selected);
+    }
+    else if (this.m_config != null)
+    {
+      CUbEditor.POINTER pointer = CUbEditor.POINTER.OUTSIDE;
+      for (int i = 0; i < this.m_config.Length && pointer == CUbEditor.POINTER.OUTSIDE; ++i)
+        pointer = this.hit(this.m_config[i], (float) e.X, (float) e.Y);
+      this.Cursor = pointer == CUbEditor.POINTER.CENTER ? Cursors.Hand :
+        (pointer == CUbEditor.POINTER.OUTSIDE ? Cursors.Default : Cursors.SizeWE);
+    }
+    this.Invalidate(false);
   }
 
   private void editor_MouseUp(object sender, MouseEventArgs e)

@@ -75,6 +75,20 @@ namespace PRIRIRO
 			return this.resetOptions;
 		}
 
+		// PRIRIRO.FactoryResetDlg
+		public void setInput(FactoryResetInput input)
+		{
+			this.resetOptions = input;
+			this.inputComboBox.SelectedIndex = (int)input;
+		}
+
+		// PRIRIRO.FactoryResetDlg
+		private void btnOK_Click(object sender, EventArgs e)
+		{
+			// The combo items follow the enum declaration order, so the index is the value.
+			this.resetOptions = (FactoryResetInput)this.inputComboBox.SelectedIndex;
+		}
+
 		private void disposeComponents()
 		{
 			IDisposable disposable = this.components;

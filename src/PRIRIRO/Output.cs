@@ -120,7 +120,7 @@ namespace PRIRIRO
             if (m_channelsGroup == 0)
                 m_channelsGroup = m_group;
 
-            if (CDevChannel.Config.Mode.Alignment == cc.mode)
+            if (CDevChannel.MODE.ALIGN == cc.mode)
                 Text = "Alignment Channel Selection";
 
             // The array is always 32 long to match the 32 bits of the masks, so m_cfg is assumed
@@ -307,7 +307,7 @@ namespace PRIRIRO
       // value.
       for (int i = 0; i < m_cfg.Length; ++i)
       {
-        if (CDevChannel.Config.Mode.Alignment == m_channelConfig.mode)
+        if (CDevChannel.MODE.ALIGN == m_channelConfig.mode)
         {
             if (m_checkBox[i].Checked)
             {

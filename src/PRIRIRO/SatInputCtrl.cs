@@ -212,8 +212,21 @@ namespace PRIRIRO
         {
         }
 
+        /// <summary>
+        /// Single wideband LNB: modes 0x10 to 0x40 select satellite A to D.
+        /// </summary>
+        private void setSingleLnb(byte mode)
+        {
+            hideCtrls(true, true);
+            setWideband(mode);
+            this.Visible = true;
+        }
+
         private void setWideband(byte mode)
         {
+            wideLabelA.Text = "Wideband LNB\nSat " + (char)('A' + (mode >> 4) - 1);
+            wideLabelA.Visible = true;
+            pictureBoxA.Visible = true;
         }
 
         private void hideCtrls([MarshalAs(UnmanagedType.U1)]bool q, [MarshalAs(UnmanagedType.U1)]bool wb)

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -13,6 +15,56 @@ namespace PRIRIRO
         #endregion
 
         #region Public Members
+        public UserBandsGrid(CResource resource, int outputIdx)
+        {
+            InitializeComponent();
+
+            m_outputIdx = outputIdx;
+
+            m_en50494 = resource.get(CResource.STRING.STANDARD_50494);
+            m_en50607 = resource.get(CResource.STRING.STANDARD_50607);
+            m_en50XXX = resource.get(CResource.STRING.STANDARD_50XXX);
+
+            en50494.HeaderText = m_en50494;
+            en50607.HeaderText = m_en50607;
+            remap.HeaderText = m_en50607;
+
+            // The cell values are STANDARD, so the combo items carry the enum itself as value.
+            standard.ValueType = typeof(STANDARD);
+            standard.DataSource = new List<KeyValuePair<STANDARD, string>> {
+                new KeyValuePair<STANDARD, string>(STANDARD.EN50494, m_en50494),
+                new KeyValuePair<STANDARD, string>(STANDARD.EN50607, m_en50607),
+                new KeyValuePair<STANDARD, string>(STANDARD.EN50XXX, m_en50XXX) };
+            standard.DisplayMember = "Value";
+            standard.ValueMember = "Key";
+
+            position.ValueType = typeof(POSITION);
+            position.DataSource = Enum.GetValues(typeof(POSITION));
+            polarization.ValueType = typeof(POLARIZATION);
+            polarization.DataSource = Enum.GetValues(typeof(POLARIZATION));
+
+            DataTable dtPin = new DataTable("dtPin");
+            dtPin.Columns.Add("ID", typeof(Int32));
+            dtPin.Columns.Add("Name", typeof(String));
+            DataRow newRow = dtPin.NewRow();
+            // 256 lies outside the 0..255 PIN range and marks "no PIN".
+            newRow["ID"] = 256;
+            newRow["Name"] = "None";
+            dtPin.Rows.Add(newRow);
+            for (int i = 0; i <= 255; ++i)
+            {
+                newRow = dtPin.NewRow();
+                newRow["ID"] = i;
+                newRow["Name"] = i.ToString();
+                dtPin.Rows.Add(newRow);
+            }
+            pin.DataSource = dtPin;
+            pin.DisplayMember = "Name";
+            pin.ValueMember = "ID";
+
+            PostInit();
+        }
+
         /// <summary>
         /// This replaces the grid's DataSource directly, so the grid no longer reads rows through
         /// bindingSource.
@@ -213,6 +265,22 @@ namespace PRIRIRO
         private void onDataError(object sender, DataGridViewDataErrorEventArgs e)
         {
             Console.WriteLine("{0}: column({1}) row({2})", grid.Name, e.ColumnIndex, e.RowIndex);
+        }
+
+        /// <summary>
+        /// Frequencies are typed with a point or a comma as decimal separator.
+        /// </summary>
+        private void onCellParsing(object sender, DataGridViewCellParsingEventArgs e)
+        {
+            string text = e.Value as string;
+            decimal value;
+
+            if (e.DesiredType == typeof(decimal) && text != null &&
+                Decimal.TryParse(text.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out value))
+            {
+                e.Value = value;
+                e.ParsingApplied = true;
+            }
         }
 
         private void addRemButton_Click(object sender, EventArgs e)

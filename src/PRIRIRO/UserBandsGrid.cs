@@ -196,7 +196,7 @@ namespace PRIRIRO
             // bindingSource
             // 
             this.bindingSource.AllowNew = true;
-            this.bindingSource.DataSource = typeof(PRIRIRO.DB_DEV_Config);
+            this.bindingSource.DataSource = typeof(DB_DEV_Config);
             // 
             // gridButtonPanel
             // 

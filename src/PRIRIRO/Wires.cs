@@ -203,6 +203,39 @@ namespace PRIRIRO
 			Location = p;
 		}
 
+		// Builds the wire of one output in this control's coordinates: from the start point to a
+		// vertical run halfway to the table, then across to the table at endVPos. A left-side
+		// output first leaves its button leftwards and turns to the start point.
+		protected void UpdateLine(int outIdx)
+		{
+			Point start = (outIdx == 0) ? startPos1 : startPos2;
+			Point btn = (outIdx == 0) ? btnPos1 : btnPos2;
+			bool leftSide = (outIdx == 0) ? leftSide1 : leftSide2;
+			// endVPos and tableXPos are in the parent's coordinates.
+			int endY = ((outIdx == 0) ? endVPos1 : endVPos2) - this.Location.Y;
+			int endX = tableXPos - this.Location.X;
+			int midX;
+			Point[] line;
+
+			if (leftSide)
+			{
+				midX = (btn.X + endX) / 2;
+				line = new Point[] { btn, new Point(start.X, btn.Y), start,
+					new Point(midX, start.Y), new Point(midX, endY), new Point(endX, endY) };
+			}
+			else
+			{
+				midX = (start.X + endX) / 2;
+				line = new Point[] { start, new Point(midX, start.Y),
+					new Point(midX, endY), new Point(endX, endY) };
+			}
+
+			if (outIdx == 0)
+				line1 = line;
+			else
+				line2 = line;
+		}
+
 		public new void Update()
 		{
 			UpdateLine(0);
@@ -211,11 +244,12 @@ namespace PRIRIRO
 
 			Visible = true;
 
-			// Invalidating the parent over this region repaints what lies beneath, because the
-			// control is opaque and draws no background of its own.
+			// Invalidating the parent over this control's bounds repaints what lies beneath,
+			// because the control is opaque and draws no background of its own. (Its Region is
+			// null, which Mono's Invalidate(Region) does not accept.)
 			if (Parent != null)
 			{
-				Parent.Invalidate(Region);
+				Parent.Invalidate(Bounds);
 				Invalidate();
 			}
 		}
