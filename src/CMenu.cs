@@ -1010,4 +1010,49 @@ public partial class CMenu
         return item;
     }
 
+    /// <summary>
+    /// Caption and tooltip come from the resource strings named after the item: MENU_SETUP_MODE_*
+    /// for the output modes, MENU_SETUP_INPUT_* for the inputs (Sat ABCD for both ABCD items, the
+    /// quattro A to D captions for the single wideband ports), MENU_SETUP_* for the rest.
+    /// </summary>
+    private ToolStripMenuItem createSetupItem(SETUP id)
+    {
+        CResource.STRING strID;
+        CResource.STRING tipID = CResource.STRING.EMPTY;
+        string name = id.ToString();
+
+        switch (id)
+        {
+            case SETUP.QUATTRO_ABCD:
+            case SETUP.WIDEBAND_ABCD:
+                strID = CResource.STRING.MENU_SETUP_INPUT_SAT_ABCD;
+                break;
+            case SETUP.WIDEBAND_A:
+            case SETUP.WIDEBAND_B:
+            case SETUP.WIDEBAND_C:
+            case SETUP.WIDEBAND_D:
+                strID = (CResource.STRING)Enum.Parse(typeof(CResource.STRING), "MENU_SETUP_INPUT_QUATTRO_" + name.Substring(9));
+                break;
+            default:
+                string prefix = (id <= SETUP.STATIC_LEGACY) ? "MODE_" : (id <= SETUP.HYBRID) ? "INPUT_" : "";
+                strID = (CResource.STRING)Enum.Parse(typeof(CResource.STRING), "MENU_SETUP_" + prefix + name);
+                break;
+        }
+        // Not every item has a tooltip string; those without one get none.
+        Enum.TryParse<CResource.STRING>("TOOLTIP_" + strID.ToString(), out tipID);
+        if (id == SETUP.QUATTRO_ABCD)
+        {
+            tipID = CResource.STRING.TOOLTIP_MENU_SETUP_INPUT_QUATTRO_ABCD;
+        }
+
+        ToolStripMenuItem item = new SetupMenuItem(id, m_resource.get(strID), setupEvHandler);
+        if (tipID > 0)
+        {
+            item.ToolTipText = m_resource.get(tipID);
+            item.AutoToolTip = true;
+        }
+
+        return item;
+    }
+
 }

@@ -82,6 +82,37 @@ namespace PRIRIRO
             }
         }
 
+        /// <summary>
+        /// The ODU log button of the configuration view does what Task > Read log does.
+        /// </summary>
+        private void oduLogBtn_Click(object sender, EventArgs e)
+        {
+            onTaskReadLog();
+        }
+
+        /// <summary>
+        /// Sends the frames of a .dsq file to the programmer's memory, one record per frame: its
+        /// length byte, then its bytes.
+        /// </summary>
+        private void storeDsqFileInProgrammer(string filename)
+        {
+            ByteBuffer data = new ByteBuffer(0);
+            uint frames = 0;
+            using (CDiseqcFile file = new CDiseqcFile(filename))
+            {
+                for (byte[] line = file.readLine(); line != null; line = file.readLine())
+                {
+                    data.PushBack((byte)line.Length);
+                    data.PushBack(line);
+                    frames++;
+                }
+            }
+            var req = new CRequest(CRequest.TYPE.PROGRAMMER_DSQ_UPDATE);
+            req.sectorData = data;
+            req.numOfSectors = frames;
+            onRequest(this, req);
+        }
+
         private void onLoadFromFile(String filename)
         {
             // A cancelled file dialog gives null. Previous.name then keeps its last value, but the
@@ -578,7 +609,7 @@ namespace PRIRIRO
 
             switch (viewItem)
             {
-                case CMenu.VIEW.CFG:
+                case CMenu.VIEW.ADVANCED_MODE:
                     {
                         // Reloads the configuration tab only when it is the visible screen. In any
                         // other view the item has no effect.
@@ -666,7 +697,7 @@ namespace PRIRIRO
 
                 case CMenu.DEBUG.SCRIPT_SUMMARY:
                     {
-                        var f = m_dialog.save("Script Summary file", CFileDialog.EXT.TXT);
+                        var f = m_dialog.save("Script Summary file", new CFileDialog.EXT[] { CFileDialog.EXT.TXT });
                         if (f != null)
                         {
                             CScriptSummary.ToFile(f.name);
@@ -709,7 +740,7 @@ namespace PRIRIRO
 
                 case CMenu.DEBUG.DUMP_CONFIG:
                     {
-                        var f = m_dialog.save("Dump file", CFileDialog.EXT.BIN);
+                        var f = m_dialog.save("Dump file", new CFileDialog.EXT[] { CFileDialog.EXT.BIN });
                         if (f != null)
                         {
                             var req = new CRequest(CRequest.TYPE.DEVICE_DUMP);
@@ -777,11 +808,14 @@ namespace PRIRIRO
             }
             else
             {
-                // Any other interface drops the Bluetooth link and asks for USB. The item is
-                // checked without waiting for the result.
+                // Any other interface drops the Bluetooth and MQTT links and asks for USB. The
+                // item is checked without waiting for the result.
                 var req = new CBTRequest(CRequest.BT_CMD.BT_DISCONNECT);
                 req.conUSB = true;
                 m_worker.IPC.post(req);
+                var mqtt = new CMQTTRequest(CRequest.MQTT_CMD.MQTT_DISCONNECT);
+                mqtt.conUSB = true;
+                m_worker.IPC.post(mqtt);
 
                 item.Checked = true;
             }
@@ -838,7 +872,7 @@ namespace PRIRIRO
             if (WindowState == FormWindowState.Normal)
             {
                 AppSettings.Default.ClientSize = this.ClientSize;
-                AppSettings.Default.StartPosition = this.StartPosition;
+                AppSettings.Default.StartPosition = this.Location;
             }
             AppSettings.Default.WindowState = WindowState;
             // The last Bluetooth address and MQTT device id are saved so the next start can reuse
@@ -855,7 +889,7 @@ namespace PRIRIRO
             // Size and position are applied before WindowState, so the normal bounds are already
             // in place if the window opens maximized.
             this.ClientSize = AppSettings.Default.ClientSize;
-            this.StartPosition = AppSettings.Default.StartPosition;
+            this.Location = AppSettings.Default.StartPosition;
             this.WindowState = AppSettings.Default.WindowState;
             m_worker.BleAdr = AppSettings.Default.BleAdr;
             m_worker.MqttUID = AppSettings.Default.MqttDevUID;

@@ -8,8 +8,46 @@ using RGReturn = System.UInt32;
 namespace PRIRIRO {
    public partial class Form1 : System.Windows.Forms.Form	{
 
+      private CWorker         m_worker;
+      private CResource       m_resource;
+      private CMenu           m_menu;
+      private CVersion        m_version;
+      private CFileDialog     m_dialog;
+      private WaitControl     m_waitCtrl;
+      private CTabDevStatus   m_tabDevStatus;
+      private CTabUbCmd       m_tabUbCmd;
+      private CTabDevConfig   m_tabDevCfg;
+      private CTabDevSelect   m_tabDevSelect;
+      private CTabBackground  m_tabBackground;
+      private CTabDevSelftest m_tabDevSelftest;
+      private CTabProgrammer  m_tabProgrammer;
+      private tab_update      m_tabDevUpdate;
+      private FrameGenPanel   m_tabFrameGenPanel;
+      private LoggerForm      m_loggerPanel;
+      private VIEW            m_view;
+      private ViewPanel[]     m_views;
+      private CDevice         m_device;
+      private CRequest        m_snifferReq;
+      private bool            m_usbDetected;
+      private bool            m_bleDetected;
+      private bool            m_mqttDetected;
+      private Label           m_labelQuickMenu;
+      private Button          m_buttonCreateCfg;
+      private Button          m_buttonReadCfg;
+      private Button          m_btnFrameGen;
+      private Panel           m_panelQuickMenu;
+
 		//==================================================================
       // I - CONSTRUCTOR/DESTRUCTOR
+
+      public Form1(CWorker worker) {
+         m_worker = worker;
+         m_tabFrameGenPanel = new FrameGenPanel();
+         InitializeComponent();
+         CreateQuickMenu();
+         // Constructor reads Handle, which creates the window handle it registers.
+         Constructor();
+      }
 
       //------------------------------------------------------------------
       // CONSTRUCTOR.
@@ -291,6 +329,26 @@ namespace PRIRIRO {
       }
 
       //------------------------------------------------------------------
+      // USB PLUG NOTIFICATIONS (registered by Constructor for this window)
+
+      private const int WM_DEVICECHANGE = 0x0219;
+      private const int DBT_DEVICEARRIVAL = 0x8000;
+      private const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
+
+      protected override void WndProc(ref Message m) {
+         if (m.Msg == WM_DEVICECHANGE && m_worker != null) {
+            int e = (int)m.WParam;
+            if (e == DBT_DEVICEARRIVAL) {
+               onRequest(this, new CProgDetectRequest(USB_EVENT.CONNECTED));
+            }
+            else if (e == DBT_DEVICEREMOVECOMPLETE) {
+               onRequest(this, new CProgDetectRequest(USB_EVENT.REMOVED));
+            }
+         }
+         base.WndProc(ref m);
+      }
+
+      //------------------------------------------------------------------
       // CREATE QUICK MENU
 
       private void CreateQuickMenu() {
@@ -325,7 +383,7 @@ namespace PRIRIRO {
          btnReadCfg.Visible = false;
 
          btnFrameGen.Location = new System.Drawing.Point(20, 90);
-		   btnFrameGen.Name = "btnReadCfg";
+		   btnFrameGen.Name = "btnFrameGen";
 		   btnFrameGen.Size = new System.Drawing.Size(240, 23);
 		   btnFrameGen.TabIndex = 12;
 		   btnFrameGen.Text = "Frame generator";
@@ -470,7 +528,7 @@ namespace PRIRIRO {
              if (requests[1] != null) {
                  // When checkLayout is set, the file must fit the memory layout of the probed OS,
                  // otherwise the whole three-step sequence is dropped.
-                 if (checkLayout && CMemory.get_Layout(os).accept(requests[1]) == false) {
+                 if (checkLayout && CMemory.Layout(os).accept(requests[1]) == false) {
                      showMsg(MsgBoxType.warn, "This update is not compatible with your device");
                  } else {
                      // The completion handler is attached to the last step, so the reset prompt
