@@ -349,6 +349,7 @@ public class SimDevice
     public const string NAME = "SIM-5151";
     public const string HWID = "SIM5151-HW-00001";  // 16 bytes
     public const int LOG_ADDRESS = 0x17000;       // the log sector of Entropic firmware >= 263
+    public const int BURNIN_ADDRESS = 0x1000;     // the burn in sector (CMemory.Layout(OS.IOS))
 
     private byte[] m_config;
     private byte[] m_serial1 = { (byte)'N', 0, 23, 11, 0, 0, 0x30, 0x39 };
@@ -358,6 +359,16 @@ public class SimDevice
     private sbyte m_temperature = 38;
     private int m_logPos;
     private DateTime m_logTime;
+    private TimeSpan m_clock;      // how far the device's clock runs ahead of this machine's
+    private readonly DateTime m_made = DateTime.Now;
+
+    // Burn in: the run's header [status, flags, duration hi, lo] (status bit 0 set, 1 completed,
+    // 2 failed, 7 waiting for the next boot), when it started, minutes sampled, reboots.
+    private byte[] m_burnIn = new byte[4];
+    private DateTime m_burnInStart;
+    private int m_burnInSamples;
+    private int m_burnInReboots;   // since the last sample
+    private int m_burnInErrors;    // during the run
 
     // Until the next boot.
     private int m_mode;        // NVRAM area entered (sub-command), -1 none
@@ -372,6 +383,8 @@ public class SimDevice
     private bool m_compress;
     private List<byte> m_uart;
     private List<byte> m_history;
+    private byte[] m_run;      // the last spectrum run [b2, f1/f2, samples]
+    private byte[] m_capture;  // its levels
 
     public SimDevice()
     {
@@ -403,9 +416,35 @@ public class SimDevice
     /// </summary>
     public int Boots { get; private set; }
 
+    /// <summary>
+    /// Time passes for the device: its clock (burn in, running hours) moves on.
+    /// </summary>
+    public void Elapse(TimeSpan time)
+    {
+        m_clock += time;
+    }
+
     internal void boot()
     {
         Boots++;
+        // A running burn in counts the reboot (too many fail it); one set for the next boot starts now.
+        burnIn();
+        if ((m_burnIn[0] & 0x87) == 0x01)
+        {
+            m_burnInReboots++;
+            if (++m_burnInErrors > (m_burnIn[1] >> 5))
+            {
+                sample();
+                m_burnIn[0] |= 0x04;
+                writeBurnIn();
+            }
+        }
+        else if ((m_burnIn[0] & 0x81) == 0x81)
+        {
+            m_burnIn[0] &= 0x7F;
+            m_burnInStart = now();
+            writeBurnIn();
+        }
         m_mode = -1;
         m_burst = false;
         m_write = null;
@@ -415,6 +454,8 @@ public class SimDevice
         m_terminal = false;
         m_uart = new List<byte>();
         m_history = new List<byte>();
+        m_run = null;
+        m_capture = null;
     }
 
     /// <summary>
@@ -424,6 +465,7 @@ public class SimDevice
     {
         if (f == null || f.Length == 0)
             return null;
+        burnIn();
         if (m_terminal && f[0] != 0xFE && f[0] != 0xBA)
         {
             // Typed text for the device's console, which echoes the line.
@@ -474,9 +516,7 @@ public class SimDevice
             case 0x81:
             {
                 int ub = (f[1] >> 3) & 0x1F;
-                int v = word(16 + ub);
-                int bw = ((v >> 14) & 0x3F) | (((v & (1 << 23)) != 0) ? 0x40 : 0);
-                return new byte[] { 0x74, (byte)(ub << 3), (byte)(bw + 1) };
+                return new byte[] { 0x74, (byte)(ub << 3), (byte)bandwidth(ub) };
             }
             case 0x70:
             case 0x71:
@@ -540,12 +580,25 @@ public class SimDevice
                 boot();
                 return ack;
             case 0xB6:
-                // Clear log: 5A 00 FF FF.
-                if (f.Length != 7 || f[2] != 0x5A || f[3] != 0 || f[4] != 0xFF || f[5] != 0xFF)
+                if (f.Length != 7 || f[2] != 0x5A)
                     return null;
+                if (f[3] != 0 || f[4] != 0xFF || f[5] != 0xFF)
+                    return reply(0xB6, new byte[] { runBurnIn(f[3], f[4], f[5]) });
+                // Clear log: 5A 00 FF FF.
                 m_flash.Remove(LOG_ADDRESS >> 12);
                 m_logPos = 0;
                 return ack;
+            case 0xB7:
+                return reply(0xB7, new byte[] { m_burnIn[0], (byte)(m_burnInErrors >> 8), (byte)m_burnInErrors,
+                    (byte)(m_burnInSamples >> 8), (byte)m_burnInSamples });
+            case 0xB8:
+            {
+                // Reboots, running hours, lowest and highest temperature (2 degree steps from -54).
+                int hours = (int)(now() - m_made).TotalHours;
+                byte t = (byte)((m_temperature + 54) / 2);
+                return reply(0xB8, new byte[] { (byte)(Boots >> 16), (byte)(Boots >> 8), (byte)Boots,
+                    (byte)(hours >> 16), (byte)(hours >> 8), (byte)hours, t, t });
+            }
             case 0xA8:
                 return reply(0xA8, bigEndian(Module1.crc32(Flash(f[2] << 12, 4096))));
             case 0xA3:
@@ -594,18 +647,43 @@ public class SimDevice
                 m_address = address;
                 m_readPos = 0;
                 return null;
-            case 0x06: // program read, LZ: [n_hi, n_lo, 10, 00] + token stream of one sector
-            {
+            case 0x06: // program read, LZ: one sector
                 m_mode = 6;
-                byte[] packed = Module1.CompressLZ(Flash(address, 4096)) ?? new byte[0];
-                m_read = new byte[4 + packed.Length];
-                m_read[0] = (byte)(packed.Length >> 8);
-                m_read[1] = (byte)packed.Length;
-                m_read[2] = 0x10;
-                packed.CopyTo(m_read, 4);
+                m_read = lz(Flash(address, 4096));
                 m_readPos = 0;
                 return null;
-            }
+            case 0x07: // spectrum: run [b2, f1/f2, samples], capture area [80|mask], run again [A0|mask]
+                if (f.Length == 7)
+                {
+                    m_run = new byte[5];
+                    Array.Copy(f, 2, m_run, 0, 5);
+                    m_capture = capture();
+                    return new byte[] { 0x74 };
+                }
+                if (f.Length != 3 || m_capture == null)
+                    return null;
+                m_mode = 7;
+                m_readPos = 0;
+                if ((f[2] & 0xF0) == 0x80)
+                {
+                    m_read = ((f[2] & 7) != 0) ? lz(m_capture) : m_capture;
+                    return ((f[2] & 7) != 0) ? new byte[] { 0xAE } : null;
+                }
+                if ((f[2] & 0xF0) == 0xA0)
+                {
+                    // The new capture as its difference to the last one; the start comes with the answer.
+                    byte[] again = capture();
+                    byte[] diff = new byte[again.Length];
+                    for (int i = 0; i < diff.Length; i++)
+                        diff[i] = (byte)(again[i] - m_capture[i]);
+                    m_capture = again;
+                    m_read = lz(diff);
+                    m_readPos = Math.Min(32, m_read.Length);
+                    byte[] first = new byte[m_readPos];
+                    Array.Copy(m_read, first, first.Length);
+                    return first;
+                }
+                return null;
             case 0x10: // write
                 if (m_write != null)
                     for (int i = 2; i < f.Length; i++)
@@ -620,7 +698,7 @@ public class SimDevice
                 {
                     data = Flash(m_address + m_readPos, f[2]);
                 }
-                else if ((m_mode == 1 || m_mode == 6) && m_read != null)
+                else if ((m_mode == 1 || m_mode == 6 || m_mode == 7) && m_read != null)
                 {
                     data = new byte[Math.Min(f[2], m_read.Length - m_readPos)];
                     Array.Copy(m_read, m_readPos, data, 0, data.Length);
@@ -710,6 +788,106 @@ public class SimDevice
             }
             sector[(address + i) & 0xFFF] = data[i];
         }
+    }
+
+    /// <summary>
+    /// An LZ read: [n_hi, n_lo, u_hi, u_lo] + the token stream of data.
+    /// </summary>
+    private static byte[] lz(byte[] data)
+    {
+        byte[] packed = Module1.CompressLZ(data) ?? new byte[0];
+        byte[] read = new byte[4 + packed.Length];
+        read[0] = (byte)(packed.Length >> 8);
+        read[1] = (byte)packed.Length;
+        read[2] = (byte)(data.Length >> 8);
+        read[3] = (byte)data.Length;
+        packed.CopyTo(read, 4);
+        return read;
+    }
+
+    /// <summary>
+    /// The levels of the last spectrum run, one per sample from start to stop MHz: the noise
+    /// floor, with the user bands of the database standing above it.
+    /// </summary>
+    private byte[] capture()
+    {
+        int start = (m_run[1] << 4) | (m_run[2] >> 4);
+        int stop = ((m_run[2] & 0x0F) << 8) | m_run[3];
+        byte[] levels = new byte[(m_run[4] + 1) * 16];
+        for (int i = 0; i < levels.Length; i++)
+        {
+            double mhz = start + (stop - start) * (double)i / Math.Max(1, levels.Length - 1);
+            levels[i] = 40;
+            for (int ub = 0; ub < 32; ub++)
+                if ((word(16 + ub) & 0x3FFF) != 0 && Math.Abs(mhz - ((word(16 + ub) & 0x3FFF) / 8.0 + 300)) <= bandwidth(ub) / 2.0)
+                    levels[i] = 160;
+        }
+        return levels;
+    }
+
+    /// <summary>
+    /// Start (flags bit 0) or stop a burn in of duration minutes; the answer is its status.
+    /// </summary>
+    private byte runBurnIn(byte flags, byte durationHi, byte durationLo)
+    {
+        if ((flags & 1) != 0)
+        {
+            // A new run starts in an erased sector, at once or on the next boot (Delay).
+            m_flash.Remove(BURNIN_ADDRESS >> 12);
+            m_burnIn = new byte[] { (byte)(((flags & 2) != 0) ? 0x81 : 0x01), flags, durationHi, durationLo };
+            m_burnInStart = now();
+            m_burnInSamples = 0;
+            m_burnInReboots = 0;
+            m_burnInErrors = 0;
+        }
+        else if (m_burnIn[0] != 0)
+        {
+            m_burnIn[0] &= 0xFE;
+            m_burnIn[1] = flags;
+        }
+        writeBurnIn();
+        return m_burnIn[0];
+    }
+
+    /// <summary>
+    /// A running burn in writes one sample per minute into its sector, up to its duration.
+    /// </summary>
+    private void burnIn()
+    {
+        if ((m_burnIn[0] & 0x87) != 0x01)
+            return;
+        int duration = Math.Min((m_burnIn[2] << 8) | m_burnIn[3], (4096 - 8) / 2); // what the sector holds
+        int minutes = (int)Math.Min(duration, (now() - m_burnInStart).TotalMinutes);
+        if (minutes <= m_burnInSamples)
+            return;
+        while (m_burnInSamples < minutes)
+            sample();
+        if (m_burnInSamples == duration)
+            m_burnIn[0] |= 0x02;
+        writeBurnIn();
+    }
+
+    /// <summary>
+    /// [temperature, a cleared bit per reboot since the last sample].
+    /// </summary>
+    private void sample()
+    {
+        writeFlash(BURNIN_ADDRESS + 8 + 2 * m_burnInSamples++, new byte[] { (byte)m_temperature, (byte)(0xFF << Math.Min(8, m_burnInReboots)) });
+        m_burnInReboots = 0;
+    }
+
+    /// <summary>
+    /// The burn in header: the run's 4 bytes and a copy of them.
+    /// </summary>
+    private void writeBurnIn()
+    {
+        if (m_burnIn[2] != 0 || m_burnIn[3] != 0)
+            writeFlash(BURNIN_ADDRESS, new byte[] { m_burnIn[0], m_burnIn[1], m_burnIn[2], m_burnIn[3], m_burnIn[0], m_burnIn[1], m_burnIn[2], m_burnIn[3] });
+    }
+
+    private DateTime now()
+    {
+        return DateTime.Now + m_clock;
     }
 
     /// <summary>
@@ -823,6 +1001,15 @@ public class SimDevice
         return BitConverter.ToInt32(m_config, 4 * index);
     }
 
+    /// <summary>
+    /// The width of a user band in MHz.
+    /// </summary>
+    private int bandwidth(int ub)
+    {
+        int v = word(16 + ub);
+        return (((v >> 14) & 0x3F) | (((v & (1 << 23)) != 0) ? 0x40 : 0)) + 1;
+    }
+
     private static byte[] mask(uint value)
     {
         return new byte[] { 0x74, (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
@@ -848,7 +1035,7 @@ public class SimDevice
 
     /// <summary>
     /// The database the device leaves the factory with: its configuration version, name, LOs
-    /// 9750/10600 and eight user bands on output 1 (the output the programmer is on, PIO).
+    /// 9750/10600, two outputs and eight user bands on output 1 (the output the programmer is on, PIO).
     /// </summary>
     private static byte[] factoryConfig()
     {
@@ -860,6 +1047,7 @@ public class SimDevice
             w[1 + i] = BitConverter.ToInt32(name, 4 * i);
         w[5] = 9750 | (10600 << 16);
         w[6] = 9750 | (10600 << 16);
+        w[7] = (0x3 << 8) | (0x3 << 4); // outputs 1 and 2, DiSEqC on both
         w[9] = w[10] = w[11] = 0xFF;
         int[] freq = { 1210, 1420, 1680, 2040, 985, 1050, 1115, 1275 };
         for (int i = 0; i < freq.Length; i++)

@@ -310,6 +310,36 @@ public class SelfTestTests : IDisposable
     }
 
     [Fact]
+    public void StartedBurnInReportsItsStatusAndWritesItsSamples()
+    {
+        sta(() =>
+        {
+            using (Form form = new Form())
+            {
+                CTabDevSelftest tab = Tab(form);
+                CTabDevSelftest.Data data = (CTabDevSelftest.Data)field(tab, "m_data");
+                data.modeBurnIn.Checked = true;
+                data.burnInRun.duration.Value = 5;
+                data.burnInRun.start.PerformClick();
+                Wait();
+                SimProgrammer.Instance.Device.Elapse(TimeSpan.FromMinutes(3));
+                ((PRIRIRO.BurnInStatusControl)field(tab, "m_burnInStatusCntrl")).updateBtn.PerformClick();
+                Wait();
+
+                MyCommLib.CNvramBurnInStatus status = (MyCommLib.CNvramBurnInStatus)field(tab, "m_burnInStatus");
+                Assert.True(status.Set && !status.Completed);
+                Assert.Equal(3, status.Time);
+
+                ((PRIRIRO.SelfTestButtons)field(tab, "m_buttons")).read.PerformClick();
+                Wait();
+                CBurnIn.Samples samples = (CBurnIn)field(tab, "m_burnIn");
+                Assert.Equal(3, samples.Count);
+                Assert.Equal(5, ((CBurnIn.Command)(CBurnIn)field(tab, "m_burnIn")).Duration);
+            }
+        });
+    }
+
+    [Fact]
     public void SavedBurnInFileLoadsBackByDrop()
     {
         sta(() =>
@@ -395,7 +425,7 @@ public class SelfTestTests : IDisposable
         });
     }
 
-    [Fact(Skip = "the simulated device (stubs/SimProgrammer.cs) answers no spectrum capture yet: [7F,07,..] run and [7F,07,0x80|mask] capture read")]
+    [Fact]
     public void SpectrumReadFillsThePlotAndExportsItsCsv()
     {
         sta(() =>
