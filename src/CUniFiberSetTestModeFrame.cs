@@ -13,7 +13,8 @@ public class CUniFiberSetTestModeFrame : global::CUniFiberFrame
 
 /// <summary>
 /// Tests run in test mode: command 146, subcommand 14 and the test number in byte 3, to the device
-/// address in byte 1. The reply is the single acknowledgement byte 85.
+/// address in byte 1. The reply is the single acknowledgement byte 85. No frame fixes the test
+/// numbers: they are 1 to 5 in the order the frame generator lists the tests.
 /// </summary>
 public class CUfTestFrame : global::CUniFiberFrame
 {

@@ -92,10 +92,10 @@ public static partial class Module1
         box(null, text, "Info", MessageBoxButtons.OK, MessageBoxIcon.Information);
     }
 
-    // Failures and cautions ("Operation failed", power supply, advanced mode).
+    // Failures ("Operation failed", power supply, invalid command).
     public static void amr(string text)
     {
-        showWarning(text);
+        showError(text);
     }
 
     // Information ("not supported" and the like).

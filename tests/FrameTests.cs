@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using PRIRIRO;
@@ -46,7 +47,7 @@ public class FrameTests
     }
 
     private int[] m_frequency;
-    public void onFrequency(int ub, int mhz) { m_frequency = new[] { ub, mhz }; }
+    private void onFrequency(int ub, int mhz) { m_frequency = new[] { ub, mhz }; }
 
     [Fact]
     public void UnicableIIFrequencyQueryParsesItsReplyAndRejectsAnotherBand()
@@ -54,7 +55,7 @@ public class FrameTests
         CFilter f = CProbeFilter.find(new byte[] { 0x7D, 2 << 3 }, false);
         Assert.Equal("CFrameUbFreq", f.GetType().Name);
         var ev = f.GetType().GetEvent("Freq"); // the status tab's subscription
-        ev.AddEventHandler(f, Delegate.CreateDelegate(ev.EventHandlerType, this, GetType().GetMethod("onFrequency")));
+        ev.AddEventHandler(f, Delegate.CreateDelegate(ev.EventHandlerType, this, GetType().GetMethod("onFrequency", BindingFlags.NonPublic | BindingFlags.Instance)));
 
         // word 0x44E = 1102, plus the 100 MHz offset
         Assert.Equal(0, f.onAnswer(new byte[] { 0x74, (2 << 3) | 0x04, 0x4E }));

@@ -98,9 +98,6 @@ namespace MyCommLib
     public class CFrameRouteUARTCmd : CCrcFrame
     {
         /// <summary>
-        /// Values are the low three bits of the configuration; 1 and 7 are not named.
-        /// </summary>
-        /// <summary>
         /// Configurations the program sends: STANDBY routes nothing; TERMINAL routes the UART
         /// (written as 1, like Route) with compression (bit 3).
         /// </summary>
@@ -109,6 +106,9 @@ namespace MyCommLib
             public const byte STANDBY = 0x00;
             public const byte TERMINAL = 0x09;
         }
+        /// <summary>
+        /// Values are the low three bits of the configuration; 1 and 7 are not named.
+        /// </summary>
         public enum ROUTE : byte
         {
             UART = 0,
