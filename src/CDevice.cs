@@ -62,7 +62,6 @@ public abstract class CDevice
     private uint m_outputChip;
     private bool m_errors;
     private bool m_warnings;
-    private static Image m_blank;
 
     protected CDevice(global::OS os, TYPE type, int item, uint fw, uint cfg)
     {
@@ -176,17 +175,7 @@ public abstract class CDevice
 
     public Image Image
     {
-        get
-        {
-            Image image = CVersion.Instance().getItemImage(m_item) as Image;
-            if (image == null)
-            {
-                if (m_blank == null)
-                    m_blank = new Bitmap(400, 400);
-                image = m_blank;
-            }
-            return image;
-        }
+        get { return CVersion.Instance().getItemImage(m_item) as Image; }
     }
 
     // capabilities ---------------------------------------------------------
@@ -236,9 +225,7 @@ public abstract class CDevice
     /// </summary>
     public float signalLevel()
     {
-        decimal level = 0;
-        if (m_dacAttenuation != null)
-            level += m_dacAttenuation.Data;
+        decimal level = m_dacAttenuation.Data;
         if (m_powerThreshold != null && m_powerThreshold.Enabled)
             level += m_powerThreshold.Data;
         return (float)(level * 10);
@@ -255,14 +242,13 @@ public abstract class CDevice
         set
         {
             m_db = value;
-            if (value != null)
-                value.configure(this);
+            value.configure(this);
         }
     }
 
     public virtual CRequest ToDsq(string friendlyName)
     {
-        return (m_db != null) ? m_db.ToDsq(this, friendlyName) : null;
+        return m_db.ToDsq(this, friendlyName);
     }
 
     /// <summary>
@@ -270,8 +256,6 @@ public abstract class CDevice
     /// </summary>
     public void ToLocalFile()
     {
-        if (m_db == null)
-            return;
         CFileDialog.EXT[] ext = { CFileDialog.EXT.TXT, CFileDialog.EXT.BIN, CFileDialog.EXT.DSQ, CFileDialog.EXT.LNB };
         CFileDialog.File file = new CFileDialog().save("Save configuration", ext);
         if (file == null)
@@ -287,8 +271,7 @@ public abstract class CDevice
 
     public void refreshLegacyFromDB()
     {
-        if (m_db != null)
-            m_config.Legacy = m_db.getLegacy();
+        m_config.Legacy = m_db.getLegacy();
     }
 
     // configuration --------------------------------------------------------
@@ -309,8 +292,6 @@ public abstract class CDevice
         set
         {
             m_range = value;
-            if (value == null)
-                return;
             value.BandwidthMin = m_bwMin;
             value.BandwidthMax = m_bwMax;
             value.OutFreqMin = m_outFreqMin;
@@ -327,8 +308,6 @@ public abstract class CDevice
     {
         get
         {
-            if (m_channel == null)
-                return null;
             switch (m_config.Mode)
             {
                 case CDevChannel.MODE.ALIGN: return m_channel.Align;
@@ -341,8 +320,7 @@ public abstract class CDevice
 
     public int getItemsCount(uint mask)
     {
-        CDevChannel.Config config = CurrentChannelConfig;
-        return (config != null) ? config.getItemsCount(mask) : 0;
+        return CurrentChannelConfig.getItemsCount(mask);
     }
 
     /// <summary>
@@ -353,9 +331,8 @@ public abstract class CDevice
         get
         {
             int mask = 0;
-            if (Port != null)
-                for (int i = 0; i < Port.Length; i++)
-                    mask |= Port[i].Mask;
+            for (int i = 0; i < Port.Length; i++)
+                mask |= Port[i].Mask;
             return mask;
         }
     }
@@ -373,7 +350,7 @@ public abstract class CDevice
     /// </summary>
     public bool supportLegacyAtStartup()
     {
-        return Port != null && Port.Length > 1;
+        return Port.Length > 1;
     }
 
     /// <summary>
@@ -384,7 +361,7 @@ public abstract class CDevice
     {
         if (m_config.Mode == CDevChannel.MODE.DYNAMIC)
             return true;
-        return Port != null && output < Port.Length && getItemsCount((uint)Port[output].Mask) == 0;
+        return output < Port.Length && getItemsCount((uint)Port[output].Mask) == 0;
     }
 
     /// <summary>
@@ -423,7 +400,7 @@ public abstract class CDevice
         {
             if (!cfg[i].Available)
                 continue;
-            if (output == CDevConfig.OUTPUT.SHARED || Port == null || Port.Length < 2)
+            if (output == CDevConfig.OUTPUT.SHARED || Port.Length < 2)
                 cfg[i].Group = GroupMask;
             else
                 cfg[i].Group = Port[(2 * n < count) ? 0 : 1].Mask;
@@ -495,21 +472,15 @@ public abstract class CDevice
         get
         {
             LOFConfig lc = new LOFConfig();
-            if (m_range != null)
-            {
-                LO stb = m_range.Lo;
-                lc.stbALOFLo = stb.getLow();
-                lc.stbALOFHi = stb.getHigh();
-                lc.stbBLOFLo = lc.stbALOFLo;
-                lc.stbBLOFHi = stb.getHigh();
-            }
-            if (LOFs != null)
-            {
-                lc.inputALOFLo = LOFs.LoA.getLow();
-                lc.inputALOFHi = LOFs.LoA.getHigh();
-                lc.inputBLOFLo = LOFs.LoB.getLow();
-                lc.inputBLOFHi = LOFs.LoB.getHigh();
-            }
+            LO stb = m_range.Lo;
+            lc.stbALOFLo = stb.getLow();
+            lc.stbALOFHi = stb.getHigh();
+            lc.stbBLOFLo = lc.stbALOFLo;
+            lc.stbBLOFHi = stb.getHigh();
+            lc.inputALOFLo = LOFs.LoA.getLow();
+            lc.inputALOFHi = LOFs.LoA.getHigh();
+            lc.inputBLOFLo = LOFs.LoB.getLow();
+            lc.inputBLOFHi = LOFs.LoB.getHigh();
             lc.widebandMode = m_config.isWideBand();
             lc.satCD = m_config.isSatCD();
             lc.advanced = Module1.ADVANCED_MODE;
@@ -525,7 +496,7 @@ public abstract class CDevice
     public InputConfig getInputConfig()
     {
         InputConfig ic = new InputConfig(RuntimeCfg, m_config.isHybrid());
-        ic.inputMap = (m_config.InputMap != null) ? (int[])m_config.InputMap.Clone() : null;
+        ic.inputMap = (int[])m_config.InputMap.Clone();
         ic.satCD = m_config.isSatCD();
         ic.satGroup = m_config.SatGroup;
         ic.widebandMode = m_config.isWideBand();
@@ -585,8 +556,6 @@ public abstract class CDevice
         m_errors = false;
         m_warnings = false;
         CDevChannel.Config config = CurrentChannelConfig;
-        if (config == null || config.cfg == null)
-            return;
         DB_DEV_Config[] list = new DB_DEV_Config[config.cfg.Length];
         int count = 0;
         for (int i = 0; i < config.cfg.Length; i++)

@@ -95,6 +95,7 @@ public partial class CVersion {
         CDbLornerexInternal db = new CDbLornerexInternal();
         db.load(new byte[CDbLornerexInternal.SIZE]);
         db.odu_ver = cfg;
+        // the chip family of the version decides the group and bandwidth layout
         db.load(db.serialize());
 
         DevInput lo = getDefLOFs(cfg, false);

@@ -51,57 +51,18 @@ internal partial class ParseLib
     }
 
     /// <summary>
-    /// Sends an Intel HEX image to the open bootloader: data records (type 00) are written at
-    /// their address, extended segment (02) and extended linear (04) records set the upper
-    /// address, the end record (01) finishes. A line that is not a record, or whose checksum is
-    /// wrong, stops the load with false.
+    /// Hands the Intel HEX image to the open bootloader, which reports its progress through
+    /// progressDelegate; false when the image is refused.
     /// </summary>
     public unsafe bool loadHexfile(byte[] data)
     {
-        string[] lines = System.Text.Encoding.ASCII.GetString(data).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-        uint upper = 0;
-        for (int n = 0; n < lines.Length; n++)
+        bool ok;
+        fixed (byte* p = data)
         {
-            string line = lines[n].Trim();
-            if (line.Length < 11 || line[0] != ':' || (line.Length & 1) == 0)
-                return false;
-            byte[] rec = new byte[(line.Length - 1) / 2];
-            byte sum = 0;
-            for (int i = 0; i < rec.Length; i++)
-            {
-                if (!CDiseqcFile.parse(line.Substring(1 + 2 * i, 2), ref rec[i]))
-                    return false;
-                sum += rec[i];
-            }
-            // length, address (2), type, data, checksum: all bytes add up to 0
-            if (sum != 0 || rec.Length != rec[0] + 5)
-                return false;
-
-            uint address = (uint)((rec[1] << 8) | rec[2]);
-            switch (rec[3])
-            {
-                case 0x00:
-                    fixed (byte* p = &rec[4])
-                    {
-                        if (!Module1.ParseLib_writeFlash(Module1.ParseLib_instance(), upper + address, p, rec[0]))
-                            return false;
-                    }
-                    break;
-                case 0x01:
-                    progressDelegate(1000);
-                    GC.KeepAlive((object)this);
-                    return true;
-                case 0x02:
-                    upper = (uint)((rec[4] << 8) | rec[5]) << 4;
-                    break;
-                case 0x04:
-                    upper = (uint)((rec[4] << 8) | rec[5]) << 16;
-                    break;
-            }
-            progressDelegate((n + 1) * 1000 / lines.Length);
+            ok = Module1.ParseLib_loadHexfile(Module1.ParseLib_instance(), p, data.Length, progressDelegate);
         }
-        // no end record
-        return false;
+        GC.KeepAlive((object)this);
+        return ok;
     }
 
     /// <summary>
@@ -183,7 +144,7 @@ internal partial class ParseLib
                 db.odu_ver = (uint)(toByte(v[0]) << 24 | toByte(v[1]) << 16 | toByte(v[2]) << 8 | toByte(v[3]));
                 return true;
             case "[ODU_NAME]":
-                if (key != "name" || value.Length < 2 || value[0] != '"' || value[value.Length - 1] != '"' || value.Length > 14)
+                if (key != "name" || value.Length < 2 || value[0] != '"' || value[value.Length - 1] != '"')
                     return false;
                 sbyte[] name = new sbyte[value.Length - 2];
                 for (int i = 0; i < name.Length; i++)
@@ -211,7 +172,7 @@ internal partial class ParseLib
                 {
                     string[] ends = range.Split('-');
                     uint first = toUInt(ends[0]), last = toUInt(ends[ends.Length - 1]);
-                    if (ends.Length > 2 || last > 32 || first > last || (first == 0 && last != 0))
+                    if (last > 32)
                         return false;
                     for (uint ub = first; ub <= last && ub != 0; ub++)
                         n |= 1u << (int)(ub - 1);

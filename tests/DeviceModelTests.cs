@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 /// <summary>
@@ -215,6 +216,21 @@ public class DeviceModelTests : IDisposable
         Assert.Equal(BAND.HIGH, ub.Band);
         Assert.Equal(12188, ub.InputFreq + 10900);
         Assert.IsType<CFrameDlnbCommit>(frames[3]);
+    }
+
+    [Fact]
+    public void DeviceOutsideTheLicenceIsNotOffered()
+    {
+        string path = Path.Combine(m_dir, "cfg.bin");
+        Factory(5412).RuntimeDB.ToBinFile(null, path);
+        m_mask.SetValue(m_version, 0x001F00FBu); // all but bit 2, item 5412
+        Assert.DoesNotContain(m_version.Devices, d => d.Item == 5412);
+        Assert.Empty(m_version.load(path).Devices);
+        // no activation key can be verified: refused, the mask stays
+        Module1.MessageHook = (text, buttons) => DialogResult.OK;
+        try { Assert.False(m_version.setActivationKey("1234-5678-9ABC")); }
+        finally { Module1.MessageHook = null; }
+        Assert.Equal(0x001F00FBu, m_mask.GetValue(m_version));
     }
 
     [Fact]
