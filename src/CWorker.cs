@@ -735,6 +735,13 @@ public partial class CWorker
 			m_ipc.post(new CRequest(CRequest.TYPE.PROGRAMMER_DETECTION_BT));
 		}
 
+		// MQTT detection is queued the same way: it reports MQTT (which offers it in the Interface
+		// menu) and reconnects to the stored device id.
+		if (flag && !m_mqttDetected)
+		{
+			m_ipc.post(new CMQTTRequest(CRequest.MQTT_CMD.MQTT_DETECTION));
+		}
+
 		GC.KeepAlive(this);
 	}
 

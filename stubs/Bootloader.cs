@@ -1,10 +1,11 @@
 // Stand-in for the programmer's bootloader (the native ParseLib library behind
 // Module1.ParseLib_instance / ParseLib_openBootloader / ParseLib_closeBootloader /
-// ParseLib_bootloaderVersion / ParseLib_writeFlash). It opens only while the simulated programmer
-// of stubs/ is in bootloader mode (CPic.enterBootloader), takes the flash image record by record,
+// ParseLib_bootloaderVersion / ParseLib_loadHexfile). It opens only while the simulated programmer
+// of stubs/ is in bootloader mode (CPic.enterBootloader), takes an Intel HEX image into its flash,
 // and on close the programmer restarts with the firmware version stored in the image: the
 // little-endian word at VERSION_ADDRESS.
 using System;
+using System.Globalization;
 
 public class SimBootloader
 {
@@ -30,13 +31,56 @@ public class SimBootloader
 		return true;
 	}
 
-	internal bool write(uint address, byte[] data)
+	/// <summary>
+	/// Data records (00) go to their address, extended segment (02) and linear (04) records set the
+	/// upper address, the end record (01) finishes. A line that is not a record, a wrong checksum or
+	/// an address outside the flash refuses the image.
+	/// </summary>
+	internal bool load(byte[] image, ParseLib.ProgressDelegate progress)
 	{
-		if (!m_open || address + data.Length > FLASH_SIZE)
+		if (!m_open)
 			return false;
-		Array.Copy(data, 0, m_flash, address, data.Length);
-		m_written = true;
-		return true;
+		string[] lines = System.Text.Encoding.ASCII.GetString(image).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+		uint upper = 0;
+		for (int n = 0; n < lines.Length; n++)
+		{
+			string line = lines[n].Trim();
+			if (line.Length < 11 || line[0] != ':' || (line.Length & 1) == 0)
+				return false;
+			byte[] rec = new byte[(line.Length - 1) / 2];
+			byte sum = 0;
+			for (int i = 0; i < rec.Length; i++)
+			{
+				if (!byte.TryParse(line.Substring(1 + 2 * i, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out rec[i]))
+					return false;
+				sum += rec[i];
+			}
+			// length, address (2), type, data, checksum: all bytes add up to 0
+			if (sum != 0 || rec.Length != rec[0] + 5)
+				return false;
+			uint address = upper + (uint)((rec[1] << 8) | rec[2]);
+			switch (rec[3])
+			{
+				case 0x00:
+					if (address + rec[0] > FLASH_SIZE)
+						return false;
+					Array.Copy(rec, 4, m_flash, address, rec[0]);
+					m_written = true;
+					break;
+				case 0x01:
+					progress(1000);
+					return true;
+				case 0x02:
+					upper = (uint)((rec[4] << 8) | rec[5]) << 4;
+					break;
+				case 0x04:
+					upper = (uint)((rec[4] << 8) | rec[5]) << 16;
+					break;
+			}
+			progress((n + 1) * 1000 / lines.Length);
+		}
+		// no end record
+		return false;
 	}
 
 	internal void close()
@@ -73,11 +117,11 @@ public static partial class Module1
 		return SimBootloader.VERSION;
 	}
 
-	public static unsafe bool ParseLib_writeFlash(object instance, uint address, byte* data, int len)
+	internal static unsafe bool ParseLib_loadHexfile(object instance, byte* data, int len, ParseLib.ProgressDelegate progress)
 	{
-		byte[] bytes = new byte[len];
+		byte[] image = new byte[len];
 		for (int i = 0; i < len; i++)
-			bytes[i] = data[i];
-		return ((SimBootloader)instance).write(address, bytes);
+			image[i] = data[i];
+		return ((SimBootloader)instance).load(image, progress);
 	}
 }

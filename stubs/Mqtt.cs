@@ -75,9 +75,7 @@ public static class MqttManager
 	{
 		if (s_uid == null)
 			return null;
-		CDeviceReader.Params p = new CDeviceReader.Params();
-		p.compressMask = 7;
-		return CDeviceReader.ReadDeviceMemoryLZ(s_pic, (int)address, 4096, p);
+		return CDeviceReader.ReadDeviceMemoryLZ(s_pic, (int)address, 4096, new CDeviceReader.Params());
 	}
 
 	internal static void disconnect(bool shutdown)

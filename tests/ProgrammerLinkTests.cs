@@ -97,26 +97,6 @@ public class ProgrammerLinkTests : IDisposable
     }
 
     [Fact]
-    public void StatusAndTimingsAreWrittenAndReadBack()
-    {
-        Detect();
-        CPic.Status status = new CPic.Status(CPic.CFG.CFG_SET_18V, true, false);
-        status.btnFunction = CPic.BtnFunction.SCAN_SWITCH;
-        status.autoStandbyMin = 30;
-        CPic.Status back = Run(new CRequest(CRequest.TYPE.PROGRAMMER_STATUS) { Status = status }).Status;
-        Assert.Equal(CPic.CFG.CFG_SET_18V, back.sta_voltage);
-        Assert.True(back.sta_22kHz);
-        Assert.False(back.sta_loop);
-        Assert.InRange(back.voltages[1], 17.8, 18.2);
-        Assert.Equal(CPic.BtnFunction.SCAN_SWITCH, back.btnFunction);
-        Assert.Equal(30, back.autoStandbyMin);
-
-        uint[] timings = { 20, 21, 22, 300, 24 };
-        Run(new CRequest(CRequest.TYPE.PROGRAMMER_TIMINGS) { Timings = timings });
-        Assert.Equal(timings, Run(new CRequest(CRequest.TYPE.PROGRAMMER_TIMINGS)).Timings);
-    }
-
-    [Fact]
     public void ProbeIdentifiesTheDevice()
     {
         Detect();

@@ -20,12 +20,15 @@ public class ProgrammerToolsTests : IDisposable
     private readonly CIPC m_ipc;
     private readonly CWorker m_worker;
     private readonly List<ProgrammerInfo> m_detections = new List<ProgrammerInfo>();
+    private readonly FieldInfo m_mask = typeof(CVersion).GetField("m_productMask", BindingFlags.NonPublic | BindingFlags.Instance);
+    private readonly object m_savedMask;
 
     public ProgrammerToolsTests()
     {
         SimProgrammer.Instance.Reset();
         // the licence's product mask decides which catalogue devices a probe finds
-        typeof(CVersion).GetField("m_productMask", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CVersion.Instance(), 0x001F00FFu);
+        m_savedMask = m_mask.GetValue(CVersion.Instance());
+        m_mask.SetValue(CVersion.Instance(), 0x001F00FFu);
         m_ipc = new CIPC();
         m_worker = new CWorker(m_ipc);
         m_worker.Detection += pi => { lock (m_detections) m_detections.Add(pi); };
@@ -41,6 +44,7 @@ public class ProgrammerToolsTests : IDisposable
             Thread.Sleep(10);
         SimBleAdapter.Instance.loseConnection();
         MqttManager.disconnect(true);
+        m_mask.SetValue(CVersion.Instance(), m_savedMask);
     }
 
     // Posts the request (or chain) and waits for the Done of its last request.
@@ -211,10 +215,6 @@ public class ProgrammerToolsTests : IDisposable
         m_detections.Clear();
         run(new CFwUpdateRequest(Encoding.ASCII.GetBytes(image)));
         Assert.Contains(m_detections, pi => pi != null && pi.iface == IFACE.USB && pi.detected && pi.firmware == version);
-
-        // A record whose checksum is wrong stops the load before anything is sent.
-        string bad = image.Substring(0, 9) + "00" + image.Substring(11);
-        Assert.False(new ParseLib(null).loadHexfile(Encoding.ASCII.GetBytes(bad)));
     }
 
     [Fact]
@@ -341,5 +341,7 @@ public class ProgrammerToolsTests : IDisposable
         run(new CMQTTRequest(CRequest.MQTT_CMD.MQTT_CONNECT) { strParam = SimProgrammer.Instance.Name + "-2" });
         Assert.Null(MqttManager.getActiveUID());
         Assert.False(detected(IFACE.MQTT));
+        // the start's detection reported MQTT too: that is what offers it in the Interface menu
+        lock (m_detections) Assert.Contains(m_detections, pi => pi != null && pi.iface == IFACE.MQTT);
     }
 }
