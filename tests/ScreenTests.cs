@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using PRIRIRO;
 using Xunit;
@@ -59,96 +58,12 @@ public class ScreenTests
         return ((CPic.Frame)filter).send;
     }
 
-    // Runs body on an STA thread (Windows Forms needs one) and rethrows what it threw.
-    private static void onUi(Action body)
-    {
-        Exception failure = null;
-        var ui = new Thread(() =>
-        {
-            try { body(); }
-            catch (Exception e) { failure = e; }
-        });
-        ui.SetApartmentState(ApartmentState.STA);
-        ui.Start();
-        ui.Join();
-        if (failure != null)
-            throw new Exception("UI thread failed", failure);
-    }
-
-    // A shown Form1 on a started worker, the device freshly reset; message boxes answer Yes/OK.
-    private static void withMainWindow(Action<Form1, CWorker> body)
-    {
-        onUi(() =>
-        {
-            SimProgrammer.Instance.Reset();
-            set(CVersion.Instance(), "m_productMask", 0x001F00FFu); // the test's own product mask
-            Module1.MessageHook = (text, buttons) => DialogResult.Yes;
-            var worker = new CWorker(new CIPC());
-            worker.Start();
-            var form = new Form1(worker);
-            form.Show();
-            try
-            {
-                Assert.True(waitFor(() => form.Text.Contains(" - USB")), "programmer not detected: " + form.Text);
-                body(form, worker);
-            }
-            finally
-            {
-                pump(300);
-                form.Close();
-                form.Dispose();
-                worker.Stop();
-                waitFor(worker.Stopped);
-                Module1.MessageHook = null;
-                forgetScreens();
-            }
-        });
-    }
-
-    // The catalogue devices outlive the window: drop the closed configuration tab's handlers
-    // from their channels, so the next window that shows the device subscribes its own.
-    private static void forgetScreens()
-    {
-        foreach (CDevice dev in CVersion.Instance().Devices)
-        {
-            if (dev.Channel == null)
-                continue;
-            foreach (CDevChannel.Config config in new[] { dev.Channel.Align, dev.Channel.Fixed, dev.Channel.Dynamic, dev.Channel.SatCR })
-            {
-                foreach (DB_DEV_Config cfg in config.cfg ?? new DB_DEV_Config[0])
-                {
-                    cfg.Handled = false;
-                    set(cfg, "ConfigChanged", null);
-                    set(cfg, "MapChanged", null);
-                    set(cfg, "StandardChanged", null);
-                }
-            }
-        }
-    }
-
-    private static bool waitFor(Func<bool> condition)
-    {
-        for (int i = 0; i < 200 && !condition(); i++)
-            pump(50);
-        return condition();
-    }
-
-    private static void pump(int ms)
-    {
-        DateTime end = DateTime.Now.AddMilliseconds(ms);
-        while (DateTime.Now < end)
-        {
-            Application.DoEvents();
-            Thread.Sleep(10);
-        }
-    }
-
     // The configuration tab after its "read" button loaded the simulated device.
     private static CTabDevConfig loadDevice(Form1 form)
     {
         var tab = (CTabDevConfig)get(form, "m_tabDevCfg");
         call(tab, "control_Click", get(tab, "readOduBtn"), EventArgs.Empty);
-        Assert.True(waitFor(() => tab.getCurrentDevice() != null), "device not loaded");
+        Assert.True(ShellTests.waitFor(() => tab.getCurrentDevice() != null), "device not loaded");
         return tab;
     }
 
@@ -164,7 +79,7 @@ public class ScreenTests
     [Fact]
     public void ConfigViewShowsTheLoadedUserBandsAndFlagsABadEntry()
     {
-        withMainWindow((form, worker) =>
+        ShellTests.withMainWindow((form, worker) =>
         {
             CTabDevConfig tab = loadDevice(form);
             UserBandsGrid ub = grid(tab, 0);
@@ -193,7 +108,7 @@ public class ScreenTests
     [Fact]
     public void EditingAUserBandInTheGridChangesWhatToDsqSends()
     {
-        withMainWindow((form, worker) =>
+        ShellTests.withMainWindow((form, worker) =>
         {
             CTabDevConfig tab = loadDevice(form);
             CDevice dev = tab.getCurrentDevice();
@@ -214,7 +129,7 @@ public class ScreenTests
     [Fact]
     public void ChannelSelectionRewritesGroupAndAvailable()
     {
-        onUi(() =>
+        ShellTests.onUi(() =>
         {
             var config = new CDevChannel.Config(CDevChannel.MODE.DYNAMIC);
             config.cfg = Enumerable.Range(0, 8).Select(i => new DB_DEV_Config(i) { Available = true, Group = (i < 4) ? 1 : 2 }).ToArray();
@@ -272,7 +187,7 @@ public class ScreenTests
     [Fact]
     public void ReferenceTransponderEditsReachTheUserBands()
     {
-        onUi(() =>
+        ShellTests.onUi(() =>
         {
             var data = new CTabRefTp.Data();
             data.panel = new Panel();
@@ -328,7 +243,7 @@ public class ScreenTests
                 "<tr><td>10714 H tp 1</td><td>Provider A</td><td>22000-5/6</td></tr>\n" +
                 "<tr><td>11954 V</td><td>Provider B</td><td>27500-3/4</td></tr>\n" +
                 "</table></body></html>\n");
-            onUi(() =>
+            ShellTests.onUi(() =>
             {
                 CDbManager.Data data = dbData();
                 var manager = new CDbManager(new CResource(), data);
@@ -374,14 +289,14 @@ public class ScreenTests
     [Fact]
     public void StatusTabFillsItsGridFromTheProbedDevice()
     {
-        withMainWindow((form, worker) =>
+        ShellTests.withMainWindow((form, worker) =>
         {
             var status = (CTabDevStatus)get(form, "m_tabDevStatus");
             var rows = (DB_UB_Status[])get(status, "m_ub");
 
             status.onTabVisibleChanged(true);
 
-            Assert.True(waitFor(() => rows[7].Frequency != 0), "no frequencies reported");
+            Assert.True(ShellTests.waitFor(() => rows[7].Frequency != 0), "no frequencies reported");
             Assert.Equal(1210, rows[0].Frequency);
             Assert.Equal(1275, rows[7].Frequency);
             Assert.Equal(0, rows[8].Frequency); // not available
@@ -393,7 +308,7 @@ public class ScreenTests
     [Fact]
     public void UserBandSwitchOnAndOffSendTheirFrames()
     {
-        withMainWindow((form, worker) =>
+        ShellTests.withMainWindow((form, worker) =>
         {
             var tab = (CTabUbCmd)get(form, "m_tabUbCmd");
             var data = (CTabUbCmd.Data)get(tab, "m_data");
@@ -416,11 +331,11 @@ public class ScreenTests
             call(tab, "onCellContentClick", data.grid, new DataGridViewCellEventArgs(data.switchOn.Index, 2));
             // EN50607 tune of UB3: T = 11362 - 9750 - 100 = 0x5E8, horizontal, low band, sat A.
             Assert.Equal(new byte[] { 0x70, 0x15, 0xE8, 0x02 }, bytes(sent.Filter));
-            Assert.True(waitFor(() => inUse() == 0x4), "UB3 not in use");
+            Assert.True(ShellTests.waitFor(() => inUse() == 0x4), "UB3 not in use");
 
             call(tab, "onCellContentClick", data.grid, new DataGridViewCellEventArgs(data.switchOff.Index, 2));
             Assert.Equal(new byte[] { 0x70, 0x10, 0x00, 0x00 }, bytes(sent.Filter));
-            Assert.True(waitFor(() => sent.Filter.Next != null && inUse() == 0), "UB3 still in use");
+            Assert.True(ShellTests.waitFor(() => sent.Filter.Next != null && inUse() == 0), "UB3 still in use");
         });
     }
 
@@ -429,7 +344,7 @@ public class ScreenTests
     [Fact]
     public void AgcApplyWritesAttenuationAndThreshold()
     {
-        onUi(() =>
+        ShellTests.onUi(() =>
         {
             CDevice dev = new CDevBroadcom(CDevice.TYPE.SWITCH, 5457, 0x26000000, 0x18011001);
             using (var dlg = new Agc(dev))
@@ -452,7 +367,7 @@ public class ScreenTests
     [Fact]
     public void FactoryResetSendsTheChosenDatabaseAndSatellite()
     {
-        withMainWindow((form, worker) =>
+        ShellTests.withMainWindow((form, worker) =>
         {
             FactoryResetInput input;
             using (var dlg = new FactoryResetDlg())
@@ -473,7 +388,7 @@ public class ScreenTests
             req.Done = r => done = true;
             worker.IPC.post(req);
 
-            Assert.True(waitFor(() => done), "reset not answered");
+            Assert.True(ShellTests.waitFor(() => done), "reset not answered");
             var code = new ResetDBCode(oem.ResetCode);
             Assert.Equal(1, code.getLOSetIdx()); // database 1 (wideband)
             Assert.Equal((byte)CLornerexResetDB.SAT.CD, code.getSatIdx());

@@ -76,17 +76,6 @@ public class SelfTestTests : IDisposable
         return req;
     }
 
-    private static void sta(Action body)
-    {
-        Exception failure = null;
-        Thread ui = new Thread(() => { try { body(); } catch (Exception e) { failure = e; } });
-        ui.SetApartmentState(ApartmentState.STA);
-        ui.Start();
-        ui.Join();
-        if (failure != null)
-            throw new Exception("UI thread failed", failure);
-    }
-
     private static object call(object o, string method, params object[] args)
     {
         return o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
@@ -282,7 +271,7 @@ public class SelfTestTests : IDisposable
     [Fact]
     public void BurnInReadFillsThePlotAndExportsItsCsv()
     {
-        sta(() =>
+        ShellTests.onUi(() =>
         {
             WriteSector(0x1000, burnInRecord(10)); // Entropic burn in block
             using (Form form = new Form())
@@ -312,7 +301,7 @@ public class SelfTestTests : IDisposable
     [Fact]
     public void StartedBurnInReportsItsStatusAndWritesItsSamples()
     {
-        sta(() =>
+        ShellTests.onUi(() =>
         {
             using (Form form = new Form())
             {
@@ -342,7 +331,7 @@ public class SelfTestTests : IDisposable
     [Fact]
     public void SavedBurnInFileLoadsBackByDrop()
     {
-        sta(() =>
+        ShellTests.onUi(() =>
         {
             string file = Path.GetTempFileName();
             File.WriteAllBytes(file, burnInRecord(4).Concat(new byte[] { 0xFF, 0xFF }).ToArray());
@@ -377,7 +366,7 @@ public class SelfTestTests : IDisposable
     [Fact]
     public void LongTermLogReadFillsThePlotAndExportsItsCsv()
     {
-        sta(() =>
+        ShellTests.onUi(() =>
         {
             WriteSector(0x30000, ltlLog(100, 5)); // Entropic LTL block
             using (Form form = new Form())
@@ -407,7 +396,7 @@ public class SelfTestTests : IDisposable
     [Fact]
     public void LongTermLogFileWithoutAValidHeaderIsNotLoaded()
     {
-        sta(() =>
+        ShellTests.onUi(() =>
         {
             string empty = Path.GetTempFileName();
             string shortFile = Path.GetTempFileName();
@@ -428,7 +417,7 @@ public class SelfTestTests : IDisposable
     [Fact]
     public void SpectrumReadFillsThePlotAndExportsItsCsv()
     {
-        sta(() =>
+        ShellTests.onUi(() =>
         {
             using (Form form = new Form())
             {
@@ -461,7 +450,7 @@ public class SelfTestTests : IDisposable
     [Fact]
     public void LoggerReadsAndClearsTheDeviceLog()
     {
-        sta(() =>
+        ShellTests.onUi(() =>
         {
             Run(new CRequest(new CFrameGetTemperature())); // logged by the device
             using (Form form = new Form())
@@ -488,7 +477,7 @@ public class SelfTestTests : IDisposable
     [Fact]
     public void ConsoleShowsWhatTheProgrammerLogs()
     {
-        sta(() =>
+        ShellTests.onUi(() =>
         {
             using (PRIRIRO.Log console = new PRIRIRO.Log())
             {

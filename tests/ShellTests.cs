@@ -14,75 +14,72 @@ using Xunit;
 /// </summary>
 public class ShellTests
 {
-    // Runs body on an STA thread with a shown Form1, then closes the window and stops the worker.
-    private static void withMainWindow(Action<Form1, CWorker> body)
+    // Runs body on an STA thread (Windows Forms needs one) and rethrows what it threw.
+    internal static void onUi(Action body)
     {
         Exception failure = null;
         var ui = new Thread(() =>
         {
-            try
-            {
-                // licence checks, set in the test's own code: the Debug menu is part of the full
-                // version, and the product mask decides which devices are offered
-                Module1.FULL_VERSION = true;
-                typeof(CVersion).GetField("m_productMask", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .SetValue(CVersion.Instance(), 0x001F00FFu);
-                var worker = new CWorker(new CIPC());
-                worker.Start();
-                var form = new Form1(worker);
-                form.Show();
-                try
-                {
-                    Assert.True(waitFor(() => form.Text.Contains(" - USB")), "programmer not detected: " + form.Text);
-                    body(form, worker);
-                }
-                finally
-                {
-                    pump(500); // let the requests still queued call back before the window goes
-                    form.Close();
-                    form.Dispose();
-                    worker.Stop();
-                    Assert.True(waitFor(worker.Stopped), "worker did not stop");
-                    forgetScreens();
-                }
-            }
-            catch (Exception e)
-            {
-                failure = e;
-            }
+            try { body(); }
+            catch (Exception e) { failure = e; }
         });
         ui.SetApartmentState(ApartmentState.STA);
         ui.Start();
         ui.Join();
         if (failure != null)
-        {
             throw new Exception("UI thread failed", failure);
-        }
+    }
+
+    // Runs body with a shown Form1 on a started worker, the simulated programmer freshly reset and
+    // message boxes answering Yes/OK; then stops the worker, which closes the window.
+    internal static void withMainWindow(Action<Form1, CWorker> body)
+    {
+        onUi(() =>
+        {
+            // licence checks, set in the test's own code: the Debug menu is part of the full
+            // version, and the product mask decides which devices are offered
+            Module1.FULL_VERSION = true;
+            typeof(CVersion).GetField("m_productMask", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(CVersion.Instance(), 0x001F00FFu);
+            SimProgrammer.Instance.Reset();
+            Module1.MessageHook = (text, buttons) => DialogResult.Yes;
+            var worker = new CWorker(new CIPC());
+            worker.Start();
+            var form = new Form1(worker);
+            form.Show();
+            try
+            {
+                Assert.True(waitFor(() => form.Text.Contains(" - USB")), "programmer not detected: " + form.Text);
+                body(form, worker);
+            }
+            finally
+            {
+                // The worker stops first, so what it still runs calls back into a live window;
+                // its Exit then closes the window.
+                worker.Stop();
+                bool closed = waitFor(() => worker.Stopped() && form.IsDisposed);
+                Module1.MessageHook = null;
+                forgetScreens();
+                Assert.True(closed, "worker did not stop and close the window");
+            }
+        });
     }
 
     // The catalogue devices outlive the window: drop the closed configuration view's handlers
     // from their channels, so the next window that shows the device subscribes its own.
     private static void forgetScreens()
     {
-        foreach (CDevice dev in CVersion.Instance().Devices)
-        {
-            if (dev.Channel == null)
-                continue;
+        foreach (CDevice dev in CVersion.Instance().Devices.Where(d => d.Channel != null))
             foreach (CDevChannel.Config config in new[] { dev.Channel.Align, dev.Channel.Fixed, dev.Channel.Dynamic, dev.Channel.SatCR })
-            {
                 foreach (DB_DEV_Config cfg in config.cfg ?? new DB_DEV_Config[0])
                 {
                     cfg.Handled = false;
                     foreach (string e in new[] { "ConfigChanged", "MapChanged", "StandardChanged" })
-                    {
                         typeof(DB_DEV_Config).GetField(e, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(cfg, null);
-                    }
                 }
-            }
-        }
     }
 
-    private static bool waitFor(Func<bool> condition)
+    internal static bool waitFor(Func<bool> condition)
     {
         for (int i = 0; i < 200 && !condition(); i++)
         {
@@ -91,7 +88,7 @@ public class ShellTests
         return condition();
     }
 
-    private static void pump(int ms)
+    internal static void pump(int ms)
     {
         DateTime end = DateTime.Now.AddMilliseconds(ms);
         while (DateTime.Now < end)

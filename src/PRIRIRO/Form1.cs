@@ -336,7 +336,7 @@ namespace PRIRIRO {
       private const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
 
       protected override void WndProc(ref Message m) {
-         if (m.Msg == WM_DEVICECHANGE && m_worker != null) {
+         if (m.Msg == WM_DEVICECHANGE) {
             int e = (int)m.WParam;
             if (e == DBT_DEVICEARRIVAL) {
                onRequest(this, new CProgDetectRequest(USB_EVENT.CONNECTED));

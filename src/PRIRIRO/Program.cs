@@ -15,8 +15,6 @@ namespace PRIRIRO
             // is checked before the main window exists.
             CVersion.checkFullVersion();
 
-            Application.EnableVisualStyles();
-
             CIPC ipc = new CIPC();
             CWorker worker = new CWorker(ipc);
             worker.Start();
