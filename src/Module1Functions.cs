@@ -436,7 +436,7 @@ public static partial class Module1
             number(db.get_odu_ubx_freq(i)),
             db.get_odu_ubx_group(i),
             db.get_odu_ubx_bandwidth(i),
-            (db.get_odu_ubx(i) >> 24) & 0xFF);
+            db.get_odu_ubx_pin(i));
         if (db.get_odu_align_agc_valid(i))
             s += "," + db.get_odu_align_agc_value(i);
         return s;

@@ -172,6 +172,7 @@ public class DeviceModelTests : IDisposable
         foreach (string ext in new[] { ".bin", ".txt", ".dsq" })
         {
             CDevice back = Reload(dev, ext);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(m_dir, "cfg.bin")), back.currentDb);
             DB_DEV_Config[] cfg = back.Channel.Dynamic.cfg;
             Assert.Equal(3, back.getItemsCount(3));
             Assert.Equal(1420m, cfg[1].Frequency);

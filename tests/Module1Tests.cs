@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using Xunit;
 
@@ -152,48 +151,5 @@ public class Module1Tests
         Assert.Equal("1210.125,2,36,7", Module1.akf(db, 0));
         Assert.Equal("1420,1030,40", Module1.akg(db, 3));
         Assert.Equal("B,11778,HH", Module1.akh(db, 3));
-    }
-
-    [Fact]
-    public void TxtExportReadsBackToTheSameImage()
-    {
-        CVersion version = CVersion.Instance();
-        // the licence mask, set by the test: bit 0 offers item 5151
-        FieldInfo mask = typeof(CVersion).GetField("m_productMask", BindingFlags.NonPublic | BindingFlags.Instance);
-        object savedMask = mask.GetValue(version);
-        mask.SetValue(version, 1u);
-        CDevice dev = version.Devices.First(d => d.Item == 5151);
-        mask.SetValue(version, savedMask);
-
-        var image = new CDbLornerexInternal();
-        image.load(new byte[CDbLornerexInternal.SIZE]);
-        image.odu_ver = 0x14010501;
-        image.odu_stblo = new LO(9750, 10600);
-        image.set_odu_inlo(POSITION.A, new LO(9750, 10600));
-        image.set_odu_inlo(POSITION.B, new LO(9750, 10600));
-        image.odu_ports = new[] { 0, 1, 2, 3, 0, 1, 2, 3 };
-        for (int i = 0; i < 4; i++)
-        {
-            image.set_odu_ubx_freq(i, 1210 + 200 * i);
-            image.set_odu_ubx_group(i, 2);
-            image.set_odu_ubx_bandwidth(i, 36);
-            image.set_odu_css_50494(i, true);
-            image.set_odu_css_50607(i, true);
-        }
-        var db = new CDBLornerex(image.serialize());
-        dev.RuntimeDB = db;
-
-        string path = Path.GetTempFileName();
-        try
-        {
-            db.ToTxtFile(dev, path);
-            var data = new CfgFileData();
-            Assert.True(ParseLib.parseFile(path, data));
-            Assert.Equal(db.CRC32, new CDBLornerex(data.data).CRC32);
-        }
-        finally
-        {
-            File.Delete(path);
-        }
     }
 }

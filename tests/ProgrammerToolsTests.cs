@@ -256,18 +256,19 @@ public class ProgrammerToolsTests : IDisposable
     [Fact]
     public void DsqStoredInTheProgrammerIsReadBackFromItsEeprom()
     {
-        CVersion.Probe p = probe();
-        var data = new List<byte>();
-        uint frames = 0;
-        using (var file = new CDiseqcFile(dsq(0x5000, sectorPattern(), p)))
+        string file = dsq(0x5000, sectorPattern(), probe());
+        var data = new List<byte>();                         // the frames as [length][bytes] records
+        using (var f = new CDiseqcFile(file))
         {
-            for (byte[] line = file.readLine(); line != null; line = file.readLine(), frames++)
+            for (byte[] line = f.readLine(); line != null; line = f.readLine())
             {
                 data.Add((byte)line.Length);
                 data.AddRange(line);
             }
         }
-        run(new CRequest(CRequest.TYPE.PROGRAMMER_DSQ_UPDATE) { sectorData = data.ToArray(), numOfSectors = frames });
+        // Debug > Store DSQ in programmer, past its file dialog
+        ShellTests.withMainWindow((form, worker) =>
+            typeof(Form1).GetMethod("storeDsqFileInProgrammer", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { file }));
 
         var pic = new CPic();
         Assert.True(pic.initDriver());
