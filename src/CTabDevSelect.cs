@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 /// <summary>
 /// Device selection view: lists the devices the product offers; activating one (double-click
-/// or Enter) raises DeviceSelected, and a configuration file dropped on the view raises
+/// or Enter) raises DeviceSelected with its factory configuration, and a configuration file dropped on the view raises
 /// LoadFile.
 /// </summary>
 public class CTabDevSelect : Panel
@@ -84,7 +84,11 @@ public class CTabDevSelect : Panel
     {
         if (m_list.SelectedItems.Count == 1)
         {
-            DeviceSelected?.Invoke((CDevice)m_list.SelectedItems[0].Tag);
+            // A new configuration starts from the item's factory database, whatever an earlier
+            // edit or load left in it.
+            CVersion.Probe probe = new CVersion.Probe();
+            probe.Devices = new CDevice[] { (CDevice)m_list.SelectedItems[0].Tag };
+            DeviceSelected?.Invoke(CVersion.Instance().loadFactory(probe));
         }
     }
 

@@ -127,6 +127,41 @@ public class ScreenTests
     }
 
     [Fact]
+    public void PickingAStandardOrAgcEntryTakesItsValueAndShowsItsText()
+    {
+        ShellTests.withMainWindow((form, worker) =>
+        {
+            // a created configuration of the first item; the AGC column is shown in advanced
+            // mode, which the licence switches on
+            Module1.ADVANCED_MODE = true;
+            call(form, "onDeviceSelected", CVersion.Instance().Devices[0]);
+            Module1.ADVANCED_MODE = false;
+            UserBandsGrid ub = grid((CTabDevConfig)get(form, "m_tabDevCfg"), 0);
+            var shown = (DB_DEV_Config[])get(ub, "m_dataSource");
+            Func<DataGridViewColumn, int, object> pick = (column, item) =>
+            {
+                // as a user does: the combo's item is picked, and leaving the cell commits it
+                ub.grid.CurrentCell = ub.grid[column.Index, 0];
+                ub.grid.BeginEdit(true); // already editing where the grid edits on enter
+                ComboBox combo = (ComboBox)ub.grid.EditingControl;
+                combo.SelectedIndex = item;
+                object value = combo.SelectedValue;
+                ub.grid.NotifyCurrentCellDirty(true);
+                Assert.True(ub.grid.EndEdit(), column.Name + " not taken");
+                return value;
+            };
+
+            Assert.Equal(STANDARD.EN50607, pick(ub.standard, 1));
+            Assert.Equal(STANDARD.EN50607, shown[0].Standard);
+            Assert.Equal("EN 50607", ub.grid[ub.standard.Index, 0].FormattedValue);
+
+            object agc = pick(ub.agc, 3);
+            Assert.Equal(agc, shown[0].AGC);
+            Assert.EndsWith(" dBm", (string)ub.grid[ub.agc.Index, 0].FormattedValue);
+        });
+    }
+
+    [Fact]
     public void ChannelSelectionRewritesGroupAndAvailable()
     {
         ShellTests.onUi(() =>

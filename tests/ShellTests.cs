@@ -191,15 +191,27 @@ public class ShellTests
     {
         withMainWindow((form, worker) =>
         {
-            form.Controls.Find("btnCreateCfg", true).OfType<Button>().Single().PerformClick();
             ListView list = view<CTabDevSelect>(form).Controls.OfType<ListView>().Single();
-            Assert.NotEmpty(list.Items);
-            list.Items[0].Selected = true;
-            typeof(ListView).GetMethod("OnItemActivate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .Invoke(list, new object[] { EventArgs.Empty });
-            pump(100);
-            Assert.True(view<CTabDevConfig>(form).Visible);
-            Assert.False(view<CTabDevSelect>(form).Visible);
+            Action create = () =>
+            {
+                form.Controls.Find("btnCreateCfg", true).OfType<Button>().Single().PerformClick();
+                Assert.NotEmpty(list.Items);
+                list.Items[0].Selected = true;
+                typeof(ListView).GetMethod("OnItemActivate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(list, new object[] { EventArgs.Empty });
+                pump(100);
+                Assert.True(view<CTabDevConfig>(form).Visible);
+                Assert.False(view<CTabDevSelect>(form).Visible);
+            };
+            create();
+            ToolStripMenuItem setup = form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "Setup");
+            string factoryMode = setup.DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Checked).Text;
+            click(form, "Setup", "Static shared");
+
+            // a second Create starts again from the item's factory configuration
+            create();
+            Assert.Equal(factoryMode, setup.DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Checked).Text);
+            Assert.False(setup.DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == "Static shared").Checked);
         });
     }
 

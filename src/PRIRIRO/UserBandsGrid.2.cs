@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data;
 using System.Globalization;
 using System.Drawing;
@@ -18,6 +20,11 @@ namespace PRIRIRO
         public UserBandsGrid(CResource resource, int outputIdx)
         {
             InitializeComponent();
+            // before the lists, which the columns keep in their cell template
+            foreach (DataGridViewComboBoxColumn column in new DataGridViewComboBoxColumn[3] { standard, agc, pin })
+            {
+                column.CellTemplate = new ComboCell();
+            }
 
             m_outputIdx = outputIdx;
 
@@ -228,6 +235,7 @@ namespace PRIRIRO
             grid.CurrentCellDirtyStateChanged += new System.EventHandler(onCurrentCellDirtyStateChanged);
             grid.DataError += new DataGridViewDataErrorEventHandler(onDataError);
             grid.CellParsing += new System.Windows.Forms.DataGridViewCellParsingEventHandler(onCellParsing);
+            grid.CellFormatting += new System.Windows.Forms.DataGridViewCellFormattingEventHandler(onCellFormatting);
 
             frequency.DefaultCellStyle.Format = "0.0##";
             frequency.MaxInputLength = 8;
@@ -251,7 +259,7 @@ namespace PRIRIRO
             DataGridViewCell currentCell = grid.CurrentCell;
             if (currentCell != null && grid.IsCurrentCellDirty)
             {
-                if (currentCell.GetType() == typeof(DataGridViewComboBoxCell))
+                if (currentCell is DataGridViewComboBoxCell)
                 {
                     grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
                 }
@@ -268,18 +276,75 @@ namespace PRIRIRO
         }
 
         /// <summary>
-        /// Frequencies are typed with a point or a comma as decimal separator.
+        /// A combo item picked by its display text gives the item's value. Frequencies are typed
+        /// with a point or a comma as decimal separator.
         /// </summary>
-        private void onCellParsing(object sender, DataGridViewCellParsingEventArgs e)
+        private static void onCellParsing(object sender, DataGridViewCellParsingEventArgs e)
         {
             string text = e.Value as string;
             decimal value;
+            DataGridViewComboBoxColumn combo = ((DataGridView)sender).Columns[e.ColumnIndex] as DataGridViewComboBoxColumn;
+            object item;
 
-            if (e.DesiredType == typeof(decimal) && text != null &&
+            if (combo != null && combo.ValueMember != "" &&
+                (item = comboMember(combo, combo.DisplayMember, combo.ValueMember, e.Value)) != null)
+            {
+                e.Value = item;
+                e.ParsingApplied = true;
+            }
+            else if (e.DesiredType == typeof(decimal) && text != null &&
                 Decimal.TryParse(text.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out value))
             {
                 e.Value = value;
                 e.ParsingApplied = true;
+            }
+        }
+
+        /// <summary>
+        /// A combo cell shows the display text of the item that holds its value.
+        /// </summary>
+        private void onCellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        {
+            DataGridViewComboBoxColumn combo = grid.Columns[e.ColumnIndex] as DataGridViewComboBoxColumn;
+            object text;
+
+            if (combo != null && combo.DisplayMember != "" &&
+                (text = comboMember(combo, combo.ValueMember, combo.DisplayMember, e.Value)) != null)
+            {
+                e.Value = text;
+                e.FormattingApplied = true;
+            }
+        }
+
+        /// <summary>
+        /// The member "to" of the column's first item whose member "from" equals value; null when
+        /// no item has it.
+        /// </summary>
+        private static object comboMember(DataGridViewComboBoxColumn combo, string from, string to, object value)
+        {
+            foreach (object item in (IEnumerable)ListBindingHelper.GetList(combo.DataSource))
+            {
+                PropertyDescriptorCollection members = TypeDescriptor.GetProperties(item);
+                if (Equals(members[from].GetValue(item), value))
+                {
+                    return members[to].GetValue(item);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A combo cell whose picked text goes through the grid's parsing: Mono's grid raises no
+        /// CellParsing and parses in the cell only.
+        /// </summary>
+        private class ComboCell : DataGridViewComboBoxCell
+        {
+            public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle,
+                TypeConverter formattedValueTypeConverter, TypeConverter valueTypeConverter)
+            {
+                DataGridViewCellParsingEventArgs e = new DataGridViewCellParsingEventArgs(RowIndex, ColumnIndex, formattedValue, ValueType, cellStyle);
+                onCellParsing(DataGridView, e);
+                return e.ParsingApplied ? e.Value : base.ParseFormattedValue(formattedValue, cellStyle, formattedValueTypeConverter, valueTypeConverter);
             }
         }
 
