@@ -14,13 +14,7 @@ public class CIPC
 	{
 		m_queue = new BlockingCollection<CRequest>();
 		m_exit = false;
-		Instance = this;
 	}
-
-	/// <summary>
-	/// The queue of the running worker (the last one constructed), for dialogs built without it.
-	/// </summary>
-	public static CIPC Instance { get; private set; }
 
 	public void post(CRequest req)
 	{

@@ -684,6 +684,13 @@ public partial class CWorker
 		{
 			this.Detection?.Invoke(info3);
 		}
+		// A live MQTT link is reported as the Bluetooth one is, and keeps the Bluetooth detection
+		// below from taking over.
+		ProgrammerInfo info4 = getInfo(IFACE.MQTT);
+		if (info4.detected)
+		{
+			this.Detection?.Invoke(info4);
+		}
 
 		if (m_firmware != 0 && info2 != null)
 		{
@@ -730,7 +737,7 @@ public partial class CWorker
 		// Bluetooth detection is queued as a separate request rather than called directly, so it
 		// runs after whatever is already queued, and only while no Bluetooth programmer is
 		// detected yet.
-		if (flag && !m_btDetected && BLEDriver.bleSupported())
+		if (flag && !m_btDetected && !info4.detected && BLEDriver.bleSupported())
 		{
 			m_ipc.post(new CRequest(CRequest.TYPE.PROGRAMMER_DETECTION_BT));
 		}
@@ -811,6 +818,12 @@ public partial class CWorker
 					m_mqttDetected = true;
 					ProgrammerInfo info = getInfo(IFACE.MQTT);
 					this.Detection?.Invoke(info);
+				}
+				else
+				{
+					// a refused id is reported too
+					m_mqttDetected = false;
+					this.Detection?.Invoke(getInfo(IFACE.MQTT));
 				}
 
 				break;

@@ -3,11 +3,17 @@ using System.Drawing;
 using System.Windows.Forms;
 
 /// <summary>
-/// Remote programmer selection: the broker address and the device id of the programmer. OK posts
-/// the broker connection and then the device connection to the worker and keeps both settings.
+/// Remote programmer selection: the broker address and the device id of the programmer. Connect
+/// posts the broker connection and then the device connection to the worker and keeps both
+/// settings. OK means connected; a refused id (or no answer in time) gives an error box and the
+/// dialog stays open.
 /// </summary>
 public class MqttSelectDevDlg : Form
 {
+	private CWorker m_worker;
+	private string m_uid;
+	private System.Windows.Forms.Timer m_timeout;
+
 	private System.Windows.Forms.Label brokerLabel;
 	private System.Windows.Forms.TextBox brokerTextBox;
 	private System.Windows.Forms.Label devIdLabel;
@@ -15,11 +21,18 @@ public class MqttSelectDevDlg : Form
 	private System.Windows.Forms.Button okBtn;
 	private System.Windows.Forms.Button cancelBtn;
 
-	public MqttSelectDevDlg()
+	public MqttSelectDevDlg(CWorker worker)
 	{
+		m_worker = worker;
 		InitializeComponent();
 		brokerTextBox.Text = AppSettings.Default.MqttBroker;
 		devIdTextBox.Text = AppSettings.Default.MqttDevUID;
+
+		m_timeout = new System.Windows.Forms.Timer();
+		m_timeout.Interval = 10000;
+		m_timeout.Tick += (s, e) => onRefused();
+		m_worker.Detection += onDetection;
+		FormClosed += onClosed;
 	}
 
 	private void InitializeComponent()
@@ -85,14 +98,49 @@ public class MqttSelectDevDlg : Form
 		AppSettings.Default.MqttBroker = broker;
 		AppSettings.Default.MqttDevUID = uid;
 
+		// The worker's MQTT detection for this id tells whether it connected.
+		m_uid = uid;
+		okBtn.Enabled = false;
+		m_timeout.Start();
 		CMQTTRequest req = new CMQTTRequest(CRequest.MQTT_CMD.MQTT_CONNECT_BROKER);
 		req.strParam = broker;
-		CIPC.Instance.post(req);
+		m_worker.IPC.post(req);
 		req = new CMQTTRequest(CRequest.MQTT_CMD.MQTT_CONNECT);
 		req.strParam = uid;
-		CIPC.Instance.post(req);
+		m_worker.IPC.post(req);
+	}
 
+	private void onDetection(ProgrammerInfo pi)
+	{
+		if (pi == null || pi.iface != IFACE.MQTT || m_uid == null)
+			return;
+		if (InvokeRequired)
+		{
+			BeginInvoke(new CWorker.DetectionEventHandler(onDetection), pi);
+			return;
+		}
+
+		if (!pi.detected || pi.devName != m_uid)
+		{
+			onRefused();
+			return;
+		}
+		m_timeout.Stop();
 		DialogResult = DialogResult.OK;
 		Close();
+	}
+
+	private void onRefused()
+	{
+		m_timeout.Stop();
+		Module1.amr("The device id " + m_uid + " was refused.");
+		m_uid = null;
+		okBtn.Enabled = true;
+	}
+
+	private void onClosed(object sender, FormClosedEventArgs e)
+	{
+		m_worker.Detection -= onDetection;
+		m_timeout.Dispose();
 	}
 }

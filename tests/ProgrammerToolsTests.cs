@@ -313,17 +313,45 @@ public class ProgrammerToolsTests : IDisposable
     }
 
     [Fact]
-    public void MqttDeviceIdGivesProbeLoadFramesAndLogSectorUntilDisconnected()
+    public void MqttDialogTakesOnlyAnIdTheRemoteSideKnowsThenProbeLoadFramesAndLogGoThroughIt()
     {
-        using (var dlg = new MqttSelectDevDlg())
+        // the start's detection reports MQTT too: that is what offers it in the Interface menu
+        Assert.True(waitFor(() => { lock (m_detections) return m_detections.Any(pi => pi != null && pi.iface == IFACE.MQTT); }));
+        var boxes = new List<string>();
+        Module1.MessageHook = (text, buttons) => { boxes.Add(text); return DialogResult.OK; };
+        try
         {
-            ctl<TextBox>(dlg, "brokerTextBox").Text = "localhost";
-            ctl<TextBox>(dlg, "devIdTextBox").Text = SimProgrammer.Instance.Name;
-            typeof(MqttSelectDevDlg).GetMethod("okBtn_Click", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(dlg, new object[] { null, EventArgs.Empty });
+            ShellTests.onUi(() =>
+            {
+                using (var dlg = new MqttSelectDevDlg(m_worker))
+                {
+                    dlg.Show();
+                    ctl<TextBox>(dlg, "brokerTextBox").Text = "localhost";
+                    ctl<TextBox>(dlg, "devIdTextBox").Text = "NOT-MY-PROGRAMMER";
+                    click(dlg, "okBtn");
+                    Assert.True(ShellTests.waitFor(() => boxes.Count == 1), "no error for a refused id");
+                    Assert.Contains("NOT-MY-PROGRAMMER", boxes[0]);
+                    Assert.True(dlg.Visible && dlg.DialogResult == DialogResult.None);
+                    Assert.False(detected(IFACE.MQTT));
+
+                    ctl<TextBox>(dlg, "devIdTextBox").Text = SimProgrammer.Instance.Name;
+                    click(dlg, "okBtn");
+                    Assert.True(ShellTests.waitFor(() => dlg.DialogResult == DialogResult.OK), "not connected");
+                }
+            });
         }
-        Assert.True(waitFor(() => detected(IFACE.MQTT)));
+        finally
+        {
+            Module1.MessageHook = null;
+        }
+        Assert.True(detected(IFACE.MQTT));
         Assert.Equal(SimProgrammer.Instance.Name, MqttManager.getActiveUID());
+
+        // A later programmer detection (Cancel in the dialog asks for one) reports the live link
+        // last, so the window's title and menu stay on MQTT.
+        run(new CRequest(CRequest.TYPE.PROGRAMMER_DETECTION));
+        run(new CRequest(CRequest.TYPE.LIST));
+        lock (m_detections) Assert.True(m_detections.Last().iface == IFACE.MQTT && m_detections.Last().detected);
 
         CVersion.Probe p = probe();
         Assert.Equal(SimProgrammer.Instance.Device.Config, run(new CRequest(CRequest.TYPE.DEVICE_LOAD)).Probe.currentDb);
@@ -333,16 +361,5 @@ public class ProgrammerToolsTests : IDisposable
 
         run(new CMQTTRequest(CRequest.MQTT_CMD.MQTT_DISCONNECT));
         Assert.Null(MqttManager.getActiveUID());
-    }
-
-    [Fact]
-    public void MqttRefusesAnUnknownDeviceId()
-    {
-        run(new CMQTTRequest(CRequest.MQTT_CMD.MQTT_CONNECT_BROKER) { strParam = "localhost" });
-        run(new CMQTTRequest(CRequest.MQTT_CMD.MQTT_CONNECT) { strParam = SimProgrammer.Instance.Name + "-2" });
-        Assert.Null(MqttManager.getActiveUID());
-        Assert.False(detected(IFACE.MQTT));
-        // the start's detection reported MQTT too: that is what offers it in the Interface menu
-        lock (m_detections) Assert.Contains(m_detections, pi => pi != null && pi.iface == IFACE.MQTT);
     }
 }

@@ -791,7 +791,7 @@ namespace PRIRIRO
             }
             else if (iface == IFACE.MQTT)
             {
-                using (var dlg = new MqttSelectDevDlg())
+                using (var dlg = new MqttSelectDevDlg(m_worker))
                 {
                     mqttDlg = dlg;
                     if (mqttDlg.ShowDialog() == DialogResult.OK)
