@@ -197,24 +197,14 @@ public class ProgrammerToolsTests : IDisposable
         Assert.Equal(0, pic.Eeprom.Length);   // no frames stored
     }
 
-    // Intel HEX record: length, address, type, data, checksum.
-    private static string record(int type, int address, params byte[] data)
-    {
-        byte[] rec = new byte[] { (byte)data.Length, (byte)(address >> 8), (byte)address, (byte)type }.Concat(data).ToArray();
-        return ":" + string.Concat(rec.Select(b => b.ToString("X2"))) + ((byte)(-rec.Sum(b => b))).ToString("X2") + "\r\n";
-    }
-
     [Fact]
-    public void FirmwareUpdateEndsWithTheProgrammerReportingTheNewVersion()
+    public void FirmwareUpdateWithTheBundledImageEndsWithTheProgrammerReportingItsVersion()
     {
-        ushort version = (ushort)(SimProgrammer.Instance.Firmware + 3);
-        string image = record(0, 0x0000, 0xEF, 0x04, 0xF0, 0x00)
-                     + record(4, 0, 0x00, 0x01)                                   // upper address 0x10000
-                     + record(0, 0xFFFE, (byte)version, (byte)(version >> 8))     // version word
-                     + record(1, 0);
+        Assert.NotEqual(588, SimProgrammer.Instance.Firmware);
         m_detections.Clear();
-        run(new CFwUpdateRequest(Encoding.ASCII.GetBytes(image)));
-        Assert.Contains(m_detections, pi => pi != null && pi.iface == IFACE.USB && pi.detected && pi.firmware == version);
+        run(new CFwUpdateRequest(new CResource().getFwFile()));
+        // the bundled image carries 588 (2.76) in its version word
+        Assert.Contains(m_detections, pi => pi != null && pi.iface == IFACE.USB && pi.detected && pi.firmware == 588);
     }
 
     [Fact]

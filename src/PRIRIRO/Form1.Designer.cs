@@ -242,6 +242,7 @@ namespace PRIRIRO
             this.statusStrip1.Items.AddRange(new ToolStripItem[] { this.toolStripProgressBar1, this.toolStripStatusLabel1 });
 
             this.helpProvider1 = new HelpProvider();
+            this.helpProvider1.HelpNamespace = "help.chm";
 
             // ---- start view: quick menu (row 0, filled by CreateQuickMenu) over the start image
             this.panel8 = new Panel();
