@@ -8,8 +8,8 @@ public class CDeviceWriter
 {
     /// <summary>
     /// Builds the request chain for a configuration write: an entry frame, 16-byte write frames,
-    /// then a confirm carrying the total length. RLE and GZIP (the compressed write the device
-    /// offers is RLE): if encoding returns null, the raw data is written with the plain entry frame.
+    /// then a confirm carrying the total length. For RLE, if encoding returns null, the raw data is
+    /// written with the plain entry frame. Other compression values return null.
     /// </summary>
     public static CRequest Config(COMPRESSION compression, byte[] db)
     {
@@ -23,7 +23,7 @@ public class CDeviceWriter
             nvBuffer = db;
         }
         else
-        if(compression == COMPRESSION.COMPRESSION_RLE || compression == COMPRESSION.GZIP)
+        if(compression == COMPRESSION.COMPRESSION_RLE)
         {
             nvBuffer = CRle.encode(db);
             if(null == nvBuffer)

@@ -139,17 +139,6 @@ class CSectorInfo
         }
         return crc;
     }
-
-    /// <summary>
-    /// Answer of the flash CRC query sent before this sector's write: when the flash already holds
-    /// the sector's CRC, the chain ends at the query and the sector is not written again.
-    /// </summary>
-    public void onFlashCrc(object sender, byte[] answer)
-    {
-        CNvramCrc query = (CNvramCrc)sender;
-        if (CCrcFrame.check(answer) && query.CRC == crc)
-            query.Next = null;
-    }
 }
 #endregion
 
@@ -216,10 +205,7 @@ class CSectorInfoList
             info.calcCRC(data, m_sys);
             sectors.Add(info);
 
-            CNvramCrc query = new CNvramCrc();
-            query.Sector = (int)info.index;
-            query.Answer += info.onFlashCrc;
-            iter.pushFront(query);
+            iter.pushFront(new PRIRIRO.CSectorCrcChecker(info.crc, (int)info.index));
         }
     }
 

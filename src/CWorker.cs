@@ -1054,10 +1054,9 @@ public partial class CWorker
 
 	private void PROGRAMMER_DSQ_UPDATE(CRequest req)
 	{
-		CPic.CEeprom eeprom = m_pic.Eeprom;
-		eeprom.Progress = m_progress.Atom;
+		m_pic.Eeprom.Progress = m_progress.Atom;
 		m_pic.setButtonFunction(CPic.BtnFunction.ON_THE_GO);
-		eeprom.writePartition(req.sectorData, 0);
+		m_pic.Eeprom.writePartition(req.sectorData, (ushort)req.numOfSectors);
 	}
 
 	/// <summary>

@@ -76,7 +76,8 @@ public enum COMPRESSION
 {
 	COMPRESSION_NONE,
 	COMPRESSION_RLE,
-	GZIP
+	// the compressed write the device offers is RLE
+	GZIP = COMPRESSION_RLE
 }
 
 public enum USB_EVENT

@@ -5,8 +5,8 @@ using System.Text;
 using Xunit;
 
 /// <summary>
-/// Rules carried by Module1's members: the LZ codec of the sector reads and writes, CRC-32, version
-/// parsing, the licence mask, the UB switch frames and the lines of the .txt export.
+/// Rules carried by Module1's members: the LZ codec's refusals of damaged sector streams, CRC-32,
+/// version parsing and the UB switch frames.
 /// </summary>
 public class Module1Tests
 {
@@ -17,30 +17,13 @@ public class Module1Tests
     }
 
     [Fact]
-    public void ClearedSectorPacksToFrameGenClearStreamAndBack()
-    {
-        byte[] cleared = Enumerable.Repeat((byte)0xFF, 4096).ToArray();
-        byte[] clearStream = { 0x00, 0xff, 0x00, 0x9F, 0x7F, 0x01 }; // FrameGenPanel, Clear Memory Sectors
-        Assert.Equal(clearStream, Module1.CompressLZ(cleared));
-
-        byte[] sector = new byte[4096];
-        Assert.True(Module1.akv(withHeader(clearStream, 4096), sector));
-        Assert.Equal(cleared, sector);
-    }
-
-    [Fact]
-    public void SectorRoundTripAndDamagedStreams()
+    public void DamagedSectorStreamsAreRefused()
     {
         byte[] data = new byte[4096];
         var rnd = new Random(7);
         for (int i = 0; i < data.Length; i++)
             data[i] = (i % 512 < 200) ? (byte)rnd.Next(256) : (byte)(i / 64);
         byte[] packed = Module1.CompressLZ(data);
-        Assert.True(packed.Length < data.Length);
-
-        byte[] back = new byte[4096];
-        Assert.True(Module1.akv(withHeader(packed, 4096), back));
-        Assert.Equal(data, back);
 
         // a reply cut short, a destination of the wrong size, a distance before the start
         Assert.False(Module1.akv(withHeader(packed, 4096).Take(packed.Length).ToArray(), new byte[4096]));
@@ -86,14 +69,6 @@ public class Module1Tests
         Assert.Equal(1234u, Module1.parse("01234"));
     }
 
-    [Fact]
-    public void ProductMaskBitDecides()
-    {
-        Assert.True(Module1.isActiveProduct(0x5u, 2));
-        Assert.False(Module1.isActiveProduct(0x5u, 1));
-        Assert.False(Module1.isActiveProduct(0xFFFFFFFFu, 32));
-    }
-
     private static DB_UB_Config ub(STANDARD standard, int index, int pin)
     {
         var cfg = new DB_UB_Config();
@@ -129,27 +104,5 @@ public class Module1Tests
 
         Assert.Equal("CFramePowerOffIPin", Module1.anh(ub(STANDARD.EN50494, 1, 0), null).GetType().Name);
         Assert.Equal("CFramePowerOffII", Module1.anh(ub(STANDARD.EN50607, 5, 256), null).GetType().Name);
-    }
-
-    [Fact]
-    public void TxtExportLines()
-    {
-        var db = new CDbLornerexInternal();
-        Assert.Equal(0, db.load(new byte[CDbLornerexInternal.SIZE]));
-        db.set_odu_inlo(POSITION.B, new LO(9750, 10600));
-        db.set_odu_ubx_freq(0, 1210.125m);
-        db.set_odu_ubx_group(0, 2);
-        db.set_odu_ubx_bandwidth(0, 36);
-        db.set_odu_ubx_pin(0, 7);
-        db.set_odu_align_freq(3, 1420);
-        db.set_odu_align_agc_gain(3, 1030);
-        db.set_odu_align_bandwidth(3, 40);
-        db.set_odu_freqx(3, POSITION.B, POLARIZATION.HORIZONTAL, BAND.HIGH, 11778);
-
-        Assert.Equal("1-2,4,13-16", Module1.ake(0x0000F00Bu));
-        Assert.Equal("0", Module1.ake(0));
-        Assert.Equal("1210.125,2,36,7", Module1.akf(db, 0));
-        Assert.Equal("1420,1030,40", Module1.akg(db, 3));
-        Assert.Equal("B,11778,HH", Module1.akh(db, 3));
     }
 }

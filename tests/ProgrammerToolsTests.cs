@@ -228,7 +228,7 @@ public class ProgrammerToolsTests : IDisposable
         CRequest again = CProbeFilter.load(path);
         new CSectorInfoList(p.Os).getSectorsCRC(again);
         CRequest write = again.Next;                         // the sector's chain, after the list head
-        Assert.IsType<CNvramCrc>(write.Filter);
+        Assert.IsType<PRIRIRO.CSectorCrcChecker>(write.Filter);
         Assert.Equal(0, run(again).ResultCode);
         Assert.Null(write.Filter.Next);                      // the flash already holds it: no write
     }

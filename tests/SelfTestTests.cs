@@ -153,7 +153,7 @@ public class SelfTestTests : IDisposable
         Run(new CRequest(CRequest.TYPE.SCRIPT) { Filename = script });
 
         Assert.Equal(2, m_messages.Count);
-        Assert.Contains("Invalid request at line 3", m_messages[0]);
+        Assert.Equal("File " + script + "\nInvalid request at line 3", m_messages[0]);
         Assert.Equal("Script aborted", m_messages[1]);
         Assert.False(File.Exists(output)); // nothing ran
         File.Delete(script);

@@ -97,19 +97,18 @@ namespace PRIRIRO
         private void storeDsqFileInProgrammer(string filename)
         {
             ByteBuffer data = new ByteBuffer(0);
-            uint frames = 0;
             using (CDiseqcFile file = new CDiseqcFile(filename))
             {
                 for (byte[] line = file.readLine(); line != null; line = file.readLine())
                 {
                     data.PushBack((byte)line.Length);
                     data.PushBack(line);
-                    frames++;
                 }
             }
             var req = new CRequest(CRequest.TYPE.PROGRAMMER_DSQ_UPDATE);
             req.sectorData = data;
-            req.numOfSectors = frames;
+            // the EEPROM address of the partition: the frame list starts at 0
+            req.numOfSectors = 0;
             onRequest(this, req);
         }
 

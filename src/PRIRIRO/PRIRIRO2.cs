@@ -121,6 +121,7 @@ public class CScript
 		try
 		{
 			this.m_sr = new StreamReader(filename);
+			global.File = filename;
 		}
 		catch (Exception e)
 		{

@@ -161,11 +161,11 @@ namespace PRIRIRO
                     case 2: frm = new CFrameAgcFreezeOverall(); break;
                     case 3: frm = new CFrameAgcAutomatic(); break;
                     case 4:
-                        if (data.Length < 5) return null;
                         frm = new CFrameAgcFreezeInternal();
                         // Freeze Internal is the only AGC variant with a parameter, so the gain
                         // byte is copied from the probed data into send[4] before the buffer is
-                        // refreshed.
+                        // refreshed; this reads data[4] and assumes the incoming array has at
+                        // least 5 bytes.
                         frm.m_frame.send[4] = data[4];
                         frm.setDataBuffer(null);
                         break;
