@@ -4,8 +4,8 @@ using System.Windows.Forms;
 
 /// <summary>
 /// Device selection view: lists the devices the product offers; activating one (double-click
-/// or Enter) raises DeviceSelected with its factory configuration, and a configuration file dropped on the view raises
-/// LoadFile.
+/// or Enter) raises DeviceSelected with its factory configuration, and a configuration file
+/// dropped on the view raises LoadFile.
 /// </summary>
 public class CTabDevSelect : Panel
 {
