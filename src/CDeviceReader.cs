@@ -333,7 +333,7 @@ public class CDeviceReader
             pFrameRead.Count = 4;
             pFrameRead.Sleep = 1;
 
-            if(0 == pFrameRead.onAnswer(pic.send_frame(pFrameRead)))
+            if(0 == pFrameRead.onAnswer(pic.send_frame(pFrameRead)) && pFrameRead.Data.Length >= 2)
             {
                 pfile.PushBack(pFrameRead.Data);
                 INT t = ((byte[])pfile)[0] << 8;
@@ -564,7 +564,10 @@ public class CDeviceReader
             {
                 pNvramRead.Count = size - readed;
                 if(0 != pNvramRead.onAnswer(pic.send_frame(pNvramRead)))
+                {
+                    pic.burst_term();
                     return null;
+                }
 
                 // Bytes are appended as received, so a reply longer than requested makes the
                 // result longer than size.
@@ -573,6 +576,7 @@ public class CDeviceReader
                 readed += pNvramRead.Data.Length;
             }
 
+            pic.burst_term();
             return (byte[])pfile;
         }
 
