@@ -95,7 +95,7 @@ public class CDeviceWriter
                         pWriteFrame = pMemWrite;
                     } while (offset != 4096 && offset < size);
 
-                    pWriteFrame.Next = new CNvramConfirm(4096);
+                    pWriteFrame.Next = new CNvramConfirm(offset);
                     return true;
                 }
             }
