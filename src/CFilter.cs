@@ -608,7 +608,7 @@ public class CFilter
 	}
 	public void setTimeoutSec(int t)
 	{
-		m_frame.sleep = (uint)t;
+		m_frame.timeout = (uint)t;
 	}
 	protected Dictionary<OS, uint> Support
 	{
@@ -661,7 +661,7 @@ public class CFilter
 			CPic.Frame frame = m_frame;
 			if (frame.receive != 0u)
 			{
-				m_flag = (num & 4294966783u);
+				m_flag = (num & 4294966781u);
 				frame.receive = 0;
 				m_frame.sleep = 1u;
 				m_frame.timeout = 1u;
