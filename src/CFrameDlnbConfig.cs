@@ -51,7 +51,7 @@ public class CFrameDlnbConfig : CDlnbFrame {
             lo = 10050;
         }
 
-        f = InputFreq + lo;
+        f = InputFreq - FREQ_OFFSET + lo;
         if (Polarization != POLARIZATION.HORIZONTAL)
         {
             pol = 86;

@@ -341,8 +341,8 @@ internal partial class ParseLib
             CFrameDlnbConfig frame = new CFrameDlnbConfig();
             BAND band = db.get_odu_freqx_band(i);
             frame.UB = i;
-            // the input frequency is counted from the display LOs of CFrameDlnbConfig
-            frame.InputFreq = (int)db[i] - ((band == BAND.LOW) ? 10050 : 10900);
+            // the input frequency is the IF below the LNB's local oscillators
+            frame.InputFreq = (int)db[i] - ((band == BAND.LOW) ? 9750 : 10600);
             frame.Band = band;
             frame.Polarization = db.get_odu_freqx_polarity(i);
             frame.OutputFreq = (int)db.get_odu_ubx_freq(i);

@@ -215,7 +215,7 @@ public class DeviceModelTests : IDisposable
         Assert.Equal(24, ub.Bandwidth);
         Assert.Equal(POLARIZATION.HORIZONTAL, ub.Polarization);
         Assert.Equal(BAND.HIGH, ub.Band);
-        Assert.Equal(12188, ub.InputFreq + 10900);
+        Assert.Contains("-12188-H", ub.getTuneProps(0));
         Assert.IsType<CFrameDlnbCommit>(frames[3]);
     }
 
