@@ -182,7 +182,7 @@ public class CNodeDB : CNode {
             int nr = this[3].value(m_global.Dict);
             // nr is 1-based with 0 meaning none, so nr equal to the table length is still in
             // range.
-            if (nr > cfg.Length)
+            if ((nr < 0) || (nr > cfg.Length))
             {
                 m_global.Dict["$errno"] = unchecked((int)0x80070057);
                 GC.KeepAlive(this);
