@@ -77,6 +77,11 @@ public class CNodeRandom : CNode {
         {
             q = this[2].value(m_global.Dict);
             p = this[3].value(m_global.Dict);
+            if (q > p)
+            {
+                output("NODE Random [" + q + " .. " + p + "]: invalid range");
+                return;
+            }
             // Random.Next excludes the upper bound, so "range 1 6" yields 1 to 5.
             r = m_global.Rand.Next(q, p);
             params_ = (string)(q + " .. ") + p;
