@@ -15,8 +15,7 @@ class CNvramConfirmCrc : CNvramFilter
     public static int LENGTH_MIN;
 
     /// <summary>
-    /// The crc argument is not written into the frame; only the length is. CRC has to be set
-    /// separately.
+    /// The crc argument is written into byte 2 and the length into bytes 3-4 of the frame.
     /// </summary>
     public CNvramConfirmCrc(byte crc, ushort length) :
         base("Confirm-CRC", ADDRESS.UC, 0x21,
@@ -25,6 +24,7 @@ class CNvramConfirmCrc : CNvramFilter
         m_flag |= 0x08;
         m_frame.term = true;
         m_frame.timeout100ms = 0x20; // write timeout 32 * 100 ms
+        CRC = crc;
         Length = length;
     }
 
