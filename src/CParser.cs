@@ -77,8 +77,9 @@ public class CParser
                 case CFileDialog.EXT.LNB: f = m_base + ".lnb"; break;
                 default: f = null; break;
             }
-            // Returns null for unknown types and for files not found under the output folder.
-            if (f == null || !File.Exists(Folder + f))
+            // Returns null for unknown types and for files not found under the output folder
+            // (the text file is checked at its own path).
+            if (f == null || !File.Exists(ext == CFileDialog.EXT.TXT ? f : Folder + f))
                 return null;
             return f;
         }
