@@ -418,7 +418,11 @@ public partial class CPic : IDisposable
     {
         // The terminal buffers are released together with the frame buffer.
         leaveTerminalMode();
-        CPicFree(m_xFrameBuffer);
+        if (m_xFrameBuffer != null)
+        {
+            CPicFree(m_xFrameBuffer);
+            m_xFrameBuffer = null;
+        }
         GC.KeepAlive(this);
     }
 
@@ -663,10 +667,10 @@ public partial class CPic : IDisposable
 
         do
         {
-            bytes_read = m_driver.read(pBuffer, (uint)toRead)
-                        + bytes_read;
-            // Any data ends the wait. A timeout of 0 makes a single attempt.
-            if ((bytes_read > 0) || (timeoutSec == 0))
+            int got = m_driver.read(pBuffer, (uint)toRead);
+            bytes_read = got + bytes_read;
+            // Any payload data, or an empty payload, ends the wait. A timeout of 0 makes a single attempt.
+            if ((got > 0) || (toRead == 0) || (timeoutSec == 0))
             {
                 break;
             }
