@@ -477,7 +477,7 @@ public class CProbeFilter
 
             if(isFilterBlockWrite)
             {
-                if(null != pPrev)
+                if(null != pPrev && null != line)
                 {
                     // The first line after a block-write start fixes the block size; only lengths
                     // of 16 or 32 are accepted.
@@ -500,7 +500,7 @@ public class CProbeFilter
                             break;
                         line = file.readLine();
                         pPrev = pPrev.Next;
-                    } while(line.Length == writeBlockSize);
+                    } while(null != line && line.Length == writeBlockSize);
                 }
             }
 
