@@ -40,9 +40,8 @@ public class CProgress : object
 	{
 		get
 		{
-			// With no weight added, or once every task has been consumed, this returns the raw
-			// total. That is 0 before any add(), but the full count after the last jump(), not
-			// 100.
+			// With no weight added this returns 0, and once every task has been consumed it
+			// returns 100.
 			uint num = m_cnt;
 			int result;
 			if (num == 0u)
@@ -54,7 +53,7 @@ public class CProgress : object
 				CProgress.AtomList head = this.m_head;
 				if (head == null)
 				{
-					result = (int)num;
+					result = 100;
 				}
 				else
 				{
