@@ -239,7 +239,7 @@ public class CTabDevStatus
         // 8192.
         byte mclk = (byte)(m_cfgVersion >> 8);
         if (mclk == 3 || mclk == 4)
-            root.addFlagForAll(8192u);
+            list.addFlagForAll(8192u);
 
         GC.KeepAlive(this);
         return new CRequest(list.Next, true);
