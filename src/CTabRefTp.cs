@@ -155,6 +155,7 @@ public class CTabRefTp
         m_data.sat_input.SelectedIndexChanged += new EventHandler(this.onSelectedIndexChanged);
         m_data.sat_entry.SelectedIndexChanged += new EventHandler(this.onSelectedIndexChanged);
         m_data.channelizer.SelectedIndexChanged += new EventHandler(this.onSelectedIndexChanged);
+        onSelectedIndexChanged(m_data.sat_entry, EventArgs.Empty);
         //
         m_data.vertical.Text = "Vertical";
         m_data.vertical.CheckedChanged += new EventHandler(this.onValueChanged);
