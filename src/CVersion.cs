@@ -280,7 +280,9 @@ public partial class CVersion {
         if(filename.EndsWith(".txt", StringComparison.InvariantCultureIgnoreCase))
         {
             CLoader loader = m_loader;
-            return this.load(((CLoader)loader).load_txt(filename));
+            CfgFileData cfgFileData = ((CLoader)loader).load_txt(filename);
+            if (cfgFileData == null) return null;
+            return this.load(cfgFileData);
         }
         if (filename.EndsWith(".bin", StringComparison.InvariantCultureIgnoreCase))
         {
