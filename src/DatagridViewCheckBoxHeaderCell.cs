@@ -63,7 +63,7 @@ public class DatagridViewCheckBoxHeaderCell : DataGridViewColumnHeaderCell
 		} else {
 			x = widthDiff / 2;
 		}
-		point = new Point(x, y);
+		point = new Point(cellBounds.X + x, cellBounds.Y + y);
 		CheckBoxRenderer.DrawCheckBox(graphics, point, checkBoxState);
 		return;
 	}
