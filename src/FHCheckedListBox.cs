@@ -144,6 +144,8 @@ public class CFHTriStateCheckedListBox<T> : CFHCheckedListBox<T>
 
     public event ItemCheckEventHandler ItemCheck;
 
+    private bool m_settingLock;
+
     protected void raise_ItemCheck(T value0, bool value1)
     {
         ItemCheckEventHandler ev = ItemCheck;
@@ -173,19 +175,21 @@ public class CFHTriStateCheckedListBox<T> : CFHCheckedListBox<T>
             if (index < 0 || index >= m_clb.Items.Count)
                 return;
 
+            m_settingLock = true;
             if (value)
                 m_clb.SetItemCheckState(index, CheckState.Indeterminate);
             else if (m_clb.GetItemChecked(index))
                 m_clb.SetItemCheckState(index, CheckState.Checked);
             else
                 m_clb.SetItemCheckState(index, CheckState.Unchecked);
+            m_settingLock = false;
         }
     }
 
     protected void itemCheck(Object sender, ItemCheckEventArgs e)
     {
         // Forces locked items to stay Indeterminate, which also suppresses the event below.
-        if (e.CurrentValue == CheckState.Indeterminate)
+        if (e.CurrentValue == CheckState.Indeterminate && !m_settingLock)
             e.NewValue = CheckState.Indeterminate;
 
         if (e.NewValue != CheckState.Indeterminate)
