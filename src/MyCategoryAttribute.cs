@@ -40,9 +40,9 @@ public class MyCategoryAttribute: CategoryAttribute
         {
             return false;
         }
-        // The direct cast throws for objects that are not a CategoryAttribute, before the null
+        // Objects that are not a CategoryAttribute yield null here and fail the null
         // check.
-        CategoryAttribute b = (CategoryAttribute)obj;
+        CategoryAttribute b = obj as CategoryAttribute;
 
         if (b == null)
         {
