@@ -213,7 +213,7 @@ namespace MyCommLib
                         break;
                     case OtaFun.OTA_RX:
                         m_frame.send[2] = (byte)OtaFun.OTA_RX;
-                        setDataLength(7);
+                        setDataLength((byte)rxdata.Length);
                         setDataBuffer(rxdata);
                         break;
                     case OtaFun.OTA_ALGO:
