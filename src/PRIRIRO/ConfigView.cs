@@ -152,6 +152,7 @@ namespace PRIRIRO
                 // outLabel1 lives inside Panel1, so its Location is relative to the panel until
                 // offset.
                 ret.Location.Offset(splitContainerR.Panel1.Location);
+                ret.Location.Offset(splitContainerR.Location);
 
                 ret.Size = outLabel1.Size;
             }
@@ -159,6 +160,7 @@ namespace PRIRIRO
             {
                 // In tab mode the whole panel is the wire target.
                 ret.Location = splitContainerR.Panel1.Location;
+                ret.Location.Offset(splitContainerR.Location);
                 ret.Size = splitContainerR.Panel1.Size;
             }
 
@@ -176,12 +178,14 @@ namespace PRIRIRO
             { // output mode
                 ret.Location = outLabel2.Location;
                 ret.Location.Offset(splitContainerR.Panel2.Location);
+                ret.Location.Offset(splitContainerR.Location);
 
                 ret.Size = outLabel2.Size;
             }
             else
             {
                 ret.Location = splitContainerR.Panel2.Location;
+                ret.Location.Offset(splitContainerR.Location);
                 ret.Size = splitContainerR.Panel2.Size;
             }
 
