@@ -127,9 +127,9 @@ namespace PRIRIRO
             // to hold at most 32 entries.
             m_checkBox = new CheckBox[32];
             // Four checkboxes per row, 44 px apart starting at x = 20. A trailing partial row
-            // (Length not a multiple of 4) gets no checkboxes. Length 10, for example, builds only
-            // 8 and leaves indexes 8 and 9 null.
-            for (int i = 0; i < m_cfg.Length / 4; ++i)
+            // (Length not a multiple of 4) is filled out with disabled checkboxes. Length 10, for
+            // example, builds 12 and disables indexes 10 and 11.
+            for (int i = 0; i < (m_cfg.Length + 3) / 4; ++i)
             {
                 int j = i * 4;
                 for (int x = 20, y = 30 + 23 * i; x < 196; x += 44, ++j)
@@ -140,7 +140,7 @@ namespace PRIRIRO
                     m_checkBox[j].Size = new System.Drawing.Size(38, 17);
                     m_checkBox[j].TabIndex = 1;
                     m_checkBox[j].Text = (j + 1).ToString();
-                    // Always true here, because j stays below (Length / 4) * 4.
+                    // False only for the padding checkboxes of a trailing partial row.
                     m_checkBox[j].Enabled = j < m_cfg.Length;
                     if (m_checkBox[j].Enabled)
                     {
