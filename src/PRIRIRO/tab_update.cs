@@ -533,6 +533,10 @@ namespace PRIRIRO
 		    Color WhiteSmoke = Color.WhiteSmoke;
             statusTextBox.BackColor = WhiteSmoke;
 
+		    // Re-read the version info so it matches the name now in the box, which may have
+		    // been typed rather than browsed.
+		    onNewFile(fileNameTextBox.Text);
+
 		    CRequest prob_req = CProbeFilter.load(fileNameTextBox.Text);
 
 		    //*******prepare filters*******
