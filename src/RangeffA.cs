@@ -166,9 +166,9 @@ public class MxlAgcCorrection : CAgcCorrection {
    public virtual int getCfgValue (decimal agc, int frequency) {
       const Decimal dicisor = -5120;
       int _agc = decimal.ToInt32(agc * dicisor);
-      // The offset is applied here with the same sign rule as in getUsrValue.
-      if ( _agc > 0 ) _agc -= mxlOffset;
-      else if ( _agc < 0 ) _agc += mxlOffset;
+      // The offset is restored here, reversing the sign rule in getUsrValue.
+      if ( _agc > 0 ) _agc += mxlOffset;
+      else if ( _agc < 0 ) _agc -= mxlOffset;
       return _agc;
    }
    /// <summary>
