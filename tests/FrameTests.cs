@@ -186,6 +186,11 @@ public class FrameTests
             Assert.Equal(new byte[] { 0x7F, 0x20, 0, 0, 2 }, bytes(chain.Next.Next));
             Assert.IsType<CFrameQueryOEM>(list.Next.Next.Filter);
 
+            // a burst write that runs to the end of the file
+            string burst = BitConverter.ToString(bytes(new CNvramEnterProgWoBurst(0))).Replace('-', ' ');
+            File.WriteAllText(path, burst + "\n" + string.Join(" ", Enumerable.Repeat("00", 16)) + "\n");
+            Assert.IsType<CNvramWriteBurst>(CProbeFilter.load(path).Next.Filter.Next);
+
             string shown = null;
             Module1.MessageHook = (text, buttons) => { shown = text; return DialogResult.OK; };
             Module1.FULL_VERSION = false;

@@ -184,6 +184,15 @@ public class ScreenTests
             Assert.Equal(1, config.cfg[4].Group);
             Assert.Equal(1, config.cfg[1].Group);
             Assert.Equal(2, config.cfg[5].Group);
+
+            // ten channels: the last row is only half used
+            config.cfg = Enumerable.Range(0, 10).Select(i => new DB_DEV_Config(i)).ToArray();
+            using (var dlg = new Output(new CResource(), config, 1))
+            {
+                ((CheckBox[])get(dlg, "m_checkBox"))[9].Checked = true;
+                call(dlg, "button_Click", dlg, EventArgs.Empty);
+            }
+            Assert.True(config.cfg[9].Available);
         });
     }
 
@@ -243,6 +252,8 @@ public class ScreenTests
             data.bandwidth = new NumericUpDown();
             data.done = new Button();
             var tab = new CTabRefTp(new CResource(), data);
+            // the transponder view shows the first satellite from the start
+            Assert.NotNull(get(get(tab, "m_tpEditor"), "m_tp"));
 
             var range = new CRange(CBand.Ku(), new LO(9750, 10600));
             var cfg = new[] { new DB_DEV_Config(0) { Range = range }, new DB_DEV_Config(1) { Range = range } };
