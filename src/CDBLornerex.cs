@@ -1029,7 +1029,7 @@ public class CDBLornerex : CDevice.IDatabase {
 			public virtual bool compare(CDevice device,   int[] refDB)
 		{
 			prepare(device);
-			return dm.Compare(refDB, (int[])m_db);
+			return IntBuffer.Compare(refDB, (int[])m_db);
 		}
 
 

@@ -14,7 +14,7 @@ public class CDbLornerexInternal
         int[] a = dbi.m_db;
 
         ret = new int[a.Length];
-        dm.Copy(a, ret, 0);
+        IntBuffer.Copy(a, ret, 0);
 
         return ret;
     }
@@ -959,7 +959,7 @@ public class CDbLornerexInternal
     private OS m_os;
 }
 
-public class dm
+public class IntBuffer
 { 
 
 #region array manipulations
