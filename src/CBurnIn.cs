@@ -92,7 +92,7 @@ public class CBurnIn {
             {
                 // The word 0xFFFF marks erased or unwritten storage; the data is cut at it and
                 // false is returned, so later bytes are dropped.
-                if (Module1.amx(m_data, i) == 0xFFFF) 
+                if (Module1.sampleWord(m_data, i) == 0xFFFF) 
                 {
                     m_size = i<<1;
                     return false;

@@ -781,17 +781,17 @@ public class CDBLornerex : CDevice.IDatabase {
 
             writer.WriteLine("[ODU_MASK]");
 
-            ver = Module1.ake((uint)m_db.odu_css_default);
+            ver = Module1.txtOduMask((uint)m_db.odu_css_default);
             writer.WriteLine("default={0,-16            }    ; give a range or explicit values for alignment, fixed channel stacking mode", ver);
 
-            ver = Module1.ake((uint)m_db.odu_css_50494);
+            ver = Module1.txtOduMask((uint)m_db.odu_css_50494);
             writer.WriteLine("50494={0,-16            }      ; give a range of user bands to be accessible for the 494 standard", ver);
 
-            ver = Module1.ake((uint)m_db.odu_css_50607);
+            ver = Module1.txtOduMask((uint)m_db.odu_css_50607);
             writer.WriteLine("50607={0,-16            }      ; provide a range of user bands to be accessible for the 607 standard", ver);
             if (m_db.odu_css_mask != 0)
             {
-                ver = Module1.ake((uint)m_db.odu_css_mask);
+                ver = Module1.txtOduMask((uint)m_db.odu_css_mask);
                 writer.WriteLine("css_map_607={0,-16            }; provide a mapping for the channels",
                 ver);
             }
@@ -840,7 +840,7 @@ public class CDBLornerex : CDevice.IDatabase {
             {
                 if (m_db.get_odu_ubx(i) != 0)
                 {
-                    String sss = Module1.akf(m_db, i);
+                    String sss = Module1.txtOduUbCss(m_db, i);
 
                     writer.Write( "UB{0,-2}={1,-20}   ; freq(MHz)", (i + 1), sss);
 
@@ -877,7 +877,7 @@ public class CDBLornerex : CDevice.IDatabase {
                 // editor treats as present.
                 if ((m_db.get_odu_align(i) & 0x1FFFFF) != 0)
                 {
-                    String sss = Module1.akg(m_db, i);
+                    String sss = Module1.txtOduUbAlign(m_db, i);
 
                     writer.WriteLine("UB{0,-2}={1,-16}       ; frequency(MHz) , AGC(0-automatic, >0 : fixed gain), bandwidth(MHz)",
                         (i + 1), sss);
@@ -891,7 +891,7 @@ public class CDBLornerex : CDevice.IDatabase {
             {
                 if (m_db.get_odu_css_default(i) || m_db.get_odu_freqx(i) != 0)
                 {
-                    String sss = Module1.akh(m_db, i);
+                    String sss = Module1.txtOduFixedFreq(m_db, i);
                     writer.WriteLine("FREQ{0,-2}={1,-16}     ; satellite option, frequency, polarity : from option, polarity and bands are derived the IF", (i + 1), sss);
                 }
 
@@ -956,10 +956,10 @@ public class CDBLornerex : CDevice.IDatabase {
 		public virtual void ToLnbFile(CDevice device, String filename)
 		{
 
-			// The text form is written to a temporary path from akc and deleted after the update
+			// The text form is written to a temporary path from createTempFileName and deleted after the update
 			// file is built. A null path or a cancelled DLNB dialog aborts without writing
 			// anything.
-			String  strFile = Module1.akc();
+			String  strFile = Module1.createTempFileName();
 			if (strFile == null)
 			{
 				GC.KeepAlive(this);
@@ -1160,7 +1160,7 @@ private  void prepare(CDevice dev)
 			if(dev.Config.Input!=0)		//update only if explicitly requesting update
 			{
 				DevInput inlo=dev.LOFs ;
-				Module1.akd(m_db, dev.Config, inlo);
+				Module1.writeInput(m_db, dev.Config, inlo);
 			}
 			// The three user-band masks are cleared here and rebuilt from the Available flags
 			// below. A channel that was switched off in the editor must not keep its bit from the

@@ -253,7 +253,7 @@ public class CDeviceReader
             byte[] buffer = new byte[size];
             // The whole received stream, header included, is handed to the unpacker. Only a true
             // result passes the buffer on.
-            if(Module1.akv((byte[])pfile, buffer))
+            if(Module1.DecompressLZ((byte[])pfile, buffer))
             if (pLongTermLog.setFullDB(buffer))
             {
                 p.OnLongTermLog(p.Index);
@@ -372,7 +372,7 @@ public class CDeviceReader
                 byte[] buffer = new byte[size];
                 // The spectrum is updated only when unpacking succeeds; a failed transfer leaves
                 // it untouched.
-                if(Module1.akv((byte[])pfile, buffer))
+                if(Module1.DecompressLZ((byte[])pfile, buffer))
                 p.Spectrum.add(buffer);
 
             }
@@ -462,7 +462,7 @@ public class CDeviceReader
             if (null != (byte[])pfile)
             {
                 byte[] buffer = new byte[size];
-                if(Module1.akv((byte[])pfile, buffer))
+                if(Module1.DecompressLZ((byte[])pfile, buffer))
                 p.Spectrum.addDiff(buffer);
 
             }
@@ -528,7 +528,7 @@ public class CDeviceReader
         if (null != (byte[])pfile)
         {
             byte[] buffer = new byte[size];
-            if(Module1.akv((byte[])pfile, buffer))
+            if(Module1.DecompressLZ((byte[])pfile, buffer))
             {
                 return buffer;
             }

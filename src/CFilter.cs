@@ -307,7 +307,7 @@ public class CFilter
 		uint num = 0u;
 		if (firmware != null && firmware.Length == 4)
 		{
-			num = Module1.aki(firmware);
+			num = Module1.versionFromBytes(firmware);
 		}
 		else
 		{

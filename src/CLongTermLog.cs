@@ -62,7 +62,7 @@ public class CLongTermLog {
             int i1 = end>>1;
             for (int i = i0; i < i1; ++i) 
             {
-                if (Module1.amx(m_data, i) == 0xFFFF) 
+                if (Module1.sampleWord(m_data, i) == 0xFFFF) 
                 {
                     m_size = i<<1;
                     return false;

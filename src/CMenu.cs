@@ -888,7 +888,7 @@ public partial class CMenu
             // off.
             if (Module1.ADVANCED_MODE)
             {
-                Module1.amr("You have enabled the advanced editing mode, be aware that " +
+                Module1.showError("You have enabled the advanced editing mode, be aware that " +
                             "this feature allows modifying additional parameters of the device, that might cause the product to run in experimental mode.");
             }
         }

@@ -377,7 +377,7 @@ public class CPlot : IDisposable
 	
 		ScaleInfo scaleInfo = m_scaleInfo_x;
 		
-		int rectWidth = Module1.amp(m_view).Width;
+		int rectWidth = Module1.plotArea(m_view).Width;
 		
 		int max = scaleInfo.max;
 		int min = scaleInfo.min;
@@ -525,7 +525,7 @@ public class CPlot : IDisposable
 	
 	protected void paint_legend(Legend[] legend)
 	{
-		// The legend sits 22 pixels below the plot area, in the margin left by Module1.amp.
+		// The legend sits 22 pixels below the plot area, in the margin left by Module1.plotArea.
 		PointF point = new PointF(m_rect.X, m_rect.Bottom + 22);
 		
 		m_format.Alignment = StringAlignment.Near;
@@ -644,7 +644,7 @@ public class CPlot : IDisposable
 			m_width = m_view.Size.Width;
 			m_height = m_view.Size.Height;
 
-			m_rect = Module1.amp(m_view);
+			m_rect = Module1.plotArea(m_view);
 			
 			clearBuffer();
 			

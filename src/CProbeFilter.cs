@@ -559,7 +559,7 @@ public class CProbeFilter
                 if (null != line)
                 {
                     String errStr = CStringConverter.ToHex(line, line.Length);
-                    Module1.amr("Invalid command: " + errStr);
+                    Module1.showError("Invalid command: " + errStr);
                     // Any invalid line discards every request loaded so far, so the result becomes
                     // null.
                     index = 0;

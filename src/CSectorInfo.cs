@@ -93,7 +93,7 @@ class CSectorInfo
                 // The output buffer is one 4096-byte sector, so uncomprDataSize records the buffer
                 // length, not the decompressed byte count.
                 byte[] udata = new byte[4096];
-                if (Module1.akv(this.secData.ToArray(), udata))
+                if (Module1.DecompressLZ(this.secData.ToArray(), udata))
                 {
                     this.uncomprDataSize = (uint)udata.Length;
                 }
@@ -193,7 +193,7 @@ class CSectorInfoList
                 packed[2] = (byte)(SECTOR_SIZE >> 8);
                 packed[3] = (byte)SECTOR_SIZE;
                 info.secData.CopyTo(packed, 4);
-                Module1.akv(packed, data);
+                Module1.DecompressLZ(packed, data);
             }
             else
             {

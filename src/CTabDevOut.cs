@@ -198,11 +198,11 @@ public class CTabDevOut
         m_data.grid.ContextMenuStrip = new CContextMenu(items);
 
         // Info box on the main channel window
-        string help_F = Module1.ana("Intermediate Frequency", range.OutFreqMin, range.OutFreqMax);
-        string help_BW = Module1.ana("Bandwidth", range.BandwidthMin, range.BandwidthMax);
+        string help_F = Module1.rangeToolTip("Intermediate Frequency", range.OutFreqMin, range.OutFreqMax);
+        string help_BW = Module1.rangeToolTip("Bandwidth", range.BandwidthMin, range.BandwidthMax);
         int help_F_max = range.TransponderMax;
         int help_F_min = range.TransponderMin;
-        string help_T = Module1.ana("Frequency", help_F_min, help_F_max);
+        string help_T = Module1.rangeToolTip("Frequency", help_F_min, help_F_max);
         string help_AGC = null;
 
         if (usesAGC)

@@ -516,9 +516,9 @@ public class CTabRefTp
 
         transponder = m_data.transponder;
 
-        // Module1.anf sets the spinner value from the stored number. A value outside the spinner's
+        // Module1.setValueClamped sets the spinner value from the stored number. A value outside the spinner's
         // Minimum to Maximum is handled there, not here.
-        Module1.anf(transponder, cfg.Transponder);
+        Module1.setValueClamped(transponder, cfg.Transponder);
 
         //
         //=====================================================================
@@ -527,7 +527,7 @@ public class CTabRefTp
 
         frequency = m_data.frequency;
 
-        Module1.anf(frequency, cfg.Frequency);
+        Module1.setValueClamped(frequency, cfg.Frequency);
 
         //
         //=====================================================================
@@ -536,7 +536,7 @@ public class CTabRefTp
 
         bandwidth = m_data.bandwidth;
 
-        Module1.anf(bandwidth, cfg.Bandwidth);
+        Module1.setValueClamped(bandwidth, cfg.Bandwidth);
 
         GC.KeepAlive(this);
     } //updateInfo()
@@ -725,7 +725,7 @@ public class CTabRefTp
                                         // shows what was stored.
                                         m_cfg[index].Transponder = decimal.ToInt32(transponder.Value);
 
-                                        Module1.anf(transponder, m_cfg[index].Transponder);
+                                        Module1.setValueClamped(transponder, m_cfg[index].Transponder);
                                     } //if
                                     else
                                     {
@@ -735,7 +735,7 @@ public class CTabRefTp
                                         {
                                             m_cfg[index].Frequency = decimal.ToInt32(frequency.Value);
 
-                                            Module1.anf(frequency, m_cfg[index].Frequency);
+                                            Module1.setValueClamped(frequency, m_cfg[index].Frequency);
                                         } //if
                                         else
                                         {
@@ -754,7 +754,7 @@ public class CTabRefTp
                                                 // range goes beyond the int range.
                                                 m_cfg[index].Bandwidth = v;
                                                 //
-                                                Module1.anf(bandwidth, m_cfg[index].Bandwidth);
+                                                Module1.setValueClamped(bandwidth, m_cfg[index].Bandwidth);
                                             } //if
                                         } //else
                                     } //else

@@ -237,7 +237,7 @@ public class CTabUbCmd {
 					// The clicked row always takes part. Other rows join only when the clicked row
 					// is itself selected, so clicking an unselected row sends just that row.
 					if (i == e.RowIndex || (cfg[e.RowIndex].Selected && cfg[i].Selected)) {
-						tail.Next = Module1.anh(cfg[i], oscillator);
+						tail.Next = Module1.ubSwitchFrame(cfg[i], oscillator);
 						// A null frame does not move the tail, so the next frame or the query
 						// replaces it.
 						if (tail.Next != null) tail = tail.Next;
@@ -337,9 +337,9 @@ public class CTabUbCmd {
 				}
 				var cfg = probe.Devices[0].CurrentChannelConfig;
 				if (probe.Group == 0) {
-					Module1.ams("The device is running a firmware that is not supporting this feature\n");
+					Module1.showMessage("The device is running a firmware that is not supporting this feature\n");
 				} else if (cfg.mode != CDevChannel.MODE.DYNAMIC) {
-					Module1.ams("The device is configured in Static Mode.\nThe User Band requests will be ignored");
+					Module1.showMessage("The device is configured in Static Mode.\nThe User Band requests will be ignored");
 				} else {
 					DB_UB_Config[] cfg_I = new DB_UB_Config[m_cfg_init_I.Length];
 					DB_UB_Config[] cfg_II = new DB_UB_Config[m_cfg_init_II.Length];
@@ -392,7 +392,7 @@ public class CTabUbCmd {
 				onClick(m_data.read, null);
 				return;
 			}
-			Module1.ams("Operation failed");
+			Module1.showMessage("Operation failed");
 		}
 	}
 
@@ -481,10 +481,10 @@ public class CTabUbCmd {
 	void setToolTip(CRange range) {
 		int frequencyMax = range.FrequencyMax;
 		int frequencyMin = range.FrequencyMin;
-		string tipFrequency = Module1.ang(@"Intermediate Frequency", frequencyMin, frequencyMax);
+		string tipFrequency = Module1.rangeToolTip(@"Intermediate Frequency", frequencyMin, frequencyMax);
 		int transponderMax = range.TransponderMax;
 		int transponderMin = range.TransponderMin;
-		string tipTransponder = Module1.ang(@"Frequency", transponderMin, transponderMax);
+		string tipTransponder = Module1.rangeToolTip(@"Frequency", transponderMin, transponderMax);
 		for (int i=0; i<m_data.grid.RowCount; ++i) {
 			m_data.grid[m_data.frequency.Index, i].ToolTipText = tipFrequency;
 			m_data.grid[m_data.transponder.Index, i].ToolTipText = tipTransponder;

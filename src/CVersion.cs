@@ -209,7 +209,7 @@ public partial class CVersion {
         // Reading from an unpowered programmer cannot succeed, so the read is refused up front.
         if(!pic.DevicePowered)
         {
-            Module1.amr("The programmer does not seem to be properly powered\nPlease check the power supply");
+            Module1.showError("The programmer does not seem to be properly powered\nPlease check the power supply");
             GC.KeepAlive(this);
             return null;
         }
@@ -264,7 +264,7 @@ public partial class CVersion {
                     GC.KeepAlive(this);
                     return probe;
                 } else {
-                    Module1.ams("Command not supported by this device.");
+                    Module1.showMessage("Command not supported by this device.");
                     GC.KeepAlive(this);
                     return null;
                 }
@@ -485,7 +485,7 @@ public partial class CVersion {
     /// refused and nothing is stored.
     /// </summary>
     public bool setActivationKey(string key) {
-        Module1.amr("The activation key could not be verified");
+        Module1.showError("The activation key could not be verified");
         return false;
     }
 
@@ -647,7 +647,7 @@ public partial class CVersion {
         {
             // Any I/O or parse failure aborts the whole generation with a single message, so the
             // folder may be left partly written.
-            Module1.amr("Operation failed");
+            Module1.showError("Operation failed");
         }
         GC.KeepAlive(this);
     }

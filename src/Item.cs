@@ -237,7 +237,7 @@ public class Item
             case 0:
                 //TX
                 str.Append(String.Format("TX{1}({0:d2}): ", msgLen, port));
-                str.Append(Module1.alb(msgBody, 16));
+                str.Append(Module1.hexBytes(msgBody, 16));
 
                 // These pad widths line up the columns: the decoded part starts at column 66, the
                 // short name at 78 and the properties at 100. Longer text just pushes the later
@@ -297,7 +297,7 @@ public class Item
             case 1:
                 //RX
                 str.Append(String.Format("RX{1}({0:d2}): ", msgLen, port));
-                str.Append(Module1.alb(msgBody, 16));
+                str.Append(Module1.hexBytes(msgBody, 16));
 
                 if (str.Length < 66)
                 {
@@ -348,7 +348,7 @@ public class Item
             case 2:
                 //CM
                 str.Append(String.Format("CM({0:d2}):   ", msgLen));
-                str.Append(Module1.ala(msgBody));
+                str.Append(Module1.commentText(msgBody));
                 break;
 
             case 4:

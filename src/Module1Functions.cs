@@ -92,18 +92,6 @@ public static partial class Module1
         box(null, text, "Info", MessageBoxButtons.OK, MessageBoxIcon.Information);
     }
 
-    // Failures ("Operation failed", power supply, invalid command).
-    public static void amr(string text)
-    {
-        showError(text);
-    }
-
-    // Information ("not supported" and the like).
-    public static void ams(string text)
-    {
-        showMessage(text);
-    }
-
     //////////////////////////////////////////////////////////////////////////
     // files
 
@@ -120,11 +108,6 @@ public static partial class Module1
         {
             return null;
         }
-    }
-
-    public static string akc()
-    {
-        return createTempFileName();
     }
 
     /// <summary>
@@ -335,7 +318,7 @@ public static partial class Module1
     /// whole payload is there, every token is sound and dest is filled exactly; on false, dest holds
     /// what was unpacked before the stop.
     /// </summary>
-    public static bool akv(byte[] packed, byte[] dest)
+    public static bool DecompressLZ(byte[] packed, byte[] dest)
     {
         if (packed == null || dest == null || packed.Length < 4)
             return false;
@@ -402,7 +385,7 @@ public static partial class Module1
     /// [ODU_MASK] value: the user bands (1 to 32) whose bits are set, runs written as first-last,
     /// e.g. 0x0000F00B gives "1-2,4,13-16"; no band gives "0".
     /// </summary>
-    public static string ake(uint mask)
+    public static string txtOduMask(uint mask)
     {
         StringBuilder s = new StringBuilder();
         int i = 0;
@@ -430,7 +413,7 @@ public static partial class Module1
     /// [ODU_UB_CSS] value of band i: frequency, group, bandwidth, pin, and when the band has its own
     /// AGC (in the align word of the same index) the AGC value as a fifth field.
     /// </summary>
-    public static string akf(CDbLornerexInternal db, int i)
+    public static string txtOduUbCss(CDbLornerexInternal db, int i)
     {
         string s = string.Format("{0},{1},{2},{3}",
             number(db.get_odu_ubx_freq(i)),
@@ -445,7 +428,7 @@ public static partial class Module1
     /// <summary>
     /// [ODU_UB_ALIGN] value of band i: frequency, raw AGC gain (0 = automatic), bandwidth.
     /// </summary>
-    public static string akg(CDbLornerexInternal db, int i)
+    public static string txtOduUbAlign(CDbLornerexInternal db, int i)
     {
         return string.Format("{0},{1},{2}",
             number(db.get_odu_align_freq(i)),
@@ -457,7 +440,7 @@ public static partial class Module1
     /// [ODU_FIXED_FREQ] value of band i: satellite option (A to D), transponder frequency, and
     /// polarity with band as the quadrant VL, VH, HL or HH.
     /// </summary>
-    public static string akh(CDbLornerexInternal db, int i)
+    public static string txtOduFixedFreq(CDbLornerexInternal db, int i)
     {
         string option = "A";
         switch (db.get_odu_freqx_pos(i))
@@ -475,7 +458,7 @@ public static partial class Module1
     /// Writes the chosen input into the image: input oscillators, port map and the SAT C/D flag,
     /// the fields CDBLornerex.configure reads the input back from.
     /// </summary>
-    public static void akd(CDbLornerexInternal db, CDevConfig config, DevInput inlo)
+    public static void writeInput(CDbLornerexInternal db, CDevConfig config, DevInput inlo)
     {
         if (inlo != null)
         {
@@ -496,7 +479,7 @@ public static partial class Module1
     /// Version number from 4 firmware bytes, first byte highest (1,2,3,4 gives 0x01020304); any
     /// other length gives 0.
     /// </summary>
-    public static uint aki(byte[] firmware)
+    public static uint versionFromBytes(byte[] firmware)
     {
         if (firmware == null || firmware.Length != 4)
             return 0;
@@ -547,7 +530,7 @@ public static partial class Module1
     /// True when the expected version and the one the device reports are the same number
     /// ("21" matches "0.0.0.21"); a malformed version never matches.
     /// </summary>
-    public static bool ani(string expected, string actual)
+    public static bool sameVersion(string expected, string actual)
     {
         int e, a;
         return version(expected, out e) && version(actual, out a) && e == a;
@@ -559,7 +542,7 @@ public static partial class Module1
     /// <summary>
     /// Bytes in hex separated by spaces, at most max of them; ".." marks a cut.
     /// </summary>
-    public static string alb(byte[] data, int max)
+    public static string hexBytes(byte[] data, int max)
     {
         if (data == null)
             return "";
@@ -579,7 +562,7 @@ public static partial class Module1
     /// <summary>
     /// A comment message as text, up to its first zero byte; unprintable bytes show as '.'.
     /// </summary>
-    public static string ala(byte[] data)
+    public static string commentText(byte[] data)
     {
         if (data == null)
             return "";
@@ -604,7 +587,7 @@ public static partial class Module1
     /// Plot area of a chart view: the client area less the margins for the y labels (left), the
     /// coordinates (top), and the x labels and legend (bottom).
     /// </summary>
-    public static Rectangle amp(Control view)
+    public static Rectangle plotArea(Control view)
     {
         const int left = 50, top = 20, right = 20, bottom = 50;
         Size size = view.ClientSize;
@@ -614,7 +597,7 @@ public static partial class Module1
     /// <summary>
     /// 16-bit word i of a sample buffer, first byte high; erased flash reads 0xFFFF.
     /// </summary>
-    public static ushort amx(byte[] data, int i)
+    public static ushort sampleWord(byte[] data, int i)
     {
         return (ushort)((data[i << 1] << 8) | data[(i << 1) + 1]);
     }
@@ -622,7 +605,7 @@ public static partial class Module1
     /// <summary>
     /// Sets a spinner, clamping a value outside its range to the nearest bound.
     /// </summary>
-    public static void anf(NumericUpDown n, decimal v)
+    public static void setValueClamped(NumericUpDown n, decimal v)
     {
         if (v < n.Minimum)
             v = n.Minimum;
@@ -633,20 +616,15 @@ public static partial class Module1
 
     public static void refresh(this NumericUpDown n, decimal v)
     {
-        anf(n, v);
+        setValueClamped(n, v);
     }
 
     /// <summary>
     /// Tool tip naming a value and its range in MHz.
     /// </summary>
-    public static string ang(string name, int min, int max)
+    public static string rangeToolTip(string name, int min, int max)
     {
         return string.Format("{0} ({1} to {2} MHz)", name, min, max);
-    }
-
-    public static string ana(string name, int min, int max)
-    {
-        return ang(name, min, max);
     }
 
     /// <summary>
@@ -676,7 +654,7 @@ public static partial class Module1
     /// The frame that switches user band cfg on (with the LO of the input) or off (null LO):
     /// EN50494 or EN50607 by the band's standard, the PIN variant when a PIN (0 to 255) is set.
     /// </summary>
-    public static CFilter anh(DB_UB_Config cfg, LO lo)
+    public static CFilter ubSwitchFrame(DB_UB_Config cfg, LO lo)
     {
         bool pin = cfg.pin >= 0 && cfg.pin <= 255;
         if (cfg.standard == STANDARD.EN50494)

@@ -133,7 +133,7 @@ public class MqttSelectDevDlg : Form
 	private void onRefused()
 	{
 		m_timeout.Stop();
-		Module1.amr("The device id " + m_uid + " was refused.");
+		Module1.showError("The device id " + m_uid + " was refused.");
 		m_uid = null;
 		okBtn.Enabled = true;
 	}

@@ -765,7 +765,7 @@ public class SimDevice
                 packed[1] = (byte)data.Length;
                 packed[2] = 0x10;
                 data.CopyTo(packed, 4);
-                Module1.akv(packed, sector);
+                Module1.DecompressLZ(packed, sector);
                 m_flash[m_address >> 12] = sector;
                 return true;
             }

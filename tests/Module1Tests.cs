@@ -26,9 +26,9 @@ public class Module1Tests
         byte[] packed = Module1.CompressLZ(data);
 
         // a reply cut short, a destination of the wrong size, a distance before the start
-        Assert.False(Module1.akv(withHeader(packed, 4096).Take(packed.Length).ToArray(), new byte[4096]));
-        Assert.False(Module1.akv(withHeader(packed, 4096), new byte[4095]));
-        Assert.False(Module1.akv(withHeader(new byte[] { 0x05, 0x02 }, 5), new byte[5]));
+        Assert.False(Module1.DecompressLZ(withHeader(packed, 4096).Take(packed.Length).ToArray(), new byte[4096]));
+        Assert.False(Module1.DecompressLZ(withHeader(packed, 4096), new byte[4095]));
+        Assert.False(Module1.DecompressLZ(withHeader(new byte[] { 0x05, 0x02 }, 5), new byte[5]));
         // more than a sector, or data that does not pack into a sector write
         Assert.Null(Module1.CompressLZ(new byte[4097]));
         byte[] noise = new byte[4096];
@@ -63,8 +63,8 @@ public class Module1Tests
 
         Assert.Equal(0, Module1.versionStrToInt("1.2.3.4.5"));
         Assert.Equal(0, Module1.versionStrToInt("256.1"));
-        Assert.True(Module1.ani("21", "0.0.0.21"));
-        Assert.False(Module1.ani("2.x", "2.x"));
+        Assert.True(Module1.sameVersion("21", "0.0.0.21"));
+        Assert.False(Module1.sameVersion("2.x", "2.x"));
         Assert.Equal(0u, Module1.parse("12a"));
         Assert.Equal(1234u, Module1.parse("01234"));
     }
@@ -92,17 +92,17 @@ public class Module1Tests
     {
         LO lo = new LO(9750, 10600);
 
-        CFilter on494 = Module1.anh(ub(STANDARD.EN50494, 2, 256), lo);
+        CFilter on494 = Module1.ubSwitchFrame(ub(STANDARD.EN50494, 2, 256), lo);
         Assert.Equal("CFrameChannelChangeI", on494.GetType().Name);
         Assert.Equal(11778, prop(on494, "Transponder"));
         Assert.Equal(POSITION.B, prop(on494, "Position"));
 
-        CFilter on607 = Module1.anh(ub(STANDARD.EN50607, 20, 33), lo);
+        CFilter on607 = Module1.ubSwitchFrame(ub(STANDARD.EN50607, 20, 33), lo);
         Assert.Equal("CFrameChannelChangeIIPin", on607.GetType().Name);
         Assert.Equal(33u, prop(on607, "PIN"));
         Assert.Equal(POLARIZATION.HORIZONTAL, prop(on607, "Polarization"));
 
-        Assert.Equal("CFramePowerOffIPin", Module1.anh(ub(STANDARD.EN50494, 1, 0), null).GetType().Name);
-        Assert.Equal("CFramePowerOffII", Module1.anh(ub(STANDARD.EN50607, 5, 256), null).GetType().Name);
+        Assert.Equal("CFramePowerOffIPin", Module1.ubSwitchFrame(ub(STANDARD.EN50494, 1, 0), null).GetType().Name);
+        Assert.Equal("CFramePowerOffII", Module1.ubSwitchFrame(ub(STANDARD.EN50607, 5, 256), null).GetType().Name);
     }
 }

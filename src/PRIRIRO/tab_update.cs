@@ -267,12 +267,12 @@ namespace PRIRIRO
 		            {
 			            // The typed version is compared with the version the device reports,
 			            // joined with '.' separators.
-			            is_ok = Module1.ani(firmwareTextBox.Text, fw);
+			            is_ok = Module1.sameVersion(firmwareTextBox.Text, fw);
 		            }
 
 		            if( is_ok == true && (databaseTextBox.Text.Length > 0) )
 		            {
-			            is_ok = Module1.ani(databaseTextBox.Text, db);
+			            is_ok = Module1.sameVersion(databaseTextBox.Text, db);
 		            }
 
 		            if( is_ok == true )
