@@ -279,8 +279,7 @@ public partial class CVersion {
         // null.
         if(filename.EndsWith(".txt", StringComparison.InvariantCultureIgnoreCase))
         {
-            CLoader loader = m_loader;
-            CfgFileData cfgFileData = ((CLoader)loader).load_txt(filename);
+            CfgFileData cfgFileData = m_loader.load_txt(filename);
             if (cfgFileData == null) return null;
             return this.load(cfgFileData);
         }
@@ -601,8 +600,7 @@ public partial class CVersion {
                     for (int i = 0; i < files.Length; ++i)
                     {
                         FileInfo file = files[i];
-                        CLoader loader = m_loader;
-                        CfgFileData data = loader.load_txt(file.FullName);
+                        CfgFileData data = m_loader.load_txt(file.FullName);
                         // Swaps the "txt" extension for "bin", keeping the dot, so "a.txt" becomes
                         // "a.bin".
                         string bin = file.Name.Substring(0, file.Name.Length - 3) + "bin";
