@@ -565,9 +565,8 @@ namespace PRIRIRO
 				    {
 				        CDiseqcFile.VersionInfo version_info = dsqFileVerInfo;
 
-                        // The checkbox can stay checked with no version info only if onNewFile was
-                        // not run for the current text; this guard skips the sector CRC step in
-                        // that case.
+                        // onNewFile above leaves the box unchecked when the file has no version
+                        // info; this guard skips the sector CRC step in that case too.
                         if (version_info != null)
                         {
                             CSectorInfoList sil = new CSectorInfoList(Module1.getOsFromVersions(version_info.firmware, version_info.database));
