@@ -516,8 +516,8 @@ public class CTabRefTp
 
         transponder = m_data.transponder;
 
-        // Module1.setValueClamped sets the spinner value from the stored number. A value outside the spinner's
-        // Minimum to Maximum is handled there, not here.
+        // Module1.setValueClamped sets the spinner value from the stored number. A value outside
+        // the spinner's Minimum to Maximum is handled there, not here.
         Module1.setValueClamped(transponder, cfg.Transponder);
 
         //
