@@ -358,8 +358,8 @@ public class CTabUbCmd {
 							if ((STANDARD.EN50494 & cfg.cfg[ix].Standard) != 0) {
 								if (index_I < m_cfg_init_I.Length) {
 									cfg_I[index_I] = m_cfg_init_I[index_I];
-									cfg_I[index_I].Frequency = (decimal)cfg.cfg[ix].Frequency;
-									cfg_I[index_I].Pin = cfg.cfg[ix].Pin;
+									cfg_I[index_I].frequency = m_range.getFrequency((decimal)cfg.cfg[ix].Frequency);
+									cfg_I[index_I].pin = cfg.cfg[ix].Pin;
 									++index_I;
 								}
 							}
@@ -369,7 +369,7 @@ public class CTabUbCmd {
 										if (dx >= 0) {
 											if (dx < m_cfg_init_II.Length) {
 												cfg_II[index_II] = m_cfg_init_II[dx];
-												cfg_II[index_II].Pin = cfg.cfg[ix].Pin;
+												cfg_II[index_II].pin = cfg.cfg[ix].Pin;
 												sigMap &= ~(1<<dx);
 												++index_II;
 											}
@@ -422,30 +422,31 @@ public class CTabUbCmd {
 
 	void OnOscillatorChanged(LO lo) {
 		m_range = new CRange(CBand.Ku(), lo);
-		// Setting each value again through its property raises the change events, which run it
-		// through the new range.
+		// Each row's own values are run through the new range. The fields are written directly,
+		// since the change events would copy each value to every selected row.
 		for (int i = 0; i < m_cfg_init_I.Length; ++i) {
 			var ub = m_cfg_init_I[i];
 			{
 				decimal save = ub.frequency;
-				ub.Frequency = save;
+				ub.frequency = m_range.getFrequency(save);
 			}
 			{
 				decimal save = ub.transponder;
-				ub.Transponder = save;
+				ub.transponder = m_range.getTransponder(save);
 			}
 		}
 		for (int i = 0; i < m_cfg_init_II.Length; ++i) {
 			var ub = m_cfg_init_II[i];
 			{
 				decimal save = ub.frequency;
-				ub.Frequency = save;
+				ub.frequency = m_range.getFrequency(save);
 			}
 			{
 				decimal save = ub.transponder;
-				ub.Transponder = save;
+				ub.transponder = m_range.getTransponder(save);
 			}
 		}
+		m_data.grid.Invalidate();
 	}
 
 	void OnCheckedHeaderChanged(bool check) {

@@ -382,6 +382,21 @@ public class ScreenTests
             call(tab, "onCellContentClick", data.grid, new DataGridViewCellEventArgs(data.switchOff.Index, 2));
             Assert.Equal(new byte[] { 0x70, 0x10, 0x00, 0x00 }, bytes(sent.Filter));
             Assert.True(ShellTests.waitFor(() => sent.Filter.Next != null && inUse() == 0), "UB3 still in use");
+
+            // A new oscillator runs each row's own values through its range.
+            cfg[1].transponder = 12000;
+            data.oscillator.SelectedIndex = 2;
+            Assert.Equal(12000m, cfg[1].transponder);
+
+            // Loading from the device gives each band its own frequency, selected rows too.
+            data.standard.SelectedIndex = 0;
+            var bands = (DB_UB_Config[])get(tab, "m_cfg");
+            bands[0].Selected = true;
+            bands[1].Selected = true;
+            call(tab, "onClick", data.load, EventArgs.Empty);
+            Assert.True(ShellTests.waitFor(() => get(tab, "m_cfg") != bands), "not loaded");
+            Assert.Equal(1210m, bands[0].frequency);
+            Assert.Equal(1420m, bands[1].frequency);
         });
     }
 
