@@ -361,12 +361,12 @@ public partial class CWorker
 				{
 					do
 					{
+						cRequest = cRequest.Next;
+						cRequest.ResultCode = resultCode;
 						if (cRequest.ContinueOnError())
 						{
 							break;
 						}
-						cRequest = cRequest.Next;
-						cRequest.ResultCode = resultCode;
 					}
 					while (cRequest.Next != null);
 				}

@@ -224,6 +224,11 @@ public class ProgrammerLinkTests : IDisposable
         Detect();
         SimProgrammer.Instance.DeviceAnswers = false;
         Assert.NotEqual(0, Run(new CRequest(new CFrameGetTemperature())).ResultCode);
+        // After a failure the chain resumes once at the request that continues on error, then
+        // goes on to the last one with the failure's code.
+        CRequest last = new CRequest(new CFrameGetTemperature());
+        Run(new CRequest(new[] { new CRequest(new CFrameGetTemperature()), new CRequest(new CFrameGetTemperature(), true), last }));
+        Assert.NotEqual(0, last.ResultCode);
         SimProgrammer.Instance.DeviceAnswers = true;
         Assert.Equal(0, Run(new CRequest(new CFrameGetTemperature())).ResultCode);
     }
