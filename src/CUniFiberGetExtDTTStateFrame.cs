@@ -39,13 +39,11 @@ public class CUniFiberGetExtDTTStateFrame : global::CUniFiberGetFrame
 
 	[Description("DTT_TEMP: External DTT converter internal temperature in degrees of Celsius")]
     [Category("Response")]
-    public uint Temperature
+    public int Temperature
     {
         get
         {
-            // The signed temperature is cast to uint, so a negative reading such as minus 1 shows
-            // as 4294967295.
-            return (uint)temp;
+            return temp;
         }
     }
 

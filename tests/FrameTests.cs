@@ -36,6 +36,15 @@ public class FrameTests
         Assert.Equal(42, ((CFrameGetTemperature)found).Temperature);
         Assert.Equal(-1, found.onAnswer(new byte[] { 0x74, 0x05, 42, 0, 0xA4 }));
         Assert.Equal(CFrameGetTemperature.INVALID_TEMPERATURE, ((CFrameGetTemperature)found).Temperature);
+
+        // a UniFiber reply ends in its CRC, high byte first; its temperature byte is signed
+        var dtt = new CUniFiberGetExtDTTStateFrame();
+        byte[] reply = { 0, 0, 8, 1, 0xFB, 0, 0, 0, 0, 0, 0, 0 };
+        ushort crc = UIFunctions.checksum(reply, 10);
+        reply[10] = (byte)(crc >> 8);
+        reply[11] = (byte)crc;
+        Assert.Equal(0, dtt.onAnswer(reply));
+        Assert.Equal(-5, dtt.Temperature);
     }
 
     [Fact]
