@@ -685,8 +685,10 @@ public class CPlot : IDisposable
 		if (disposing)
 		{
 			// Only the buffer is released here; the pen, fonts, string format and controls are
-			// not.
+			// not. The cached size is reset, so a later paint allocates a new buffer.
 			clearBuffer();
+			m_width = -1;
+			m_height = -1;
 		}
 	}
 

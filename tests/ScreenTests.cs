@@ -271,6 +271,13 @@ public class ScreenTests
             Assert.Equal(POSITION.B, cfg[1].Position);
             Assert.Equal(11000m, cfg[0].Transponder);
             Assert.Equal(POLARIZATION.VERTICAL, cfg[0].Polarization);
+
+            // a chart painted again at its size after Dispose draws into a new buffer
+            var ub = (CPlot)get(tab, "m_ubEditor");
+            var view = (Control)get(ub, "m_view");
+            view.DrawToBitmap(new System.Drawing.Bitmap(view.Width, view.Height), view.ClientRectangle);
+            ub.Dispose();
+            view.DrawToBitmap(new System.Drawing.Bitmap(view.Width, view.Height), view.ClientRectangle);
         });
     }
 
